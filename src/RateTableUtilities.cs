@@ -153,18 +153,18 @@ namespace Welririx.Resources.RateTable
         /// 
         public bool CheckRootNodeCDR(RateCodeType p_codeType)
         {
-            // Only the seven CDR rate types listed return true. Every other code type returns
+            // Only the seven CDR module types listed return true. Every other code type returns
             // false.
             bool result = false;
             switch (p_codeType)
             {
-                case RateCodeType.CDRStandardRate:
-                case RateCodeType.CDRVariableRate:
-                case RateCodeType.CDRStepSimple:
-                case RateCodeType.CDRStepPerUnit:
-                case RateCodeType.CDRUnitRangeStep:
-                case RateCodeType.CDRTotalRangeStep:
-                case RateCodeType.CDRTimeOpenClose:
+                case RateCodeType.BuildingPermit:
+                case RateCodeType.CodeEnforcement:
+                case RateCodeType.License:
+                case RateCodeType.Planning:
+                case RateCodeType.Project:
+                case RateCodeType.TradeLicense:
+                case RateCodeType.Use:
                     {
                         result = true;
                         break;

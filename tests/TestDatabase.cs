@@ -1,0 +1,52 @@
+using System;
+using System.IO;
+using Mono.Data.Sqlite;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Welririx.Resources.RateTable.Tests
+{
+	/// <summary>
+	/// A fresh database made from the schema files for each test, with the site's root pointed at
+	/// src/ so that its settings and strings are read as the program reads them.
+	/// </summary>
+	public abstract class TestDatabase : IDisposable
+	{
+		public static readonly string Repository = FindRepository(AppDomain.CurrentDomain.BaseDirectory);
+		private readonly string _path = Path.Combine(Path.GetTempPath(), "ratetable-test-" + Guid.NewGuid().ToString("N") + ".db");
+
+		protected TestDatabase()
+		{
+			Environment.SetEnvironmentVariable("RATETABLE_ROOT", Path.Combine(Repository, "src"));
+			Environment.SetEnvironmentVariable("RATETABLE_DATABASEPATH", _path);
+			Execute(File.ReadAllText(Path.Combine(Repository, "stubs", "schema.sql")) + File.ReadAllText(Path.Combine(Repository, "src", "RateTable.sql")));
+		}
+
+		private static string FindRepository(string p_folder)
+		{
+			return File.Exists(Path.Combine(p_folder, "src", "RateTable.sql")) ? p_folder : FindRepository(Path.GetDirectoryName(p_folder.TrimEnd('/')));
+		}
+
+		/// <summary>Runs SQL on the test database (values as @p0, @p1, …) and gives the last row's key.</summary>
+		protected long Execute(string p_sql, params object[] p_values)
+		{
+			using (SqliteConnection connection = new SqliteConnection("Data Source=" + _path + ";Version=3"))
+			{
+				connection.Open();
+				SqliteCommand command = connection.CreateCommand();
+				command.CommandText = p_sql;
+				for (int i = 0; i < p_values.Length; i++)
+					command.Parameters.Add(new SqliteParameter("@p" + i, p_values[i]));
+				command.ExecuteNonQuery();
+				command.CommandText = "SELECT last_insert_rowid()";
+				return (long)command.ExecuteScalar();
+			}
+		}
+
+		public void Dispose()
+		{
+			File.Delete(_path);
+		}
+	}
+}
