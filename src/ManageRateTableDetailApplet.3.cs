@@ -115,28 +115,28 @@ namespace Welririx.Resources.RateTable
 
 				// Dictionary.Add throws on a duplicate key, so calling this method twice on the
 				// same dictionaries lands in the catch and returns an error result.
-				_rootNodeImages.Add(RateCodeType.NONE, "none");
-				_rootNodeImages.Add(RateCodeType.CIS_ACCOUNT_SERVICE, "none");
-				_rootNodeImages.Add(RateCodeType.CIS_ACCOUNT, "none");
-				_rootNodeImages.Add(RateCodeType.BLD_PERMIT, "none");
-				_rootNodeImages.Add(RateCodeType.CASE, "none");
-				_rootNodeImages.Add(RateCodeType.LIC_LICENSE, "none");
-				_rootNodeImages.Add(RateCodeType.PLAN_PROJECT, "none");
-				_rootNodeImages.Add(RateCodeType.PROJ_PROJECT, "none");
-				_rootNodeImages.Add(RateCodeType.TRAD_TRADE, "none");
-				_rootNodeImages.Add(RateCodeType.USE_CASE, "none");
+				_rootNodeImages.Add(RateCodeType.None, "none");
+				_rootNodeImages.Add(RateCodeType.ServiceBasedCharge, "none");
+				_rootNodeImages.Add(RateCodeType.OneOffCharge, "none");
+				_rootNodeImages.Add(RateCodeType.BuildingPermit, "none");
+				_rootNodeImages.Add(RateCodeType.CodeEnforcement, "none");
+				_rootNodeImages.Add(RateCodeType.License, "none");
+				_rootNodeImages.Add(RateCodeType.Planning, "none");
+				_rootNodeImages.Add(RateCodeType.Project, "none");
+				_rootNodeImages.Add(RateCodeType.TradeLicense, "none");
+				_rootNodeImages.Add(RateCodeType.Use, "none");
 				this.SaveStateValue(_SVrootNodeImages, _rootNodeImages);
 
 				// NONE has no category image because AddRootNodes never creates a node for NONE.
-				_categoryNodeImages.Add(RateCodeType.CIS_ACCOUNT_SERVICE, "folder");
-				_categoryNodeImages.Add(RateCodeType.CIS_ACCOUNT, "folder");
-				_categoryNodeImages.Add(RateCodeType.BLD_PERMIT, "folder");
-				_categoryNodeImages.Add(RateCodeType.CASE, "folder");
-				_categoryNodeImages.Add(RateCodeType.LIC_LICENSE, "folder");
-				_categoryNodeImages.Add(RateCodeType.PLAN_PROJECT, "folder");
-				_categoryNodeImages.Add(RateCodeType.PROJ_PROJECT, "folder");
-				_categoryNodeImages.Add(RateCodeType.TRAD_TRADE, "folder");
-				_categoryNodeImages.Add(RateCodeType.USE_CASE, "folder");
+				_categoryNodeImages.Add(RateCodeType.ServiceBasedCharge, "folder");
+				_categoryNodeImages.Add(RateCodeType.OneOffCharge, "folder");
+				_categoryNodeImages.Add(RateCodeType.BuildingPermit, "folder");
+				_categoryNodeImages.Add(RateCodeType.CodeEnforcement, "folder");
+				_categoryNodeImages.Add(RateCodeType.License, "folder");
+				_categoryNodeImages.Add(RateCodeType.Planning, "folder");
+				_categoryNodeImages.Add(RateCodeType.Project, "folder");
+				_categoryNodeImages.Add(RateCodeType.TradeLicense, "folder");
+				_categoryNodeImages.Add(RateCodeType.Use, "folder");
 				this.SaveStateValue(_SVcategoryNodeImages, _categoryNodeImages);
 
 				// Only Code, Table and Detail tiers have images; Root and Category images come
@@ -164,15 +164,15 @@ namespace Welririx.Resources.RateTable
 			{
 				// Each formula name is keyed by rate code type; a type missing here has no formula
 				// signature, and NONE is intentionally absent.
-				methodSigs.Add(RateCodeType.CIS_ACCOUNT_SERVICE, "RateTableAccountServiceFormula");
-				methodSigs.Add(RateCodeType.CIS_ACCOUNT, "RateTableAccountFormula");
-				methodSigs.Add(RateCodeType.BLD_PERMIT, "RateTableBuildingFormula");
-				methodSigs.Add(RateCodeType.CASE, "RateTableCaseFormula");
-				methodSigs.Add(RateCodeType.LIC_LICENSE, "RateTableLicenseFormula");
-				methodSigs.Add(RateCodeType.PLAN_PROJECT, "RateTablePlanningFormula");
-				methodSigs.Add(RateCodeType.PROJ_PROJECT, "RateTableProjectFormula");
-				methodSigs.Add(RateCodeType.TRAD_TRADE, "RateTableTradeLicenseFormula");
-				methodSigs.Add(RateCodeType.USE_CASE, "RateTableUseFormula");
+				methodSigs.Add(RateCodeType.ServiceBasedCharge, "RateTableAccountServiceFormula");
+				methodSigs.Add(RateCodeType.OneOffCharge, "RateTableAccountFormula");
+				methodSigs.Add(RateCodeType.BuildingPermit, "RateTableBuildingFormula");
+				methodSigs.Add(RateCodeType.CodeEnforcement, "RateTableCaseFormula");
+				methodSigs.Add(RateCodeType.License, "RateTableLicenseFormula");
+				methodSigs.Add(RateCodeType.Planning, "RateTablePlanningFormula");
+				methodSigs.Add(RateCodeType.Project, "RateTableProjectFormula");
+				methodSigs.Add(RateCodeType.TradeLicense, "RateTableTradeLicenseFormula");
+				methodSigs.Add(RateCodeType.Use, "RateTableUseFormula");
 				this.SaveStateValue(_SVmethodSignatures, methodSigs);
 			}
 			catch (Exception e)
@@ -196,7 +196,7 @@ namespace Welririx.Resources.RateTable
 			// order of the root nodes.
 			foreach (RateCodeType codeType in enumUtil)
 			{
-				if (!codeType.Equals(RateCodeType.NONE))
+				if (!codeType.Equals(RateCodeType.None))
 				{
 					string currentNodeName = enumUtil.GetDisplayText(codeType);
 					currentImagePath = this.GetRootImagePath(codeType);
@@ -208,11 +208,11 @@ namespace Welririx.Resources.RateTable
 					{
 						// Account service needs the utility license on top of billing, while plain
 						// accounts need billing alone.
-						if (codeType.Equals(RateCodeType.CIS_ACCOUNT_SERVICE) && base.CurrentUser.HasLicense(_UTILITYLicense))
+						if (codeType.Equals(RateCodeType.ServiceBasedCharge) && base.CurrentUser.HasLicense(_UTILITYLicense))
 						{
 							result += this.AddRootNode(codeType.ToString(), currentNodeName, currentImagePath);
 						}
-						else if (codeType.Equals(RateCodeType.CIS_ACCOUNT))
+						else if (codeType.Equals(RateCodeType.OneOffCharge))
 						{
 							result += this.AddRootNode(codeType.ToString(), currentNodeName, currentImagePath);
 						}
@@ -221,31 +221,31 @@ namespace Welririx.Resources.RateTable
 					// failing its module check is skipped without an error.
 					if (base.CurrentUser.HasLicense(_CDRLicense))
 					{
-						if (codeType.Equals(RateCodeType.BLD_PERMIT) && base.CurrentUser.HasLicense(_BUILDINGLicense))
+						if (codeType.Equals(RateCodeType.BuildingPermit) && base.CurrentUser.HasLicense(_BUILDINGLicense))
 						{
 							result += this.AddRootNode(codeType.ToString(), currentNodeName, currentImagePath);
 						}
-						else if (codeType.Equals(RateCodeType.CASE) && base.CurrentUser.HasLicense(_CODELicense))
+						else if (codeType.Equals(RateCodeType.CodeEnforcement) && base.CurrentUser.HasLicense(_CODELicense))
 						{
 							result += this.AddRootNode(codeType.ToString(), currentNodeName, currentImagePath);
 						}
-						else if (codeType.Equals(RateCodeType.LIC_LICENSE) && base.CurrentUser.HasLicense(_LICENSELicense))
+						else if (codeType.Equals(RateCodeType.License) && base.CurrentUser.HasLicense(_LICENSELicense))
 						{
 							result += this.AddRootNode(codeType.ToString(), currentNodeName, currentImagePath);
 						}
-						else if (codeType.Equals(RateCodeType.PLAN_PROJECT) && base.CurrentUser.HasLicense(_PLANNINGLicense))
+						else if (codeType.Equals(RateCodeType.Planning) && base.CurrentUser.HasLicense(_PLANNINGLicense))
 						{
 							result += this.AddRootNode(codeType.ToString(), currentNodeName, currentImagePath);
 						}
-						else if (codeType.Equals(RateCodeType.PROJ_PROJECT) && base.CurrentUser.HasLicense(_PROJECTLicense))
+						else if (codeType.Equals(RateCodeType.Project) && base.CurrentUser.HasLicense(_PROJECTLicense))
 						{
 							result += this.AddRootNode(codeType.ToString(), currentNodeName, currentImagePath);
 						}
-						else if (codeType.Equals(RateCodeType.TRAD_TRADE) && base.CurrentUser.HasLicense(_TRADELicense))
+						else if (codeType.Equals(RateCodeType.TradeLicense) && base.CurrentUser.HasLicense(_TRADELicense))
 						{
 							result += this.AddRootNode(codeType.ToString(), currentNodeName, currentImagePath);
 						}
-						else if (codeType.Equals(RateCodeType.USE_CASE) && base.CurrentUser.HasLicense(_USELicense))
+						else if (codeType.Equals(RateCodeType.Use) && base.CurrentUser.HasLicense(_USELicense))
 						{
 							result += this.AddRootNode(codeType.ToString(), currentNodeName, currentImagePath);
 						}

@@ -74,7 +74,7 @@ namespace Welririx.Resources.RateTable
                                     {
                                         // Every rate type other than SINGLE uses the range group
                                         // area.
-                                        if (_RateTableDetailCO.RateType != RateTableRateType.SINGLE)
+                                        if (_RateTableDetailCO.RateType != RateTableRateType.SingleValue)
                                         {
                                             sGroupArea = _RATETABLEDETAILRANGEGroupArea;
                                         }
@@ -427,7 +427,7 @@ namespace Welririx.Resources.RateTable
                         {
                             // Single-rate children show their Value converted to a double. Every
                             // other rate type shows RateForStep1 instead.
-                            double nodeValue = childNode.RateType == RateTableRateType.SINGLE ? Converter.CastToDouble(childNode.Value) : childNode.RateForStep1;
+                            double nodeValue = childNode.RateType == RateTableRateType.SingleValue ? Converter.CastToDouble(childNode.Value) : childNode.RateForStep1;
 
                             // Child rates are merged into rows by node name, so each distinct
                             // child name gets one row and each parent detail adds one column.

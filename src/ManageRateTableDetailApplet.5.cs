@@ -60,7 +60,7 @@ namespace Welririx.Resources.RateTable
 
             ///if checkbox is unchecked the render normal date control
             /// for RateTableSetup label should be at the same width so no larger value is being displayed
-            else if (p_rateType != RateTableRateType.Single)
+            else if (p_rateType != RateTableRateType.SingleValue)
             {
                 // Only the effective-date box is resized on a non-recurring Range page; the
                 // effective-to box keeps the layout it already has.
@@ -190,7 +190,7 @@ namespace Welririx.Resources.RateTable
                     effectiveDate.Text = effectiveDatestr;
                     // Single pages keep their own layout; only Range pages narrow the label and
                     // box here.
-                    if (p_rateType != RateTableRateType.Single)
+                    if (p_rateType != RateTableRateType.SingleValue)
                     {
                         effectiveDate.LabelOffset = 120;
                         effectiveDate.Width = 160;
@@ -231,7 +231,7 @@ namespace Welririx.Resources.RateTable
                     // On Range pages the effective-to box is moved to sit beside the
                     // effective-date box. Its left of 185px is slightly more than the 160 width
                     // plus a small gap, so the two share one row.
-                    if (p_rateType != RateTableRateType.Single)
+                    if (p_rateType != RateTableRateType.SingleValue)
                     {
                         effectiveToDate.Left = "185px";
                         effectiveToDate.LabelOffset = 20;
@@ -523,7 +523,7 @@ namespace Welririx.Resources.RateTable
             Result result = Result.Success;
             ///IF RateTableDetail is Range type, Range data structure is retrieved and rate-related, quantity related data,
             /// effective date and effective to date is validated on data structure.
-            if (p_rateTableDetail.RateType != RateTableRateType.Single)
+            if (p_rateTableDetail.RateType != RateTableRateType.SingleValue)
             {
                 result += ValidateRangeRateTypeNode(ref p_rateTableDetail, ref p_isValidRateTableDetail);
             }
@@ -573,7 +573,7 @@ namespace Welririx.Resources.RateTable
             Result result = Result.Success;
 
             // Any type other than Single, DayofWeek included, uses the Range page.
-            if (p_rateTableDetail.RateType != RateTableRateType.Single)
+            if (p_rateTableDetail.RateType != RateTableRateType.SingleValue)
             {
                 result += SwapRangeRateTableDetail(p_rateTableDetail);
             }
@@ -794,7 +794,7 @@ namespace Welririx.Resources.RateTable
                             // The parent's page is shown read-only; the group area follows its
                             // rate type just as the page swap does.
                             string pageGroupArea = _RATETABLEDETAILSINGLEGroupArea;
-                            if (rateTableDetail.RateType != RateTableRateType.Single)
+                            if (rateTableDetail.RateType != RateTableRateType.SingleValue)
                             {
                                 pageGroupArea = _RATETABLEDETAILRANGEGroupArea;
                             }
@@ -843,9 +843,9 @@ namespace Welririx.Resources.RateTable
             {
                 switch (rateCodType)
                 {
-                    case RateCodeType.Service:
+                    case RateCodeType.ServiceBasedCharge:
                         return "RateTableFinalServiceFormula";
-                    case RateCodeType.Account:
+                    case RateCodeType.OneOffCharge:
                         return "RateTableFinalAccountFormula";
                     default:
                         return null;
@@ -890,12 +890,12 @@ namespace Welririx.Resources.RateTable
                                                                            rateTableKeys.NODERoot);
                         switch (rateCodeType)
                         {
-                            case RateCodeType.Service:
+                            case RateCodeType.ServiceBasedCharge:
                                 // Service shows every calculation control, Account hides the
                                 // prorate group, and other code types hide both.
                                 result += SetupControls(true, true);
                                 break;
-                            case RateCodeType.Account:
+                            case RateCodeType.OneOffCharge:
                                 result += SetupControls(true, false);
                                 break;
                             default:
@@ -961,7 +961,7 @@ namespace Welririx.Resources.RateTable
                         }
                         // Cycle days are shown only when "Cycles" is the selected prorating
                         // method; final cycle days are shown for any method.
-                        if (useProratingDropDown.SelectedText == UseForProrating.Cycles.ToString())
+                        if (useProratingDropDown.SelectedText == UseForProrating.CycleDays.ToString())
                         {
                             if (cycleDays != null)
                             {

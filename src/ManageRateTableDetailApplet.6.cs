@@ -499,7 +499,7 @@ namespace Welririx.Resources.RateTable
                 IRateTableSetup oRTSetup = CompList.GetByID("RateTableSetup") as IRateTableSetup;
                 // At table level, cycle days show only when proration is visible and the setup
                 // prorates by days in time period.
-                showCycleControlsBasedOnParent = (p_isVisible && oRTSetup.UseForProrating == UseForProrating.DAYSINTIMEPERIOD) ? true : false;
+                showCycleControlsBasedOnParent = (p_isVisible && oRTSetup.UseForProrating == UseForProrating.CycleDays) ? true : false;
 
                 // Disables the 'Misc/Standing Charge' area for Rate Table Setup 'Proration By' both - charge arrears & charge advance. 
 
@@ -526,7 +526,7 @@ namespace Welririx.Resources.RateTable
                     {
                         // Other details show cycle days only when proration is visible and the
                         // detail prorates by days in time period.
-                        showCycleControlsBasedOnParent = (p_isVisible && oRtDetail.UseForProrating == UseForProrating.DAYSINTIMEPERIOD) ? true : false;
+                        showCycleControlsBasedOnParent = (p_isVisible && oRtDetail.UseForProrating == UseForProrating.CycleDays) ? true : false;
                     }
                     if (r.IsSuccess)
                     {

@@ -1211,7 +1211,7 @@ namespace Welririx.Resources.RateTable
             if (rateTable.IsProrated)
             {
                 //Determine if days are actually added in Cycle setup
-                if (rateTable.UseForProrating == UseForProrating.DaysAdded
+                if (rateTable.UseForProrating == UseForProrating.CycleDays
                     && rateTable.CycleDays < 1)
                 {
                     // The message result is only asserted, not returned. Callers see only the

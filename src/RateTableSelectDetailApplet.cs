@@ -354,7 +354,7 @@ namespace Welririx.Resources.RateTable
                     // rate type column and not as an error Result.
                     RateTableRateType lo_enum_rateType = (RateTableRateType)Enum.Parse(typeof(RateTableRateType), 
                                                                                         Converter.CastToString(loGrid.UpdatedRows[0].Cells["gcRateType"].Value));
-                    if (lo_enum_rateType == RateTableRateType.Invalid)
+                    if (lo_enum_rateType == RateTableRateType.InvalidType)
                     {
                         loResult += DisplayMessage("INVALIDRangeType", "gdNodeInfo!gcRateType");
                     }
@@ -540,7 +540,7 @@ namespace Welririx.Resources.RateTable
                 {
                     string strNodeSource = NullDefault.StringDefault;
                     string strMoniker = NullDefault.StringDefault;
-                    RateTableRateType enumRateType = RateTableRateType.Invalid;
+                    RateTableRateType enumRateType = RateTableRateType.InvalidType;
 
                     
                     // lo_rateTableDetails will atmost contain one or more rows - all with the same node source
@@ -559,7 +559,7 @@ namespace Welririx.Resources.RateTable
                             // Both fields start at their defaults, so only the first row is
                             // captured. Later rows only add to the names already added.
                             if ((strNodeSource == NullDefault.StringDefault) &&
-                                (enumRateType == RateTableRateType.Invalid))
+                                (enumRateType == RateTableRateType.InvalidType))
                             {
                                 strNodeSource = lo_rateTableDetail1.NodeSource;
                                 enumRateType = lo_rateTableDetail1.RateType;

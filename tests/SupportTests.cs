@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.Globalization;
+using System.Linq;
 using System.Threading;
 using Welririx.Core;
 using Welririx.Core.AccessControl;
@@ -100,16 +101,54 @@ namespace Welririx.Resources.RateTable.Tests
 		}
 	}
 
-	public class SupportTests : TestDatabase
+	public class SupportTests : RateTableData
 	{
+		[Fact]
+		public void SetRootNodeSourceValuesNamesTheChildComponentOfTheSource()
+		{
+			RateTableUtilities utilities = new RateTableUtilities(User);
+			SELECTED_NODE_SOURCE source = new SELECTED_NODE_SOURCE();
+			Assert.True(utilities.SetRootNodeSourceValues(ref source, "Welririx.Resources.RateTable.RateTableDetail", "RateTableSetup.EffectiveDate", "").IsSuccess);
+			Assert.Equal("Welririx.Resources.RateTable.RateTableDetail", source.Moniker);
+			Assert.IsAssignableFrom<IRateTableSetup>(source.ChildComponent);
+			Assert.Equal("Resources.RateTable", source.ChildOwner);
+			Assert.Equal("Rate Table Setup", source.DisplayName);
+			Assert.Equal("Rate Table Setup.EffectiveDate", source.DataValue);
+
+			Assert.True(utilities.SetRootNodeSourceValues(ref source, "Welririx.Resources.RateTable.RateTableSetup", "Formula.HandlerDisplayName", "Formula").IsSuccess);
+			Assert.Equal("Core", source.ChildOwner);
+			Assert.Equal("Formula", source.DisplayName);
+			Assert.Equal("Event Handler.HandlerDisplayName", source.DataValue);
+
+			Assert.False(utilities.SetRootNodeSourceValues(ref source, "Welririx.Resources.RateTable.RateTableDetail", "Size", "").IsSuccess);
+			Assert.False(utilities.SetRootNodeSourceValues(ref source, "Welririx.Resources.RateTable.RateTableDetail", "Meter.Size", "").IsSuccess);
+		}
+
+		[Fact]
+		public void BuildNodeListForOneOffChargesAddsEachMasterFeeCodeOnceButTheDefaultNode()
+		{
+			Execute("INSERT INTO LINEITEMSETUP (CODE, BILLINGFAMILY, TYPEINDICATOR) VALUES ('WATER', 1, 1), ('other', 1, 1), ('SEWER', 1, 1), ('WATER', 1, 1), ('GAS', 2, 1)");
+			DataTable sources = new DataTable();
+			sources.Columns.Add("gcCommonSource");
+			sources.Columns.Add("gcNodeSource");
+			sources.Columns.Add("gcRateType");
+			sources.Rows.Add("SEWER", "SEWER", "Simple");
+			IRateTableDetail detail = ServerApplication.NewComponent<IRateTableDetail>();
+			detail.RateType = RateTableRateType.Boost;
+
+			Assert.True(new BillingSupport(User).BuildNodeListForOneOffCharges(detail, ref sources).IsSuccess);
+			Assert.Equal(new[] { "SEWER", "WATER" }, sources.Rows.Cast<DataRow>().Select(r => r[0]));
+			Assert.Equal("Boost", sources.Rows[1]["gcRateType"]);
+		}
+
 		[Fact]
 		public void BillingSupportFindsRateCodesUsedByLineItemSetups()
 		{
 			Execute("INSERT INTO LINEITEMSETUP (CODE, RATECODE, BILLINGFAMILY, TYPEINDICATOR) VALUES ('WATER', 5, 1, 1)");
 			bool isUsed;
-			Assert.True(new BillingSupport(new LocalAccessUser()).ValidateRateCodeUsed(5, out isUsed).IsSuccess);
+			Assert.True(new BillingSupport(User).ValidateRateCodeUsed(5, out isUsed).IsSuccess);
 			Assert.True(isUsed);
-			new BillingSupport(new LocalAccessUser()).ValidateRateCodeUsed(6, out isUsed);
+			new BillingSupport(User).ValidateRateCodeUsed(6, out isUsed);
 			Assert.False(isUsed);
 		}
 
@@ -118,9 +157,9 @@ namespace Welririx.Resources.RateTable.Tests
 		{
 			Execute("INSERT INTO FEETYPEVERSION (VALUERATECODE) VALUES (5)");
 			bool isUsed;
-			Assert.True(new CDRSupport(new LocalAccessUser()).ValidateRateCodeUsed(5, out isUsed).IsSuccess);
+			Assert.True(new CDRSupport(User).ValidateRateCodeUsed(5, out isUsed).IsSuccess);
 			Assert.True(isUsed);
-			new CDRSupport(new LocalAccessUser()).ValidateRateCodeUsed(6, out isUsed);
+			new CDRSupport(User).ValidateRateCodeUsed(6, out isUsed);
 			Assert.False(isUsed);
 		}
 	}

@@ -202,6 +202,32 @@ namespace Welririx.Core.Business
 			return result;
 		}
 
+		/// <summary>Whether a parameterised query finds a row.</summary>
+		protected Result Exists(string p_sql, ref bool p_exists, params object[] p_values)
+		{
+			long exists = 0;
+			Result result = Scalar("SELECT EXISTS (" + p_sql + ")", ref exists, p_values);
+			p_exists = exists != 0;
+			return result;
+		}
+
+		/// <summary>Runs work in one transaction: committed when it succeeds, else rolled back.</summary>
+		protected Result InTransaction(Func<Result> p_work)
+		{
+			Database.BeginTransaction();
+			bool succeeded = false;
+			try
+			{
+				Result result = p_work();
+				succeeded = result.IsSuccess;
+				return result;
+			}
+			finally
+			{
+				Database.EndTransaction(succeeded);
+			}
+		}
+
 		/// <summary>Runs a parameterised statement.</summary>
 		protected Result Execute(string p_sql, params object[] p_values)
 		{

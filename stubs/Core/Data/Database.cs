@@ -16,6 +16,9 @@ namespace Welririx.Core.Data
 		[ThreadStatic]
 		private static SqliteConnection _transaction;
 
+		[ThreadStatic]
+		private static int _depth;
+
 		private static readonly Dictionary<string, HashSet<string>> _columns = new Dictionary<string, HashSet<string>>();
 
 		private static string ConnectionString
@@ -90,15 +93,21 @@ namespace Welririx.Core.Data
 			}
 		}
 
+		/// <summary>Begins this thread's transaction; a transaction begun inside it joins it.</summary>
 		internal static void BeginTransaction()
 		{
+			if (_depth++ > 0)
+				return;
 			_transaction = new SqliteConnection(ConnectionString);
 			_transaction.Open();
 			Execute("BEGIN");
 		}
 
+		/// <summary>Ends this thread's transaction; the outermost end commits or rolls back.</summary>
 		internal static void EndTransaction(bool p_commit)
 		{
+			if (--_depth > 0)
+				return;
 			try
 			{
 				Execute(p_commit ? "COMMIT" : "ROLLBACK");
