@@ -1,5 +1,7 @@
 using System;
+using System.Globalization;
 using System.IO;
+using System.Threading;
 using Mono.Data.Sqlite;
 using Xunit;
 
@@ -18,6 +20,7 @@ namespace Welririx.Resources.RateTable.Tests
 
 		protected TestDatabase()
 		{
+			Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
 			Environment.SetEnvironmentVariable("RATETABLE_ROOT", Path.Combine(Repository, "src"));
 			Environment.SetEnvironmentVariable("RATETABLE_DATABASEPATH", _path);
 			Execute(File.ReadAllText(Path.Combine(Repository, "stubs", "schema.sql")) + File.ReadAllText(Path.Combine(Repository, "src", "RateTable.sql")));
