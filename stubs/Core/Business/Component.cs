@@ -84,8 +84,7 @@ namespace Welririx.Core.Business
 		internal void Reset()
 		{
 			Values.Clear();
-			_related.Clear();
-			_isDirty = false;
+			Loaded();
 		}
 
 		protected object GetValue(string p_name)
