@@ -29,7 +29,7 @@ namespace Welririx.Resources.RateTable
             // Assume success until otherwise informed..
             Result r = Result.Success;
 
-            string sDecorator = Business.NullDefault.StringDefault;
+            string sDecorator = NullDefault.StringDefault;
             r += GetDecoratorID(out sDecorator);
             if (r.IsSuccess)
             {
@@ -133,8 +133,8 @@ namespace Welririx.Resources.RateTable
 
             if (oRateTableDetail != null && oClass != null)
             {
-                string rateTitle = Business.NullDefault.StringDefault;
-                string qtyTitle = Business.NullDefault.StringDefault;
+                string rateTitle = NullDefault.StringDefault;
+                string qtyTitle = NullDefault.StringDefault;
 
                 // Rate types not listed here keep the default titles, and those defaults are still
                 // sent to the labels.

@@ -301,6 +301,9 @@ namespace Welririx.Resources.RateTable
 
 				if (result.IsSuccess)
 					result += AddRootNodes();
+
+				if (result.IsSuccess)
+					result += LoadRateTableSetupNode();
 			}
 
 			return result;

@@ -23,7 +23,13 @@ namespace Welririx.Resources.RateTable.Tests
 			Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
 			Environment.SetEnvironmentVariable("RATETABLE_ROOT", Path.Combine(Repository, "src"));
 			Environment.SetEnvironmentVariable("RATETABLE_DATABASEPATH", _path);
-			Execute(File.ReadAllText(Path.Combine(Repository, "stubs", "schema.sql")) + File.ReadAllText(Path.Combine(Repository, "src", "RateTable.sql")));
+			Create(_path);
+		}
+
+		/// <summary>Makes a database from the schema files.</summary>
+		public static void Create(string p_path)
+		{
+			Execute(p_path, File.ReadAllText(Path.Combine(Repository, "stubs", "schema.sql")) + File.ReadAllText(Path.Combine(Repository, "src", "RateTable.sql")));
 		}
 
 		private static string FindRepository(string p_folder)
@@ -34,7 +40,12 @@ namespace Welririx.Resources.RateTable.Tests
 		/// <summary>Runs SQL on the test database (values as @p0, @p1, …) and gives the last row's key.</summary>
 		protected long Execute(string p_sql, params object[] p_values)
 		{
-			using (SqliteConnection connection = new SqliteConnection("Data Source=" + _path + ";Version=3"))
+			return Execute(_path, p_sql, p_values);
+		}
+
+		public static long Execute(string p_path, string p_sql, params object[] p_values)
+		{
+			using (SqliteConnection connection = new SqliteConnection("Data Source=" + p_path + ";Version=3"))
 			{
 				connection.Open();
 				SqliteCommand command = connection.CreateCommand();

@@ -1,0 +1,14 @@
+<%@ Control Language="C#" Inherits="Welririx.Resources.RateTable.RateTableModifyDetailRangeSteppedRates" %>
+<w:GroupArea ID="gaSteppedRates" runat="server" GroupingText="Stepped Rates">
+  <div class="w-row"><span class="w-step"></span><w:Label ID="lblQuantity" runat="server" Text="Quantity" CssClass="w-heading" /><w:Label ID="lblRate" runat="server" Text="Rate" CssClass="w-heading" /></div>
+  <div class="w-row"><w:TextTemplate ID="ttStep1" runat="server" Text="Step 1" /><w:EditBox ID="ebQuantityStep1" runat="server" Bind="RateTableDetail.RateStep1" /><w:EditBox ID="ebRateStep1" runat="server" Bind="RateTableDetail.RateForStep1" /></div>
+  <div class="w-row"><w:TextTemplate ID="ttStep2" runat="server" Text="Step 2" /><w:EditBox ID="ebQuantityStep2" runat="server" Bind="RateTableDetail.RateStep2" /><w:EditBox ID="ebRateStep2" runat="server" Bind="RateTableDetail.RateForStep2" /></div>
+  <div class="w-row"><w:TextTemplate ID="ttStep3" runat="server" Text="Step 3" /><w:EditBox ID="ebQuantityStep3" runat="server" Bind="RateTableDetail.RateStep3" /><w:EditBox ID="ebRateStep3" runat="server" Bind="RateTableDetail.RateForStep3" /></div>
+  <div class="w-row"><w:TextTemplate ID="ttStep4" runat="server" Text="Step 4" /><w:EditBox ID="ebQuantityStep4" runat="server" Bind="RateTableDetail.RateStep4" /><w:EditBox ID="ebRateStep4" runat="server" Bind="RateTableDetail.RateForStep4" /></div>
+  <div class="w-row"><w:TextTemplate ID="ttStep5" runat="server" Text="Step 5" /><w:EditBox ID="ebQuantityStep5" runat="server" Bind="RateTableDetail.RateStep5" /><w:EditBox ID="ebRateStep5" runat="server" Bind="RateTableDetail.RateForStep5" /></div>
+  <div class="w-row"><w:TextTemplate ID="ttStep6" runat="server" Text="Step 6" /><w:EditBox ID="ebQuantityStep6" runat="server" Bind="RateTableDetail.RateStep6" /><w:EditBox ID="ebRateStep6" runat="server" Bind="RateTableDetail.RateForStep6" /></div>
+  <div class="w-row"><w:TextTemplate ID="ttStep7" runat="server" Text="Step 7" /><w:EditBox ID="ebQuantityStep7" runat="server" Bind="RateTableDetail.RateStep7" /><w:EditBox ID="ebRateStep7" runat="server" Bind="RateTableDetail.RateForStep7" /></div>
+  <div class="w-row"><w:TextTemplate ID="ttStep8" runat="server" Text="Step 8" /><w:EditBox ID="ebQuantityStep8" runat="server" Bind="RateTableDetail.RateStep8" /><w:EditBox ID="ebRateStep8" runat="server" Bind="RateTableDetail.RateForStep8" /></div>
+  <div class="w-row"><w:TextTemplate ID="ttStep9" runat="server" Text="Step 9" /><w:EditBox ID="ebQuantityStep9" runat="server" Bind="RateTableDetail.RateStep9" /><w:EditBox ID="ebRateStep9" runat="server" Bind="RateTableDetail.RateForStep9" /></div>
+  <div class="w-row"><w:TextTemplate ID="ttStep10" runat="server" Text="Step 10" /><w:EditBox ID="ebQuantityStep10" runat="server" Bind="RateTableDetail.RateStep10" /><w:EditBox ID="ebRateStep10" runat="server" Bind="RateTableDetail.RateForStep10" /></div>
+</w:GroupArea>

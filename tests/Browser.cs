@@ -1,0 +1,127 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Text.RegularExpressions;
+
+namespace Welririx.Resources.RateTable.Tests
+{
+	/// <summary>
+	/// Does what a browser does with the site's pages: keeps the session cookie, and posts the
+	/// form with its fields as shown (hidden, text, checked boxes, selected options; not disabled
+	/// ones), a rule, a tree node and an argument, as the page's script does.
+	/// </summary>
+	public class Browser
+	{
+		private readonly HttpClient _client = new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer() }) { Timeout = TimeSpan.FromMinutes(3) };
+		private readonly string _address;
+		public string Html;
+		public Uri Url;
+
+		public Browser(Site p_site)
+		{
+			_address = p_site.Address;
+		}
+
+		public Browser Get(string p_path)
+		{
+			return Take(_client.GetAsync(_address + p_path).Result);
+		}
+
+		/// <summary>Posts the rule; a field named by its id ("ebValue") takes the value, null leaves it out.</summary>
+		public Browser Post(string p_rule, string p_node = null, string p_args = null, params string[] p_fields)
+		{
+			Dictionary<string, string> fields = Fields();
+			fields["__rule"] = p_rule;
+			if (p_node != null)
+				fields["__node"] = p_node;
+			fields["__args"] = p_args ?? "";
+			for (int i = 0; i < p_fields.Length; i += 2)
+			{
+				string name = Regex.Match(Html, "name=\"([^\"]*\\$)?" + p_fields[i] + "\"").Success
+					? Regex.Match(Html, "name=\"((?:[^\"]*\\$)?" + p_fields[i] + ")\"").Groups[1].Value : p_fields[i];
+				if (p_fields[i + 1] == null)
+					fields.Remove(name);
+				else
+					fields[name] = p_fields[i + 1];
+			}
+			string action = WebUtility.HtmlDecode(Regex.Match(Html, "<form[^>]*action=\"([^\"]*)\"").Groups[1].Value);
+			return Take(_client.PostAsync(new Uri(Url, action), new FormUrlEncodedContent(fields)).Result);
+		}
+
+		private Browser Take(HttpResponseMessage p_response)
+		{
+			Html = p_response.Content.ReadAsStringAsync().Result;
+			Url = p_response.RequestMessage.RequestUri;
+			return this;
+		}
+
+		private Dictionary<string, string> Fields()
+		{
+			Dictionary<string, string> fields = new Dictionary<string, string>();
+			foreach (Match input in Regex.Matches(Html, "<input[^>]*>"))
+			{
+				string name = Attribute(input.Value, "name"), type = Attribute(input.Value, "type") ?? "text";
+				if (name == null || input.Value.Contains("disabled=") || ((type == "checkbox" || type == "radio") && !input.Value.Contains("checked=")))
+					continue;
+				fields[name] = WebUtility.HtmlDecode(Attribute(input.Value, "value") ?? (type == "checkbox" ? "on" : ""));
+			}
+			foreach (Match select in Regex.Matches(Html, "<select[^>]*>.*?</select>", RegexOptions.Singleline))
+			{
+				string tag = Regex.Match(select.Value, "<select[^>]*>").Value;
+				MatchCollection options = Regex.Matches(select.Value, "<option[^>]*>");
+				Match option = options.Cast<Match>().FirstOrDefault(o => o.Value.Contains("selected=")) ?? options.Cast<Match>().FirstOrDefault();
+				if (!tag.Contains("disabled=") && option != null)
+					fields[Attribute(tag, "name")] = WebUtility.HtmlDecode(Attribute(option.Value, "value"));
+			}
+			return fields;
+		}
+
+		private static string Attribute(string p_tag, string p_name)
+		{
+			Match match = Regex.Match(p_tag, "\\s" + p_name + "=\"([^\"]*)\"");
+			return match.Success ? match.Groups[1].Value : null;
+		}
+
+		/// <summary>The text of the tree nodes, in page order.</summary>
+		public List<string> Nodes
+		{
+			get { return Regex.Matches(Html, "class=\"w-node[^\"]*\"[^>]*>([^<]*)<").Cast<Match>().Select(m => WebUtility.HtmlDecode(m.Groups[1].Value)).ToList(); }
+		}
+
+		/// <summary>The node ids in the order of the tree, each with the ids of its ancestors before it ("Root/Category/..").</summary>
+		public List<string> NodePaths
+		{
+			get
+			{
+				List<string> paths = new List<string>();
+				Stack<string> open = new Stack<string>();
+				foreach (Match tag in Regex.Matches(Regex.Match(Html, "class=\"w-tree\">(.*?)</div>", RegexOptions.Singleline).Groups[1].Value, "<li( data-node=\"([^\"]*)\")?>|</li>"))
+				{
+					if (tag.Value == "</li>")
+						open.Pop();
+					else
+					{
+						open.Push(tag.Groups[2].Value);
+						if (tag.Groups[1].Success)
+							paths.Add(string.Join("/", open.Reverse()));
+					}
+				}
+				return paths;
+			}
+		}
+
+		/// <summary>The input or select of the control with this id (its tag).</summary>
+		public string Control(string p_id)
+		{
+			return Regex.Match(Html, "<(input|select)[^>]*id=\"(?:[^\"]*_)?" + p_id + "\"[^>]*>").Value;
+		}
+
+		/// <summary>The value shown by a text box.</summary>
+		public string Value(string p_id)
+		{
+			return WebUtility.HtmlDecode(Attribute(Control(p_id), "value") ?? "");
+		}
+	}
+}
