@@ -1082,7 +1082,11 @@ namespace Welririx.Resources.RateTable
                     // nothing leaves editing open.
                     if (IsFormSubmitted == true)
                         {
-                        r += DisablePageControls(groupName);
+                        // A create ends on its parent's page, which loading the parent already
+                        // locked (under a root, on the blank page); only a page that still shows
+                        // the saved group area is locked here.
+                        if (FindControl(groupName) != null)
+                            r += DisablePageControls(groupName);
                         if (r.IsSuccess)
                             {
                             IsClean = true;

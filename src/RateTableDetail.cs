@@ -165,6 +165,31 @@ namespace Welririx.Resources.RateTable
 			set { SetValue("USEOVERAGE", value); }
 		}
 
+		public bool RoundToInteger
+		{
+			get { return GetBool("ROUNDTOINTEGER"); }
+			set { SetValue("ROUNDTOINTEGER", value); }
+		}
+
+		/// <summary>Whether the formula applies after the other charges (chkFormulaLast).</summary>
+		public bool FormulaLast
+		{
+			get { return GetBool("FORMULALAST"); }
+			set { SetValue("FORMULALAST", value); }
+		}
+
+		public decimal MinimumCharge
+		{
+			get { return GetDecimal("MINIMUMCHARGE"); }
+			set { SetValue("MINIMUMCHARGE", value); }
+		}
+
+		public decimal MaximumCharge
+		{
+			get { return GetDecimal("MAXIMUMCHARGE"); }
+			set { SetValue("MAXIMUMCHARGE", value); }
+		}
+
 		public UseForProrating UseForProrating
 		{
 			get { return GetEnum<UseForProrating>("USEFORPRORATING"); }

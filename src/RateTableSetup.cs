@@ -68,6 +68,32 @@ namespace Welririx.Resources.RateTable
 			set { SetValue("FINALCYCLEDAYS", value); }
 		}
 
+		/// <summary>Whether the formula applies after the other charges (chkFormulaLast).</summary>
+		public bool FormulaLast
+		{
+			get { return GetBool("FORMULALAST"); }
+			set { SetValue("FORMULALAST", value); }
+		}
+
+		public decimal MinimumCharge
+		{
+			get { return GetDecimal("MINIMUMCHARGE"); }
+			set { SetValue("MINIMUMCHARGE", value); }
+		}
+
+		public decimal MaximumCharge
+		{
+			get { return GetDecimal("MAXIMUMCHARGE"); }
+			set { SetValue("MAXIMUMCHARGE", value); }
+		}
+
+		/// <summary>Whether the miscellaneous charge applies (cbOverAge).</summary>
+		public bool UseOverage
+		{
+			get { return GetBool("USEOVERAGE"); }
+			set { SetValue("USEOVERAGE", value); }
+		}
+
 		/// <summary>The final formula of the table; key 1 or less is none.</summary>
 		public IEventHandler Formula
 		{

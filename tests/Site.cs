@@ -61,6 +61,12 @@ namespace Welririx.Resources.RateTable.Tests
 			return TestDatabase.Execute(DatabasePath, p_sql, p_values);
 		}
 
+		/// <summary>The first value of a query on the site's database; null when it finds no row.</summary>
+		public object Query(string p_sql, params object[] p_values)
+		{
+			return TestDatabase.Query(DatabasePath, p_sql, p_values);
+		}
+
 		public void Dispose()
 		{
 			Process.Start("kill", "-TERM " + _start.Id).WaitForExit();

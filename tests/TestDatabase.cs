@@ -45,6 +45,22 @@ namespace Welririx.Resources.RateTable.Tests
 
 		public static long Execute(string p_path, string p_sql, params object[] p_values)
 		{
+			return Run(p_path, p_sql, p_values, command =>
+			{
+				command.ExecuteNonQuery();
+				command.CommandText = "SELECT last_insert_rowid()";
+				return (long)command.ExecuteScalar();
+			});
+		}
+
+		/// <summary>The first value a query finds; null when it finds no row.</summary>
+		public static object Query(string p_path, string p_sql, params object[] p_values)
+		{
+			return Run(p_path, p_sql, p_values, command => command.ExecuteScalar());
+		}
+
+		private static T Run<T>(string p_path, string p_sql, object[] p_values, Func<SqliteCommand, T> p_work)
+		{
 			using (SqliteConnection connection = new SqliteConnection("Data Source=" + p_path + ";Version=3"))
 			{
 				connection.Open();
@@ -52,9 +68,7 @@ namespace Welririx.Resources.RateTable.Tests
 				command.CommandText = p_sql;
 				for (int i = 0; i < p_values.Length; i++)
 					command.Parameters.Add(new SqliteParameter("@p" + i, p_values[i]));
-				command.ExecuteNonQuery();
-				command.CommandText = "SELECT last_insert_rowid()";
-				return (long)command.ExecuteScalar();
+				return p_work(command);
 			}
 		}
 

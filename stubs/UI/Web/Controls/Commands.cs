@@ -68,7 +68,7 @@ namespace Welririx.UI.Web.Controls
 		}
 	}
 
-	/// <summary>Shows a message beside a control (at the top of the page when the control is not there).</summary>
+	/// <summary>Shows a message beside a control (at the top of the page when the control is not shown).</summary>
 	public class CmdSetValidationMsg : PageCommand
 	{
 		private readonly string _controlId;

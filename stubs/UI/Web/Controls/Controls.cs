@@ -194,10 +194,10 @@ namespace Welririx.UI.Web.Controls
 			Items.Add(p_item);
 		}
 
-		/// <summary>Selects the item of the value; a value that no item has leaves none selected.</summary>
+		/// <summary>Selects the item of the value; a value that no item has leaves none selected, shown as an empty choice.</summary>
 		public override string SelectedValue
 		{
-			get { return base.SelectedValue; }
+			get { return SelectedItem != null ? SelectedItem.Value : ""; }
 			set
 			{
 				ClearSelection();
@@ -205,6 +205,12 @@ namespace Welririx.UI.Web.Controls
 				if (item != null)
 					item.Selected = true;
 			}
+		}
+
+		/// <summary>The selected item; with none selected, the first of an unbound box (as a browser shows it).</summary>
+		public override ListItem SelectedItem
+		{
+			get { return Items.Cast<ListItem>().FirstOrDefault(i => i.Selected) ?? (string.IsNullOrEmpty(Bind) ? Items.Cast<ListItem>().FirstOrDefault() : null); }
 		}
 
 		public string SelectedText
@@ -248,6 +254,16 @@ namespace Welririx.UI.Web.Controls
 				p_writer.AddAttribute("onchange", Rules.Post(ChangeRule));
 			if (!ValueBinder.IsEnabled(this))
 				p_writer.AddAttribute(HtmlTextWriterAttribute.Disabled, "disabled");
+		}
+
+		protected override void RenderContents(HtmlTextWriter p_writer)
+		{
+			ListItem selected = SelectedItem;
+			if (selected == null)
+				p_writer.Write("<option selected=\"selected\" value=\"\"></option>");
+			foreach (ListItem item in Items)
+				p_writer.Write("<option" + (item == selected ? " selected=\"selected\"" : "") + " value=\"" + HttpUtility.HtmlAttributeEncode(item.Value) + "\">"
+					+ HttpUtility.HtmlEncode(item.Text) + "</option>");
 		}
 
 		protected override void Render(HtmlTextWriter p_writer)

@@ -180,7 +180,7 @@ namespace Welririx.UI.Web.Controls
 		internal void ShowValidationMessage(string p_controlId, string p_message)
 		{
 			Control control = Find(p_controlId);
-			if (control != null)
+			if (control != null && control.Visible)
 				ValidationMessages[control.ClientID] = p_message;
 			else
 				_messages.Add(p_message);
