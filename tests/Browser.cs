@@ -24,6 +24,38 @@ namespace Welririx.Resources.RateTable.Tests
 			_address = p_site.Address;
 		}
 
+		private Browser(Browser p_opener)
+		{
+			_client = p_opener._client;
+			_address = p_opener._address;
+		}
+
+		/// <summary>The modal window the page opened, loaded as its frame loads it; null when it opened none.</summary>
+		public Browser Window
+		{
+			get
+			{
+				Match open = Regex.Match(Html, "Welririx\\.openWindow\\(\"([^\"]*)\"");
+				return open.Success ? new Browser(this).Get(Regex.Unescape(open.Groups[1].Value)) : null;
+			}
+		}
+
+		/// <summary>The applet whose window this page closes (its id); null when it closes none.</summary>
+		public string ClosedWindow
+		{
+			get
+			{
+				Match close = Regex.Match(Html, "Welririx\\.closeWindow\\(\"([^\"]*)\"\\)");
+				return close.Success ? close.Groups[1].Value : null;
+			}
+		}
+
+		/// <summary>Closes this window as its opener does when the window asks to: the opener posts the closing.</summary>
+		public Browser CloseWindow(Browser p_window)
+		{
+			return Post("__closed", null, p_window.ClosedWindow);
+		}
+
 		public Browser Get(string p_path)
 		{
 			return Take(_client.GetAsync(_address + p_path).Result);
