@@ -61,3 +61,18 @@ INSERT INTO COMMONSOURCE (CODETYPE, COMMONSOURCE, NODESOURCE, MONIKER, SORTORDER
   (7, 'Project Type', 'ProjectType.Code', 'Welririx.CDR.Project.ProjectApplication', 1),
   (8, 'Trade Waste', 'TradeWaste.Volume', 'Welririx.CDR.TradeLicense.TradeLicense', 1),
   (9, 'Use Type', 'UseType.Code', 'Welririx.CDR.Use.UseApplication', 1);
+
+-- The values each common source can take (LoadNodeDetailList): by the owner and data value of
+-- the source's child component (see RateTableUtilities.SetRootNodeSourceValues).
+CREATE TABLE NODEDETAILVALUE (CHILDOWNER TEXT NOT NULL, DATAVALUE TEXT NOT NULL, NODEVALUE TEXT NOT NULL,
+  SORTORDER INTEGER NOT NULL, PRIMARY KEY (CHILDOWNER, DATAVALUE, NODEVALUE));
+INSERT INTO NODEDETAILVALUE VALUES ('Billing', 'Meter Size.Size', '5/8', 1), ('Billing', 'Meter Size.Size', '3/4', 2),
+  ('Billing', 'Meter Size.Size', '1', 3), ('Billing', 'Meter Size.Size', '2', 4),
+  ('Billing', 'Line Item Setup.Code', 'WATER', 1), ('Billing', 'Line Item Setup.Code', 'SEWER', 2),
+  ('CDR.Building', 'Permit Type.Code', 'RESIDENTIAL', 1), ('CDR.Building', 'Permit Type.Code', 'COMMERCIAL', 2),
+  ('CDR.CodeEnforcement', 'Case Type.Code', 'NUISANCE', 1), ('CDR.CodeEnforcement', 'Case Type.Code', 'ZONING', 2),
+  ('CDR.BusinessLicense', 'License Type.Code', 'BUSINESS', 1), ('CDR.BusinessLicense', 'License Type.Code', 'LIQUOR', 2),
+  ('CDR.Planning', 'Planning Type.Code', 'SUBDIVISION', 1), ('CDR.Planning', 'Planning Type.Code', 'REZONING', 2),
+  ('CDR.Project', 'Project Type.Code', 'ROADWORK', 1), ('CDR.Project', 'Project Type.Code', 'UTILITY', 2),
+  ('CDR.TradeLicense', 'Trade Waste.Volume', 'LOW', 1), ('CDR.TradeLicense', 'Trade Waste.Volume', 'HIGH', 2),
+  ('CDR.Use', 'Use Type.Code', 'EVENT', 1), ('CDR.Use', 'Use Type.Code', 'SIDEWALK', 2);

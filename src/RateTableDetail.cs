@@ -517,6 +517,35 @@ namespace Welririx.Resources.RateTable
 				+ " FROM COMMONSOURCE WHERE CODETYPE = @p0 ORDER BY SORTORDER", ref p_commonSources, p_codeType);
 		}
 
+		/// <summary>
+		/// The values a level of the source can take (column 0), those of the child owner's data
+		/// value in NODEDETAILVALUE; the callers pass no filter.
+		/// </summary>
+		public Result LoadNodeDetailList(string p_childOwner, string p_dataValue, string p_filter, ref DataSet p_nodeValues)
+		{
+			return Select("SELECT NODEVALUE FROM NODEDETAILVALUE WHERE CHILDOWNER = @p0 AND DATAVALUE = @p1 ORDER BY SORTORDER", ref p_nodeValues,
+				p_childOwner, p_dataValue);
+		}
+
+		/// <summary>
+		/// The meter sizes (column 0, as text) with their asset type names (column 1), in size
+		/// order: those in effect today, the expired ones and the future ones when asked for.
+		/// </summary>
+		public Result LoadNodeDetailListForMeters(string p_childOwner, string p_dataValue, string p_filter, bool p_showExpired, bool p_showFuture, bool p_isLoad, ref DataSet p_meterSizes)
+		{
+			DataTable sizes = null;
+			Result result = Select("SELECT METERSIZE, ASSETTYPE FROM METERSIZE WHERE (@p0 OR EXPIREDATE IS NULL OR date(EXPIREDATE) >= date(@p2))"
+				+ " AND (@p1 OR EFFECTIVEDATE IS NULL OR date(EFFECTIVEDATE) <= date(@p2)) ORDER BY METERSIZE", ref sizes, p_showExpired, p_showFuture, ServerApplication.GetDateToday());
+			p_meterSizes = new DataSet();
+			DataTable list = p_meterSizes.Tables.Add();
+			list.Columns.Add("SIZE");
+			list.Columns.Add("ASSETTYPE");
+			if (result.IsSuccess)
+				foreach (DataRow row in sizes.Rows)
+					list.Rows.Add(Converter.CastToString(row[0]), ((Welririx.Billing.ServiceDefinitionAssetType)Converter.CastToInt(row[1])).ToString());
+			return result;
+		}
+
 		/// <summary>Whether a detail of the same setup, branch and node name starts on the detail's NewEffectiveDate.</summary>
 		public Result ValidateRateTableDetailEffectiveDate(IRateTableDetail p_detail, ref bool p_dateExists)
 		{

@@ -183,5 +183,11 @@ namespace Welririx.Resources.RateTable
 		Result LoadUOMList(string p_rangeType, ref DataTable p_uomList);
 		Result LoadCommonSourceList(RateCodeType p_codeType, ref DataTable p_commonSources);
 		Result ValidateRateTableDetailEffectiveDate(IRateTableDetail p_detail, ref bool p_dateExists);
+		Result LoadNodeDetailList(string p_childOwner, string p_dataValue, string p_filter, ref DataSet p_nodeValues);
+		Result LoadNodeDetailListForMeters(string p_childOwner, string p_dataValue, string p_filter, bool p_showExpired, bool p_showFuture, bool p_isLoad, ref DataSet p_meterSizes);
+		/// <summary>The most rows a load takes; 0 takes them all.</summary>
+		int MaxRecords { get; set; }
+		/// <summary>Whether a grid bound to the collection shows a page at a time.</summary>
+		bool AutoPage { get; set; }
 	}
 }

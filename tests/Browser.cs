@@ -24,7 +24,8 @@ namespace Welririx.Resources.RateTable.Tests
 			_address = p_site.Address;
 		}
 
-		private Browser(Browser p_opener)
+		/// <summary>A browser of the same session.</summary>
+		public Browser(Browser p_opener)
 		{
 			_client = p_opener._client;
 			_address = p_opener._address;
@@ -61,22 +62,27 @@ namespace Welririx.Resources.RateTable.Tests
 			return Take(_client.GetAsync(_address + p_path).Result);
 		}
 
-		/// <summary>Posts the rule; a field named by its id ("ebValue") takes the value, null leaves it out.</summary>
+		/// <summary>
+		/// Posts the rule; a field named by its id ("ebValue") takes the value, null leaves it out,
+		/// and a name given again adds another value ("gdNodeInfo$sel", a grid's chosen rows).
+		/// </summary>
 		public Browser Post(string p_rule, string p_node = null, string p_args = null, params string[] p_fields)
 		{
-			Dictionary<string, string> fields = Fields();
-			fields["__rule"] = p_rule;
+			Dictionary<string, string> form = Fields();
+			form["__rule"] = p_rule;
 			if (p_node != null)
-				fields["__node"] = p_node;
-			fields["__args"] = p_args ?? "";
+				form["__node"] = p_node;
+			form["__args"] = p_args ?? "";
+			List<KeyValuePair<string, string>> fields = form.ToList();
+			HashSet<string> given = new HashSet<string>();
 			for (int i = 0; i < p_fields.Length; i += 2)
 			{
-				string name = Regex.Match(Html, "name=\"([^\"]*\\$)?" + p_fields[i] + "\"").Success
-					? Regex.Match(Html, "name=\"((?:[^\"]*\\$)?" + p_fields[i] + ")\"").Groups[1].Value : p_fields[i];
-				if (p_fields[i + 1] == null)
-					fields.Remove(name);
-				else
-					fields[name] = p_fields[i + 1];
+				Match match = Regex.Match(Html, "name=\"((?:[^\"]*\\$)?" + Regex.Escape(p_fields[i]) + ")\"");
+				string name = match.Success ? match.Groups[1].Value : p_fields[i];
+				if (given.Add(name))
+					fields.RemoveAll(f => f.Key == name);
+				if (p_fields[i + 1] != null)
+					fields.Add(new KeyValuePair<string, string>(name, p_fields[i + 1]));
 			}
 			string action = WebUtility.HtmlDecode(Regex.Match(Html, "<form[^>]*action=\"([^\"]*)\"").Groups[1].Value);
 			return Take(_client.PostAsync(new Uri(Url, action), new FormUrlEncodedContent(fields)).Result);
@@ -142,6 +148,19 @@ namespace Welririx.Resources.RateTable.Tests
 				}
 				return paths;
 			}
+		}
+
+		/// <summary>The texts of a grid's cells, row by row (edited cells and choice boxes left out).</summary>
+		public List<string> Cells(string p_gridId)
+		{
+			string grid = Regex.Match(Html, "<table id=\"(?:[^\"]*_)?" + p_gridId + "\".*?</table>", RegexOptions.Singleline).Value;
+			return Regex.Matches(grid, "<td>([^<]*)</td>").Cast<Match>().Select(m => WebUtility.HtmlDecode(m.Groups[1].Value)).ToList();
+		}
+
+		/// <summary>The value that chooses the row of a grid that shows the text.</summary>
+		public string Row(string p_gridId, string p_text)
+		{
+			return Regex.Match(Html, "name=\"(?:[^\"]*\\$)?" + p_gridId + "\\$sel\" value=\"(\\d+)\"[^>]*/></td><td>" + Regex.Escape(WebUtility.HtmlEncode(p_text)) + "</td>").Groups[1].Value;
 		}
 
 		/// <summary>The input or select of the control with this id (its tag).</summary>

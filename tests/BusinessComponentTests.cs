@@ -481,6 +481,24 @@ namespace Welririx.Resources.RateTable.Tests
 	public class ReferenceListTests : RateTableData
 	{
 		[Fact]
+		public void MeterSizesAreListedInEffectAndExpiredOrFutureWhenAsked()
+		{
+			Execute("INSERT INTO METERSIZE (METERSIZE, ASSETTYPE, EFFECTIVEDATE, EXPIREDATE) VALUES (2, 3, '2000-01-01 00:00:00', NULL),"
+				+ " (1, 3, '2000-01-01 00:00:00', '2001-01-01 00:00:00'), (3, 4, '2999-01-01 00:00:00', NULL)");
+			IRateTableDetailCollection details = New<IRateTableDetailCollection>("RateTableDetailCollection");
+			DataSet sizes = null;
+			Func<bool, bool, string[]> list = (expired, future) =>
+			{
+				Assert.True(details.LoadNodeDetailListForMeters("Billing", "Meter Size.Size", "", expired, future, false, ref sizes).IsSuccess);
+				return sizes.Tables[0].Rows.Cast<DataRow>().Select(r => r[0] + " " + r[1]).ToArray();
+			};
+
+			Assert.Equal(new[] { "2 Register" }, list(false, false));
+			Assert.Equal(new[] { "1 Register", "2 Register" }, list(true, false));
+			Assert.Equal(new[] { "2 Register", "3 Transmitter" }, list(false, true));
+		}
+
+		[Fact]
 		public void UnitsOfMeasureAndCommonSourcesComeFromTheReferenceRows()
 		{
 			IRateTableDetailCollection details = New<IRateTableDetailCollection>("RateTableDetailCollection");

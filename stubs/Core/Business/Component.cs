@@ -414,12 +414,18 @@ namespace Welririx.Core.Business
 			return LoadItems(p_operatives.ToWhere(values), values.ToArray());
 		}
 
+		/// <summary>The most rows a load takes; 0 takes them all.</summary>
+		public int MaxRecords { get; set; }
+
+		/// <summary>Whether a grid bound to the collection shows its rows a page at a time; the platform's grid shows them all.</summary>
+		public bool AutoPage { get; set; }
+
 		/// <summary>Replaces the items with the rows that match the condition (all rows when it is empty).</summary>
 		protected Result LoadItems(string p_where, params object[] p_values)
 		{
 			DataTable table = null;
 			Result result = Select("SELECT * FROM " + _prototype.TableName + (p_where.Length > 0 ? " WHERE " + p_where : "")
-				+ " ORDER BY " + OrderBy, ref table, p_values);
+				+ " ORDER BY " + OrderBy + (MaxRecords > 0 ? " LIMIT " + MaxRecords : ""), ref table, p_values);
 			Items.Clear();
 			if (result.IsSuccess)
 			{

@@ -70,7 +70,8 @@ namespace Welririx.UI.Web
 		internal EventDelegate OnClose;
 		internal string ViewUrl;
 		internal string Title;
-		internal bool Loaded;
+		/// <summary>The pages opened for this applet (app-relative paths) whose first showing runs InitialLoad.</summary>
+		internal readonly HashSet<string> PendingLoads = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
 		internal EventDelegate MessageBoxCallback;
 		internal CloseRequest PendingClose;
 		internal Controls.Page CurrentPage;
@@ -130,13 +131,19 @@ namespace Welririx.UI.Web
 			return p_converted != null;
 		}
 
-		/// <summary>Runs a rule: a public method of this applet that returns a Result, with the arguments if it takes them.</summary>
+		/// <summary>
+		/// Runs a rule: a public method of this applet that returns a Result and takes the
+		/// arguments, one by one or as its params array; a rule without parameters ignores them.
+		/// </summary>
 		internal Result RunRule(string p_rule, object[] p_args)
 		{
 			MethodInfo[] methods = GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
 				.Where(m => m.Name == p_rule && m.ReturnType == typeof(Result)).ToArray();
 			MethodInfo withArgs = methods.FirstOrDefault(m => m.GetParameters().Length == 1 && m.GetParameters()[0].ParameterType == typeof(object[]));
+			MethodInfo exact = methods.FirstOrDefault(m => m.GetParameters().Length == p_args.Length && p_args.Length > 0 && withArgs != m);
 			MethodInfo plain = methods.FirstOrDefault(m => m.GetParameters().Length == 0);
+			if (exact != null)
+				return Invoke(exact, p_args);
 			if (withArgs != null && (p_args.Length > 0 || plain == null))
 				return Invoke(withArgs, new object[] { p_args });
 			if (plain != null)
@@ -214,10 +221,15 @@ namespace Welririx.UI.Web
 			return Result.Success;
 		}
 
-		internal Result RunInitialLoad()
+		/// <summary>Runs InitialLoad when the page is shown the first time since it was opened.</summary>
+		internal Result RunInitialLoad(string p_pagePath)
 		{
-			Loaded = true;
-			return InitialLoad();
+			return PendingLoads.Remove(p_pagePath) ? InitialLoad() : Result.Success;
+		}
+
+		private void Opened(string p_pageUrl)
+		{
+			PendingLoads.Add(VirtualPathUtility.ToAppRelative(p_pageUrl));
 		}
 
 		public virtual Result InitView()
@@ -260,6 +272,7 @@ namespace Welririx.UI.Web
 		protected Result SetViewPage(string p_pageUrl)
 		{
 			ViewUrl = p_pageUrl;
+			Opened(p_pageUrl);
 			return Result.Success;
 		}
 
@@ -288,7 +301,8 @@ namespace Welririx.UI.Web
 			Controls.Page page = Controls.Page.Current;
 			if (page == null)
 				return SetViewPage(p_pageUrl);
-			page.OpenWindow(Controls.Page.AppletUrl(page.ResolveUrl(p_pageUrl), Id), p_width, p_height, p_title, Id);
+			Opened(p_pageUrl);
+			page.OpenWindow(Controls.Page.AppletUrl(VirtualPathUtility.ToAbsolute(p_pageUrl), Id), p_width, p_height, p_title, Id);
 			return Result.Success;
 		}
 
@@ -390,7 +404,10 @@ namespace Welririx.UI.Web
 			return Result.Success;
 		}
 
-		/// <summary>Runs in the opener's request once the window of the applet p_closedId closed.</summary>
+		/// <summary>
+		/// Runs in the opener's request once the window of the applet p_closedId closed: a window
+		/// saved with a rule runs the rule here; a child applet is dropped and, saved, calls back.
+		/// </summary>
 		internal Result WindowClosed(string p_closedId)
 		{
 			VisualApplet closed = Find(HttpContext.Current.Session, p_closedId);
@@ -398,10 +415,13 @@ namespace Welririx.UI.Web
 				return Result.Success;
 			CloseRequest request = closed.PendingClose;
 			closed.PendingClose = null;
-			if (closed == this)
-				return request != null && request.Save && request.RuleId != null ? RunRule(request.RuleId, request.Results) : Result.Success;
-			closed.Remove();
-			return request != null && request.Save && closed.OnClose != null ? closed.OnClose(request.Results) : Result.Success;
+			if (closed != this)
+				closed.Remove();
+			if (request == null || !request.Save)
+				return Result.Success;
+			if (request.RuleId != null)
+				return RunRule(request.RuleId, request.Results);
+			return closed != this && closed.OnClose != null ? closed.OnClose(request.Results) : Result.Success;
 		}
 
 		internal class CloseRequest
@@ -465,7 +485,7 @@ namespace Welririx.UI.Web
 			return RequestClose(null, p_save, p_results);
 		}
 
-		/// <summary>Closes a window that this applet opened over its own page, running the rule with the results there.</summary>
+		/// <summary>Closes the window, running the rule with the results on the page that opened it.</summary>
 		protected Result CloseModalView(string p_closeRuleId, params object[] p_results)
 		{
 			return RequestClose(p_closeRuleId, true, p_results);

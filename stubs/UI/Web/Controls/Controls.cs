@@ -90,6 +90,12 @@ namespace Welririx.UI.Web.Controls
 			set { ViewState["Left"] = value; }
 		}
 
+		/// <summary>A month/day or masked box: the applet formats and reads its text itself, so binding leaves it alone.</summary>
+		internal bool Masked
+		{
+			get { return FormatType == TextFormats.MonthDay || FormatType == TextFormats.PatternMask; }
+		}
+
 		object IValueControl.Value
 		{
 			get { return Text; }
@@ -236,10 +242,11 @@ namespace Welririx.UI.Web.Controls
 			}
 		}
 
+		/// <summary>An enum value selects the item of its name, else of its number.</summary>
 		object IValueControl.Value
 		{
 			get { return SelectedValue; }
-			set { SelectedValue = ValueBinder.Format(value); }
+			set { SelectedValue = value is Enum && Items.FindByValue(ValueBinder.Format(value)) == null ? Convert.ToInt32(value).ToString() : ValueBinder.Format(value); }
 		}
 
 		string IValueControl.PostedText(HttpRequest p_request)

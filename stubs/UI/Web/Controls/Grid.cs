@@ -1,15 +1,21 @@
-// Stand-in for the platform's grid: a table of rows (a DataTable) with the columns the applet
-// declares. Its data and selection are kept on the server with the applet between requests; the
-// applet reads them as a GridState (GetControlValue).
+// Stand-in for the platform's grid: a table of rows, either the DataTable the applet adds
+// (AddData) or, for a grid bound to a collection of the applet's CompList (Bind), one row per
+// item with a cell per column's bound property. Its columns, data, selection and edits are kept
+// on the server with the applet between requests; the applet reads them as a GridState
+// (GetControlValue). Rows are chosen with a radio button (SelectMode Single) or check boxes
+// (Multi); a chosen row can post SelectRule, a double click DblClickRule, and an edited cell of
+// an inline-edit grid OnRowChangeRuleId.
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
+using System.Reflection;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using Welririx.Core;
+using Welririx.Core.Business;
 using PlatformPage = Welririx.UI.Web.Controls.Page;
 
 namespace Welririx.UI.Web.Controls
@@ -29,6 +35,7 @@ namespace Welririx.UI.Web.Controls
 			ColumnId = p_columnId;
 			Caption = p_caption;
 			Enabled = true;
+			CanUpdate = true;
 		}
 
 		internal string ColumnId { get; private set; }
@@ -37,6 +44,7 @@ namespace Welririx.UI.Web.Controls
 
 		public int Width { get; set; }
 
+		/// <summary>The property of a bound collection's item that the column shows ("Component.Property").</summary>
 		public string Bind { get; set; }
 
 		public bool CanUpdate { get; set; }
@@ -50,13 +58,18 @@ namespace Welririx.UI.Web.Controls
 		public EditBox.TextFormats Format { get; set; }
 	}
 
+	/// <summary>The columns of a grid; a column added with the id of one already there takes its place.</summary>
 	public class GridColumnCollection : IEnumerable
 	{
 		private readonly List<GridColumn> _columns = new List<GridColumn>();
 
 		public void Add(GridColumn p_column)
 		{
-			_columns.Add(p_column);
+			int index = _columns.FindIndex(c => c.ColumnId == p_column.ColumnId);
+			if (index < 0)
+				_columns.Add(p_column);
+			else
+				_columns[index] = p_column;
 		}
 
 		internal int Count
@@ -112,11 +125,14 @@ namespace Welririx.UI.Web.Controls
 	public class GridState
 	{
 		internal readonly GridColumnCollection Columns = new GridColumnCollection();
-		internal DataTable Data = new DataTable();
-		internal readonly List<DataRow> Selected = new List<DataRow>();
-		internal readonly List<DataRow> Updated = new List<DataRow>();
+		internal readonly List<int> Selected = new List<int>();
+		internal readonly List<int> Updated = new List<int>();
 		private readonly ArrayList _deletedKeys = new ArrayList();
+		private DataTable _data;
+		internal VisualApplet Applet;
 		internal string KeyColumn;
+		internal string Bind;
+		internal bool HasOwnData;
 
 		public class GridRow
 		{
@@ -133,20 +149,56 @@ namespace Welririx.UI.Web.Controls
 			}
 		}
 
+		/// <summary>The rows: the data added, else those of the bound collection.</summary>
+		internal DataTable Data
+		{
+			get
+			{
+				if (_data == null)
+					_data = HasOwnData ? new DataTable() : BoundData();
+				return _data;
+			}
+		}
+
+		/// <summary>A row per item of the bound collection, a cell per column's bound property.</summary>
+		private DataTable BoundData()
+		{
+			DataTable data = new DataTable();
+			IEnumerable items = Bind == null ? null : Applet.Components.GetByID(Bind) as IEnumerable;
+			foreach (GridColumn column in Columns)
+				data.Columns.Add(column.ColumnId, typeof(string));
+			foreach (object item in items ?? new object[0])
+				data.Rows.Add(Columns.Cast<GridColumn>().Select(c => (object)ValueBinder.Format(Property(item, c) == null ? null : Property(item, c).GetValue(item, null))).ToArray());
+			data.AcceptChanges();
+			return data;
+		}
+
+		/// <summary>The property of an item that a column shows: the last part of its Bind, else its id.</summary>
+		internal static PropertyInfo Property(object p_item, GridColumn p_column)
+		{
+			string name = string.IsNullOrEmpty(p_column.Bind) ? p_column.ColumnId : p_column.Bind.Substring(p_column.Bind.LastIndexOf('.') + 1);
+			return p_item == null ? null : p_item.GetType().GetProperty(name, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase);
+		}
+
+		private DataRow Row(int p_index)
+		{
+			return p_index < Data.Rows.Count ? Data.Rows[p_index] : null;
+		}
+
 		/// <summary>The key of the first selected row; null when none is selected.</summary>
 		public object SelectedKey
 		{
-			get { return Selected.Count == 0 || KeyColumn == null || !Data.Columns.Contains(KeyColumn) ? null : Selected[0][KeyColumn]; }
+			get { return SelectedRows.Count == 0 || KeyColumn == null || !Data.Columns.Contains(KeyColumn) ? null : SelectedRows[0].Row[KeyColumn]; }
 		}
 
 		public List<GridRow> SelectedRows
 		{
-			get { return Selected.Select(r => new GridRow(r)).ToList(); }
+			get { return Selected.Select(Row).Where(r => r != null).Select(r => new GridRow(r)).ToList(); }
 		}
 
 		public List<GridRow> UpdatedRows
 		{
-			get { return Updated.Select(r => new GridRow(r)).ToList(); }
+			get { return Updated.Select(Row).Where(r => r != null).Select(r => new GridRow(r)).ToList(); }
 		}
 
 		public IList DeletedKeys
@@ -154,9 +206,11 @@ namespace Welririx.UI.Web.Controls
 			get { return _deletedKeys; }
 		}
 
-		/// <summary>Shows the data again on the next render.</summary>
+		/// <summary>Reads the data again (a bound grid from its collection) for the next render.</summary>
 		public Result Refresh(bool p_flag)
 		{
+			if (!HasOwnData)
+				_data = null;
 			return Result.Success;
 		}
 
@@ -177,7 +231,8 @@ namespace Welririx.UI.Web.Controls
 		/// <summary>Replaces the data; the selection, edits and deletions start over.</summary>
 		public Result AddData(DataTable p_data, bool p_flag)
 		{
-			Data = p_data;
+			HasOwnData = true;
+			_data = p_data;
 			Selected.Clear();
 			Updated.Clear();
 			_deletedKeys.Clear();
@@ -193,7 +248,12 @@ namespace Welririx.UI.Web.Controls
 			SortAscending = true;
 		}
 
-		public string Bind { get; set; }
+		/// <summary>The collection of the applet's CompList whose items the rows show.</summary>
+		public string Bind
+		{
+			get { return (string)ViewState["Bind"]; }
+			set { ViewState["Bind"] = value; }
+		}
 
 		/// <summary>The column whose value identifies a row.</summary>
 		public string KeyColumn
@@ -216,12 +276,21 @@ namespace Welririx.UI.Web.Controls
 
 		public bool CanEdit { get; set; }
 
-		public bool InlineEdit { get; set; }
+		/// <summary>Whether the cells of updatable columns are edited in place.</summary>
+		public bool InlineEdit
+		{
+			get { return (bool)(ViewState["InlineEdit"] ?? false); }
+			set { ViewState["InlineEdit"] = value; }
+		}
 
 		public bool EditorAutoClose { get; set; }
 
-		/// <summary>The rule posted when the user changes a row.</summary>
-		public string OnRowChangeRuleId { get; set; }
+		/// <summary>The rule posted when the user changes a cell.</summary>
+		public string OnRowChangeRuleId
+		{
+			get { return (string)ViewState["OnRowChangeRuleId"]; }
+			set { ViewState["OnRowChangeRuleId"] = value; }
+		}
 
 		public int AddAccessID { get; set; }
 
@@ -229,16 +298,30 @@ namespace Welririx.UI.Web.Controls
 
 		public int DeleteAccessID { get; set; }
 
+		/// <summary>How rows are chosen: "Single" (a radio button), "Multi" (check boxes) or not at all.</summary>
+		public string SelectMode { get; set; }
+
+		/// <summary>The rule posted when a row is chosen.</summary>
+		public string SelectRule { get; set; }
+
+		/// <summary>The rule posted when a row is double clicked.</summary>
+		public string DblClickRule { get; set; }
+
+		/// <summary>The columns shown while the applet declared none: "id=Caption;…".</summary>
+		public string ColumnList { get; set; }
+
 		internal GridState State
 		{
 			get
 			{
-				Dictionary<string, object> states = ((PlatformPage)Page).Applet.ControlStates;
+				VisualApplet applet = ((PlatformPage)Page).Applet;
 				object state;
-				if (!states.TryGetValue(ClientID, out state))
-					states[ClientID] = state = new GridState();
-				((GridState)state).KeyColumn = KeyColumn;
-				return (GridState)state;
+				if (!applet.ControlStates.TryGetValue(ClientID, out state))
+					applet.ControlStates[ClientID] = state = new GridState { Applet = applet };
+				GridState gridState = (GridState)state;
+				gridState.KeyColumn = KeyColumn;
+				gridState.Bind = Bind;
+				return gridState;
 			}
 		}
 
@@ -257,25 +340,97 @@ namespace Welririx.UI.Web.Controls
 			return State.AddData(p_data, p_flag);
 		}
 
-		/// <summary>The columns shown: those declared and not hidden, else every column of the data.</summary>
+		private string Field(string p_name)
+		{
+			return UniqueID + "$" + p_name;
+		}
+
+		/// <summary>Takes the rows the request chose and the cells it changed, if the grid was shown.</summary>
+		internal void Posted(HttpRequest p_request)
+		{
+			if (p_request.Form[Field("shown")] == null)
+				return;
+			GridState state = State;
+			state.Refresh(true);
+			if (!string.IsNullOrEmpty(SelectMode))
+			{
+				state.Selected.Clear();
+				state.Selected.AddRange((p_request.Form.GetValues(Field("sel")) ?? new string[0]).Select(int.Parse));
+			}
+			foreach (string key in p_request.Form.AllKeys.Where(k => k != null && k.StartsWith(Field("r"))))
+			{
+				string[] cell = key.Substring(Field("r").Length).Split('c');
+				int row = int.Parse(cell[0]), column = int.Parse(cell[1]);
+				if (row < state.Data.Rows.Count && column < state.Data.Columns.Count && Converter.CastToString(state.Data.Rows[row][column]) != p_request.Form[key])
+				{
+					state.Data.Rows[row][column] = p_request.Form[key];
+					if (!state.Updated.Contains(row))
+						state.Updated.Add(row);
+				}
+			}
+		}
+
+		/// <summary>The columns shown: those declared and not hidden, else those of ColumnList, else every column of the data.</summary>
 		private List<GridColumn> ShownColumns(GridState p_state)
 		{
-			if (p_state.Columns.Count == 0)
-				return p_state.Data.Columns.Cast<DataColumn>().Select(c => new GridColumn(c.ColumnName, c.ColumnName)).ToList();
-			return p_state.Columns.Cast<GridColumn>().Where(c => !c.HideAlways && p_state.Data.Columns.Contains(c.ColumnId)).ToList();
+			if (p_state.Columns.Count > 0)
+				return p_state.Columns.Cast<GridColumn>().Where(c => !c.HideAlways && p_state.Data.Columns.Contains(c.ColumnId)).ToList();
+			if (!string.IsNullOrEmpty(ColumnList))
+				return ColumnList.Split(';').Select(c => c.Split('=')).Select(c => new GridColumn(c[0], c[c.Length - 1])).ToList();
+			return p_state.Data.Columns.Cast<DataColumn>().Select(c => new GridColumn(c.ColumnName, c.ColumnName)).ToList();
+		}
+
+		private static string Js(string p_text)
+		{
+			return HttpUtility.HtmlAttributeEncode(HttpUtility.JavaScriptStringEncode(p_text));
 		}
 
 		protected override void RenderContents(HtmlTextWriter p_writer)
 		{
 			GridState state = State;
 			List<GridColumn> columns = ShownColumns(state);
-			p_writer.Write("<tr>" + string.Concat(columns.Select(c => "<th" + (c.Width > 0 ? " style=\"width:" + c.Width + "px\"" : "") + ">"
-				+ HttpUtility.HtmlEncode(c.Caption) + "</th>")) + "</tr>");
+			bool select = !string.IsNullOrEmpty(SelectMode);
+			List<string> headings = columns.Select(c => "<th" + (c.Width > 0 ? " style=\"width:" + c.Width + "px\"" : "") + ">" + HttpUtility.HtmlEncode(c.Caption) + "</th>").ToList();
+			if (select || headings.Count == 0)
+				headings.Insert(0, "<th></th>");
+			p_writer.Write("<tr>" + headings[0].Replace("</th>", "<input type=\"hidden\" name=\"" + Field("shown") + "\" value=\"1\" /></th>") + string.Concat(headings.Skip(1)) + "</tr>");
 			IEnumerable<DataRow> rows = state.Data.Rows.Cast<DataRow>().Where(r => r.RowState != DataRowState.Deleted);
 			if (!string.IsNullOrEmpty(SortColumn) && state.Data.Columns.Contains(SortColumn))
-				rows = SortAscending ? rows.OrderBy(r => r[SortColumn]) : rows.OrderByDescending(r => r[SortColumn]);
+			{
+				Func<DataRow, object> key = r => r.IsNull(SortColumn) ? null : r[SortColumn];
+				rows = SortAscending ? rows.OrderBy(key, Comparer<object>.Default) : rows.OrderByDescending(key, Comparer<object>.Default);
+			}
 			foreach (DataRow row in rows)
-				p_writer.Write("<tr>" + string.Concat(columns.Select(c => "<td>" + HttpUtility.HtmlEncode(Converter.CastToString(row[c.ColumnId])) + "</td>")) + "</tr>");
+			{
+				int index = state.Data.Rows.IndexOf(row);
+				string choose = "var b = this.querySelector('.w-sel'); b.checked = " + (SelectMode == "Multi" ? "!b.checked" : "true") + ";";
+				p_writer.Write("<tr" + (select ? " onclick=\"if (event.target.tagName != 'INPUT' &amp;&amp; event.target.tagName != 'SELECT') { " + choose
+					+ (string.IsNullOrEmpty(SelectRule) ? "" : " Welririx.post('" + Js(SelectRule) + "');") + " }\"" : "")
+					+ (string.IsNullOrEmpty(DblClickRule) ? "" : " ondblclick=\"" + choose + " Welririx.post('" + Js(DblClickRule) + "')\"") + ">");
+				if (select)
+					p_writer.Write("<td><input type=\"" + (SelectMode == "Multi" ? "checkbox" : "radio") + "\" class=\"w-sel\" name=\"" + Field("sel") + "\" value=\"" + index + "\""
+						+ (state.Selected.Contains(index) ? " checked=\"checked\"" : "")
+						+ (string.IsNullOrEmpty(SelectRule) ? "" : " onclick=\"Welririx.post('" + Js(SelectRule) + "')\"") + " /></td>");
+				foreach (GridColumn column in columns)
+					p_writer.Write("<td>" + Cell(state, row, index, column) + "</td>");
+				p_writer.Write("</tr>");
+			}
+		}
+
+		/// <summary>A cell's text, or its editor in an inline-edit grid: a list of the names of an enum column's type, else a text box.</summary>
+		private string Cell(GridState p_state, DataRow p_row, int p_index, GridColumn p_column)
+		{
+			string value = Converter.CastToString(p_row[p_column.ColumnId]);
+			if (!InlineEdit || !p_column.CanUpdate || !p_column.Enabled)
+				return HttpUtility.HtmlEncode(value);
+			string name = Field("r" + p_index + "c" + p_state.Data.Columns.IndexOf(p_column.ColumnId));
+			string change = string.IsNullOrEmpty(OnRowChangeRuleId) ? "" : " onchange=\"Welririx.post('" + Js(OnRowChangeRuleId) + "')\"";
+			IEnumerable items = p_state.Bind == null ? null : p_state.Applet.Components.GetByID(p_state.Bind) as IEnumerable;
+			PropertyInfo property = p_column.DataType == DataType.Enum && items != null ? GridState.Property(items.Cast<object>().FirstOrDefault(), p_column) : null;
+			if (property != null && property.PropertyType.IsEnum)
+				return "<select name=\"" + name + "\"" + change + ">" + string.Concat(Enum.GetNames(property.PropertyType).Select(n => "<option" + (n == value ? " selected=\"selected\"" : "")
+					+ " value=\"" + n + "\">" + n + "</option>")) + "</select>";
+			return "<input type=\"text\" name=\"" + name + "\" value=\"" + HttpUtility.HtmlAttributeEncode(value) + "\"" + change + " />";
 		}
 	}
 }

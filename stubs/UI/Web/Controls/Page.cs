@@ -69,7 +69,7 @@ namespace Welririx.UI.Web.Controls
 		/// <summary>The folder of the site's images.</summary>
 		public string ImagePath
 		{
-			get { return ResolveUrl("~/"); }
+			get { return VirtualPathUtility.ToAbsolute("~/"); }
 		}
 
 		protected override void OnInit(EventArgs e)
@@ -87,14 +87,13 @@ namespace Welririx.UI.Web.Controls
 			try
 			{
 				if (!IsPostBack)
-				{
-					if (!Applet.Loaded)
-						result = Applet.RunInitialLoad();
-				}
+					result = Applet.RunInitialLoad(Request.AppRelativeCurrentExecutionFilePath);
 				else
 				{
 					foreach (Tree tree in All<Tree>())
 						tree.Posted(Request.Form["__node"]);
+					foreach (Grid grid in All<Grid>())
+						grid.Posted(Request);
 					ValueBinder.PostedToComponents(this);
 					result = RunPostedRule(Request.Form["__rule"], Request.Form["__args"]);
 				}
@@ -134,7 +133,7 @@ namespace Welririx.UI.Web.Controls
 			ClientScript.RegisterHiddenField("__args", "");
 			ClientScript.RegisterHiddenField("__node", tree != null ? tree.SelectedNodeId : "");
 			StringBuilder block = new StringBuilder("<style>" + Resource("Platform.css") + "</style><script>" + Resource("Platform.js")
-				+ "Welririx.root = '" + ResolveUrl("~/") + "';</script>");
+				+ "Welririx.root = '" + VirtualPathUtility.ToAbsolute("~/") + "';</script>");
 			foreach (string message in _messages)
 				block.Append("<div class=\"w-pagemsg\">" + HttpUtility.HtmlEncode(message) + "</div>");
 			block.Append(_messageBox);
@@ -249,7 +248,7 @@ namespace Welririx.UI.Web.Controls
 				string message = null;
 				if (box.Required && text.Length == 0)
 					message = "This field is required.";
-				else if (text.Length > 0 && type != null && type != typeof(string) && box.FormatType != EditBox.TextFormats.MonthDay && ValueBinder.Parse(text, type) == null)
+				else if (text.Length > 0 && type != null && type != typeof(string) && !box.Masked && ValueBinder.Parse(text, type) == null)
 					message = "Enter a valid " + (type == typeof(DateTime) ? "date" : "number") + ".";
 				if (message != null)
 				{
@@ -383,8 +382,7 @@ namespace Welririx.UI.Web.Controls
 
 		private static IEnumerable<IValueControl> Bound(Page p_page)
 		{
-			return p_page.All<Control>().OfType<IValueControl>().Where(c => !string.IsNullOrEmpty(c.Bind)
-				&& !(c is EditBox && ((EditBox)c).FormatType == EditBox.TextFormats.MonthDay));
+			return p_page.All<Control>().OfType<IValueControl>().Where(c => !string.IsNullOrEmpty(c.Bind) && !(c is EditBox && ((EditBox)c).Masked));
 		}
 
 		/// <summary>Copies the values posted for enabled, visible bound controls into their components' properties.</summary>
