@@ -16,18 +16,18 @@ namespace Welririx.Resources.RateTable.Tests
 		[Fact]
 		public void ValidateFormulaFindsTheHandlerOfTheEventByDisplayName()
 		{
-			long eventKey = Execute("INSERT INTO WELRIRIXEVENT (PRODUCTFAMILYNAME, BUSINESSOBJECTNAME, NAME) VALUES ('Welririx.Resources.RateTable', 'RateTableDetail', 'RateTableUseFormula')");
+			long eventKey = Execute("INSERT INTO WELRIRIXEVENT (PRODUCTFAMILYNAME, BUSINESSOBJECTNAME, NAME) VALUES ('Welririx.Resources.RateTable', 'RateTableDetail', 'SewerChargeFormula')");
 			Execute("INSERT INTO EVENTHANDLER (EVENTKEY, HANDLERDISPLAYNAME) VALUES (@p0, 'Sewer Formula')", eventKey + 1);
 			long handlerKey = Execute("INSERT INTO EVENTHANDLER (EVENTKEY, HANDLERDISPLAYNAME) VALUES (@p0, 'Water Formula')", eventKey);
 			int key;
 			string name;
 
-			Result result = _utilities.ValidateFormula(new LocalAccessUser(), "Welririx.Resources.RateTable.RateTableDetail", "RateTableUseFormula", "Water Formula", out key, out name);
+			Result result = _utilities.ValidateFormula(new LocalAccessUser(), "Welririx.Resources.RateTable.RateTableDetail", "SewerChargeFormula", "Water Formula", out key, out name);
 			Assert.True(result.IsSuccess);
 			Assert.Equal(handlerKey, key);
 			Assert.Equal("Water Formula", name);
 
-			result = _utilities.ValidateFormula(new LocalAccessUser(), "Welririx.Resources.RateTable.RateTableDetail", "RateTableUseFormula", "Sewer Formula", out key, out name);
+			result = _utilities.ValidateFormula(new LocalAccessUser(), "Welririx.Resources.RateTable.RateTableDetail", "SewerChargeFormula", "Sewer Formula", out key, out name);
 			Assert.True(result.IsSuccess);
 			Assert.Equal(0, key);
 			Assert.Equal("", name);

@@ -56,20 +56,15 @@ namespace Welririx.Content.Editor
 	}
 
 	/// <summary>The binding editor's page: the property list and its buttons.</summary>
-	public class BindEditorPage : Welririx.UI.Web.Controls.Page, System.Web.SessionState.IRequiresSessionState
+	public class BindEditorPage : BuiltPage
 	{
-		protected override void OnInit(EventArgs e)
+		protected override void Build(HtmlForm p_form)
 		{
-			HtmlForm form = new HtmlForm { ID = "frmBindEditor" };
-			form.Controls.Add(new Grid { ID = "gdProperties", SelectMode = "Single", DblClickRule = "DefaultSelectRule", ColumnList = "Bind=Property;Type=Type" });
+			p_form.Controls.Add(new Grid { ID = "gdProperties", SelectMode = "Single", DblClickRule = "DefaultSelectRule", ColumnList = "Bind=Property;Type=Type" });
 			NavigationBar buttons = new NavigationBar { ID = "nbButtons" };
 			buttons.Controls.Add(new Button { ID = "btnSelect", Text = "Select", Rule = "DefaultSelectRule" });
 			buttons.Controls.Add(new Button { ID = "btnCancel", Text = "Cancel", Rule = "DefaultCloseRule" });
-			form.Controls.Add(buttons);
-			Controls.Add(new System.Web.UI.LiteralControl("<!DOCTYPE html><html><body>"));
-			Controls.Add(form);
-			Controls.Add(new System.Web.UI.LiteralControl("</body></html>"));
-			base.OnInit(e);
+			p_form.Controls.Add(buttons);
 		}
 	}
 }

@@ -97,6 +97,20 @@ namespace Welririx.Core
 			get { return GetString("HANDLERDISPLAYNAME"); }
 			set { SetValue("HANDLERDISPLAYNAME", value); }
 		}
+
+		/// <summary>The event the handler handles.</summary>
+		public int EventKey
+		{
+			get { return GetInt("EVENTKEY"); }
+			set { SetValue("EVENTKEY", value); }
+		}
+
+		/// <summary>The handler's code: the formula's text.</summary>
+		public string HandlerText
+		{
+			get { return GetString("HANDLERTEXT"); }
+			set { SetValue("HANDLERTEXT", value); }
+		}
 	}
 
 	public class EventHandlerCollection : BusinessComponentCollection<EventHandler>, IEventHandlerCollection

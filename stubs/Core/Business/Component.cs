@@ -29,6 +29,12 @@ namespace Welririx.Core.Business
 		object this[int p_index] { get; }
 	}
 
+	/// <summary>A collection that loads the rows matching query operatives.</summary>
+	internal interface ISearchable : IEnumerable
+	{
+		Result Load(DBOperativeCollection p_operatives);
+	}
+
 	/// <summary>A component's named values, the components it refers to, and whether it changed.</summary>
 	public abstract class Component : IComponent
 	{
@@ -374,7 +380,7 @@ namespace Welririx.Core.Business
 	/// The components of one table that match a condition. The values set on the collection that
 	/// are columns of the table are its filters.
 	/// </summary>
-	public abstract class BusinessComponentCollection<T> : Component, IComponentCollection where T : BusinessComponent, new()
+	public abstract class BusinessComponentCollection<T> : Component, IComponentCollection, ISearchable where T : BusinessComponent, new()
 	{
 		protected readonly List<T> Items = new List<T>();
 		private readonly T _prototype = new T();

@@ -14,12 +14,15 @@ namespace Welririx.Core.Data
 	/// <summary>One condition: the value compared with the column of the path's last segment.</summary>
 	public class IDOperativeByCommonID
 	{
+		/// <summary>The collection of the path's entity: "Welririx.&lt;family&gt;.&lt;Entity&gt;Collection".</summary>
+		internal readonly string CollectionMoniker;
 		internal readonly string Column;
 		internal readonly ComparisonOperator Operator;
 		internal readonly object Value;
 
 		public IDOperativeByCommonID(string p_productFamily, string p_commonId, ComparisonOperator p_operator, object p_value)
 		{
+			CollectionMoniker = "Welririx." + p_productFamily + "." + p_commonId.Split('.')[0] + "Collection";
 			Column = p_commonId.Substring(p_commonId.LastIndexOf('.') + 1).ToUpperInvariant();
 			Operator = p_operator;
 			Value = p_value;
@@ -33,6 +36,12 @@ namespace Welririx.Core.Data
 		public void Add(IDOperativeByCommonID p_operative)
 		{
 			_operatives.Add(p_operative);
+		}
+
+		/// <summary>The collection the conditions are on; null when there are none.</summary>
+		internal string CollectionMoniker
+		{
+			get { return _operatives.Select(o => o.CollectionMoniker).FirstOrDefault(); }
 		}
 
 		/// <summary>

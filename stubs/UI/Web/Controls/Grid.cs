@@ -4,7 +4,8 @@
 // on the server with the applet between requests; the applet reads them as a GridState
 // (GetControlValue). Rows are chosen with a radio button (SelectMode Single) or check boxes
 // (Multi); a chosen row can post SelectRule, a double click DblClickRule, and an edited cell of
-// an inline-edit grid OnRowChangeRuleId.
+// an inline-edit grid OnRowChangeRuleId. A row's Edit link posts EditRule with the row's key, its
+// Delete link DeleteRule with the key among the DeletedKeys.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -307,6 +308,12 @@ namespace Welririx.UI.Web.Controls
 		/// <summary>The rule posted when a row is double clicked.</summary>
 		public string DblClickRule { get; set; }
 
+		/// <summary>The rule a row's Edit link posts, with the row's key.</summary>
+		public string EditRule { get; set; }
+
+		/// <summary>The rule a row's Delete link posts; the row's key is among the deleted keys.</summary>
+		public string DeleteRule { get; set; }
+
 		/// <summary>The columns shown while the applet declared none: "id=Caption;…".</summary>
 		public string ColumnList { get; set; }
 
@@ -357,6 +364,14 @@ namespace Welririx.UI.Web.Controls
 				state.Selected.Clear();
 				state.Selected.AddRange((p_request.Form.GetValues(Field("sel")) ?? new string[0]).Select(int.Parse));
 			}
+			state.DeletedKeys.Clear();
+			string deleted = p_request.Form[Field("deleted")];
+			if (!string.IsNullOrEmpty(deleted) && KeyColumn != null)
+			{
+				state.DeletedKeys.Add(deleted);
+				foreach (DataRow row in state.Data.Rows.Cast<DataRow>().Where(r => r.RowState != DataRowState.Deleted && Converter.CastToString(r[KeyColumn]) == deleted).ToList())
+					row.Delete();
+			}
 			foreach (string key in p_request.Form.AllKeys.Where(k => k != null && k.StartsWith(Field("r"))))
 			{
 				string[] cell = key.Substring(Field("r").Length).Split('c');
@@ -393,7 +408,11 @@ namespace Welririx.UI.Web.Controls
 			List<string> headings = columns.Select(c => "<th" + (c.Width > 0 ? " style=\"width:" + c.Width + "px\"" : "") + ">" + HttpUtility.HtmlEncode(c.Caption) + "</th>").ToList();
 			if (select || headings.Count == 0)
 				headings.Insert(0, "<th></th>");
-			p_writer.Write("<tr>" + headings[0].Replace("</th>", "<input type=\"hidden\" name=\"" + Field("shown") + "\" value=\"1\" /></th>") + string.Concat(headings.Skip(1)) + "</tr>");
+			bool actions = !string.IsNullOrEmpty(EditRule) || !string.IsNullOrEmpty(DeleteRule);
+			if (actions)
+				headings.Add("<th></th>");
+			p_writer.Write("<tr>" + headings[0].Replace("</th>", "<input type=\"hidden\" name=\"" + Field("shown") + "\" value=\"1\" /><input type=\"hidden\" name=\""
+				+ Field("deleted") + "\" value=\"\" /></th>") + string.Concat(headings.Skip(1)) + "</tr>");
 			IEnumerable<DataRow> rows = state.Data.Rows.Cast<DataRow>().Where(r => r.RowState != DataRowState.Deleted);
 			if (!string.IsNullOrEmpty(SortColumn) && state.Data.Columns.Contains(SortColumn))
 			{
@@ -413,6 +432,13 @@ namespace Welririx.UI.Web.Controls
 						+ (string.IsNullOrEmpty(SelectRule) ? "" : " onclick=\"Welririx.post('" + Js(SelectRule) + "')\"") + " /></td>");
 				foreach (GridColumn column in columns)
 					p_writer.Write("<td>" + Cell(state, row, index, column) + "</td>");
+				if (actions)
+				{
+					string key = Js(KeyColumn == null ? "" : Converter.CastToString(row[KeyColumn]));
+					p_writer.Write("<td>" + (string.IsNullOrEmpty(EditRule) ? "" : "<a href=\"#\" class=\"w-edit\" onclick=\"Welririx.post('" + Js(EditRule) + "', null, '" + key + "'); return false;\">Edit</a> ")
+						+ (string.IsNullOrEmpty(DeleteRule) ? "" : "<a href=\"#\" class=\"w-delete\" onclick=\"document.forms[0]['" + Field("deleted") + "'].value = '" + key + "'; Welririx.post('"
+						+ Js(DeleteRule) + "'); return false;\">Delete</a>") + "</td>");
+				}
 				p_writer.Write("</tr>");
 			}
 		}
@@ -420,7 +446,7 @@ namespace Welririx.UI.Web.Controls
 		/// <summary>A cell's text, or its editor in an inline-edit grid: a list of the names of an enum column's type, else a text box.</summary>
 		private string Cell(GridState p_state, DataRow p_row, int p_index, GridColumn p_column)
 		{
-			string value = Converter.CastToString(p_row[p_column.ColumnId]);
+			string value = p_row.Table.Columns.Contains(p_column.ColumnId) ? Converter.CastToString(p_row[p_column.ColumnId]) : "";
 			if (!InlineEdit || !p_column.CanUpdate || !p_column.Enabled)
 				return HttpUtility.HtmlEncode(value);
 			string name = Field("r" + p_index + "c" + p_state.Data.Columns.IndexOf(p_column.ColumnId));

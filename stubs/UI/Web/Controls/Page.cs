@@ -260,6 +260,23 @@ namespace Welririx.UI.Web.Controls
 		}
 	}
 
+	/// <summary>A page of the platform built in code, without markup; Web.config serves it at a handler path.</summary>
+	public abstract class BuiltPage : Page, System.Web.SessionState.IRequiresSessionState
+	{
+		protected abstract void Build(System.Web.UI.HtmlControls.HtmlForm p_form);
+
+		protected override void OnInit(EventArgs e)
+		{
+			System.Web.UI.HtmlControls.HtmlForm form = new System.Web.UI.HtmlControls.HtmlForm { ID = "frm" + GetType().Name };
+			Controls.Add(new LiteralControl("<!DOCTYPE html><html><body>"));
+			Controls.Add(form);
+			Controls.Add(new LiteralControl("</body></html>"));
+			if (Applet != null)
+				Build(form);
+			base.OnInit(e);
+		}
+	}
+
 	/// <summary>Reads, sets and binds the values of the platform's controls.</summary>
 	internal static class ValueBinder
 	{
