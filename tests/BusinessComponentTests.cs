@@ -148,6 +148,10 @@ namespace Welririx.Resources.RateTable.Tests
 			int key = AddDetails(setup.RateTableSetupKey, 1, "1")[0];
 
 			IRateTableDetail detail = LoadDetail(key);
+			// A value that reads as the stored one (no value reads as 0 and false) is no change.
+			detail.IsProrateCycleBills = false;
+			detail.CycleDays = 0;
+			Assert.False(detail.IsDirty());
 			detail.RateForStep3 = 2.5;
 			detail.EffectiveToDate = new DateTime(2024, 12, 31);
 			detail.UseOverage = true;

@@ -136,11 +136,15 @@ namespace Welririx.Core.Business
 			return (T)Enum.ToObject(typeof(T), GetInt(p_name));
 		}
 
-		/// <summary>Sets a value in its stored form; a changed value makes the component dirty.</summary>
+		/// <summary>
+		/// Sets a value in its stored form; a changed value makes the component dirty. No value and
+		/// 0 (false) read the same, so setting one over the other is no change.
+		/// </summary>
 		protected void SetValue(string p_name, object p_value)
 		{
 			object value = Database.ToStorage(p_value);
-			if (Convert.ToString(GetValue(p_name), CultureInfo.InvariantCulture) != Convert.ToString(value, CultureInfo.InvariantCulture))
+			string before = Convert.ToString(GetValue(p_name), CultureInfo.InvariantCulture), after = Convert.ToString(value, CultureInfo.InvariantCulture);
+			if (before != after && (before + after) != "0")
 				_isDirty = true;
 			Values[p_name] = value;
 		}
