@@ -14,7 +14,7 @@ namespace Welririx.UI.Web
 		{
 			base.OnLoad(e);
 			string moniker = Request.QueryString["moniker"] ?? ServerApplication.Setting("StartApplet");
-			VisualApplet applet = VisualApplet.Create(moniker, null, null);
+			VisualApplet applet = VisualApplet.Create(moniker, null);
 			Result result = applet == null ? new Result(this, 0, ResultSeverity.Error, "No applet " + moniker + ".")
 				: applet.CallInitView((Request.QueryString.GetValues("arg") ?? new string[0]).Cast<object>().ToArray());
 			if (result.IsSuccess && applet.ViewUrl != null)

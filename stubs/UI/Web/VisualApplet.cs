@@ -65,8 +65,16 @@ namespace Welririx.UI.Web
 
 		/// <summary>What the platform keeps of this applet's controls between requests (trees, grids, containers), by client id.</summary>
 		internal readonly Dictionary<string, object> ControlStates = new Dictionary<string, object>();
+
+		/// <summary>What the platform keeps of a control, made on first use.</summary>
+		internal T ControlState<T>(Control p_control, Func<T> p_create)
+		{
+			object state;
+			if (!ControlStates.TryGetValue(p_control.ClientID, out state))
+				ControlStates[p_control.ClientID] = state = p_create();
+			return (T)state;
+		}
 		internal string Id;
-		internal VisualApplet Parent;
 		internal EventDelegate OnClose;
 		internal string ViewUrl;
 		internal string Title;
@@ -77,13 +85,12 @@ namespace Welririx.UI.Web
 		internal Controls.Page CurrentPage;
 
 		/// <summary>Creates an applet by its class name, registers it in the session and sets its defaults.</summary>
-		internal static VisualApplet Create(string p_moniker, VisualApplet p_parent, EventDelegate p_onClose)
+		internal static VisualApplet Create(string p_moniker, EventDelegate p_onClose)
 		{
 			VisualApplet applet = ServerApplication.NewObject(p_moniker) as VisualApplet;
 			if (applet == null)
 				return null;
 			applet.Id = Guid.NewGuid().ToString("N").Substring(0, 12);
-			applet.Parent = p_parent;
 			applet.OnClose = p_onClose;
 			HttpContext.Current.Session[_SessionPrefix + applet.Id] = applet;
 			applet.SetDefaultValues().Assert();
@@ -194,12 +201,7 @@ namespace Welririx.UI.Web
 			get { return _user; }
 		}
 
-		protected ComponentList.ComponentList CompList
-		{
-			get { return _compList; }
-		}
-
-		internal ComponentList.ComponentList Components
+		protected internal ComponentList.ComponentList CompList
 		{
 			get { return _compList; }
 		}
@@ -309,7 +311,7 @@ namespace Welririx.UI.Web
 		/// <summary>Creates a child applet, which calls back p_onClose when its window closes, and calls its InitView with the arguments.</summary>
 		protected Result CallChildApplet(string p_appletMoniker, EventDelegate p_onClose, params object[] p_initViewArgs)
 		{
-			VisualApplet child = Create(p_appletMoniker, this, p_onClose);
+			VisualApplet child = Create(p_appletMoniker, p_onClose);
 			if (child == null)
 				return new Result(this, 0, ResultSeverity.Error, "No applet " + p_appletMoniker + ".");
 			return child.CallInitView(p_initViewArgs ?? new object[0]);

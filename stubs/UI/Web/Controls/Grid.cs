@@ -165,7 +165,7 @@ namespace Welririx.UI.Web.Controls
 		private DataTable BoundData()
 		{
 			DataTable data = new DataTable();
-			IEnumerable items = Bind == null ? null : Applet.Components.GetByID(Bind) as IEnumerable;
+			IEnumerable items = Bind == null ? null : Applet.CompList.GetByID(Bind) as IEnumerable;
 			foreach (GridColumn column in Columns)
 				data.Columns.Add(column.ColumnId, typeof(string));
 			foreach (object item in items ?? new object[0])
@@ -322,10 +322,7 @@ namespace Welririx.UI.Web.Controls
 			get
 			{
 				VisualApplet applet = ((PlatformPage)Page).Applet;
-				object state;
-				if (!applet.ControlStates.TryGetValue(ClientID, out state))
-					applet.ControlStates[ClientID] = state = new GridState { Applet = applet };
-				GridState gridState = (GridState)state;
+				GridState gridState = applet.ControlState(this, () => new GridState { Applet = applet });
 				gridState.KeyColumn = KeyColumn;
 				gridState.Bind = Bind;
 				return gridState;
@@ -451,7 +448,7 @@ namespace Welririx.UI.Web.Controls
 				return HttpUtility.HtmlEncode(value);
 			string name = Field("r" + p_index + "c" + p_state.Data.Columns.IndexOf(p_column.ColumnId));
 			string change = string.IsNullOrEmpty(OnRowChangeRuleId) ? "" : " onchange=\"Welririx.post('" + Js(OnRowChangeRuleId) + "')\"";
-			IEnumerable items = p_state.Bind == null ? null : p_state.Applet.Components.GetByID(p_state.Bind) as IEnumerable;
+			IEnumerable items = p_state.Bind == null ? null : p_state.Applet.CompList.GetByID(p_state.Bind) as IEnumerable;
 			PropertyInfo property = p_column.DataType == DataType.Enum && items != null ? GridState.Property(items.Cast<object>().FirstOrDefault(), p_column) : null;
 			if (property != null && property.PropertyType.IsEnum)
 				return "<select name=\"" + name + "\"" + change + ">" + string.Concat(Enum.GetNames(property.PropertyType).Select(n => "<option" + (n == value ? " selected=\"selected\"" : "")

@@ -376,7 +376,7 @@ namespace Welririx.UI.Web.Controls
 				return null;
 			try
 			{
-				object owner = p_page.Applet.Components.GetByID(path[0]);
+				object owner = p_page.Applet.CompList.GetByID(path[0]);
 				for (int i = 1; i < path.Length - 1 && owner != null; i++)
 					owner = Component.FindProperty(owner.GetType(), path[i]).GetValue(owner, null);
 				if (owner == null)

@@ -112,14 +112,7 @@ namespace Welririx.UI.Web.Controls
 
 		private Model Nodes
 		{
-			get
-			{
-				Dictionary<string, object> states = ((PlatformPage)Page).Applet.ControlStates;
-				object model;
-				if (!states.TryGetValue(ClientID, out model))
-					states[ClientID] = model = new Model();
-				return (Model)model;
-			}
+			get { return ((PlatformPage)Page).Applet.ControlState(this, () => new Model()); }
 		}
 
 		/// <summary>Takes the node the request acted on; it becomes the selected node.</summary>
