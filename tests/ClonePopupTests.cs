@@ -16,10 +16,9 @@ namespace Welririx.Resources.RateTable.Tests
 			_site = p_site;
 		}
 
-		private long Setup(string p_code, int p_codeType)
+		private long Setup(string p_code, RateCodeType p_codeType)
 		{
-			long code = _site.Execute("INSERT INTO RATECODE (RATECODE, CODETYPE, RATECODECATEGORYKEY) VALUES (@p0, @p1, 1)", p_code, p_codeType);
-			return _site.Execute("INSERT INTO RATETABLESETUP (RATECODEKEY, EFFECTIVEDATE) VALUES (@p0, '2026-01-01 00:00:00')", code);
+			return _site.Setup(_site.Code(p_code, 1, p_codeType));
 		}
 
 		private long Detail(long p_setupKey, long p_branchKey, string p_name, decimal p_value, bool p_rangeValue = false)
@@ -28,17 +27,12 @@ namespace Welririx.Resources.RateTable.Tests
 				p_setupKey, p_branchKey, p_name, p_value, p_rangeValue ? 1 : 0);
 		}
 
-		private Browser OpenSetup(long p_setupKey)
-		{
-			return new Browser(_site).Get("/?moniker=Welririx.Resources.RateTable.ManageRateTableDetailApplet&arg=" + p_setupKey);
-		}
-
 		[Fact]
 		public void CloningARateTableCopiesItUnderTheNewDateWithRaisedRates()
 		{
-			long setup = Setup("CLX1", 1);
+			long setup = Setup("CLX1", RateCodeType.ServiceBasedCharge);
 			Detail(setup, 1, "Pipe", 10.5m);
-			Browser manager = OpenSetup(setup).Post("OnClickContextMenuCloneRateTableSetup", Service + "Table_" + setup);
+			Browser manager = _site.Manager(setup).Post("OnClickContextMenuCloneRateTableSetup", Service + "Table_" + setup);
 			Browser popup = manager.Window;
 			Assert.Contains("Percent increase *", popup.Html);
 
@@ -57,8 +51,8 @@ namespace Welririx.Resources.RateTable.Tests
 		[Fact]
 		public void ACDRRateTableClonesWithoutPercentAndDecimals()
 		{
-			long setup = Setup("CLX2", (int)RateCodeType.BuildingPermit);
-			Browser popup = OpenSetup(setup).Post("OnClickContextMenuCloneRateTableSetup", "BuildingPermit_Table_" + setup).Window;
+			long setup = Setup("CLX2", RateCodeType.BuildingPermit);
+			Browser popup = _site.Manager(setup).Post("OnClickContextMenuCloneRateTableSetup", "BuildingPermit_Table_" + setup).Window;
 			Assert.DoesNotContain("Percent increase *", popup.Html);
 
 			popup.Post("DefaultSaveRule", null, null, "ebNewEffectiveDate", "1/1/2027", "ebPercentIncrease", "", "ebDecimalPlaces", "");
@@ -68,8 +62,8 @@ namespace Welririx.Resources.RateTable.Tests
 		[Fact]
 		public void CloningADetailAddsADatedCopyBesideItAndRefusesTheDefaultNode()
 		{
-			long setup = Setup("CLX3", 1), main = Detail(setup, 1, "Main", 3), other = Detail(setup, 1, "OTHER", 1), range = Detail(setup, 1, "Meter.Size", 0, true);
-			Browser manager = OpenSetup(setup).Post("OnExpandNode", Service + "Table_" + setup);
+			long setup = Setup("CLX3", RateCodeType.ServiceBasedCharge), main = Detail(setup, 1, "Main", 3), other = Detail(setup, 1, "OTHER", 1), range = Detail(setup, 1, "Meter.Size", 0, true);
+			Browser manager = _site.Manager(setup).Post("OnExpandNode", Service + "Table_" + setup);
 
 			manager.Post("OnClickContextMenuCloneRateTableDetails", Service + "Detail_" + other);
 			Assert.Contains("The default node cannot be cloned.", manager.Html);

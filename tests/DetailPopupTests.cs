@@ -18,13 +18,12 @@ namespace Welririx.Resources.RateTable.Tests
 
 		private long Setup(string p_code, RateCodeType p_type = RateCodeType.ServiceBasedCharge)
 		{
-			long code = _site.Execute("INSERT INTO RATECODE (RATECODE, CODETYPE, RATECODECATEGORYKEY) VALUES (@p0, @p1, 1)", p_code, (int)p_type);
-			return _site.Execute("INSERT INTO RATETABLESETUP (RATECODEKEY, EFFECTIVEDATE) VALUES (@p0, '2026-01-01 00:00:00')", code);
+			return _site.Setup(_site.Code(p_code, 1, p_type));
 		}
 
 		private Browser OpenCreate(long p_setupKey, out Browser p_manager, string p_type = Service)
 		{
-			p_manager = new Browser(_site).Get("/?moniker=Welririx.Resources.RateTable.ManageRateTableDetailApplet&arg=" + p_setupKey)
+			p_manager = _site.Manager(p_setupKey)
 				.Post("OnClickContextMenuAddRateTableDetail", p_type + "Table_" + p_setupKey);
 			return p_manager.Window;
 		}

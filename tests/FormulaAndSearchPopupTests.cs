@@ -16,19 +16,14 @@ namespace Welririx.Resources.RateTable.Tests
 			_site = p_site;
 		}
 
-		private long Code(string p_code, string p_description, RateCodeType p_type)
-		{
-			return _site.Execute("INSERT INTO RATECODE (RATECODE, DESCRIPTION, CODETYPE, RATECODECATEGORYKEY) VALUES (@p0, @p1, @p2, 1)", p_code, p_description, (int)p_type);
-		}
-
 		[Fact]
 		public void FormulasOfTheEventAreListedAddedEditedDeletedAndPicked()
 		{
 			long eventKey = (long)_site.Query("SELECT EVENTKEY FROM WELRIRIXEVENT WHERE BUSINESSOBJECTNAME = 'RateTableDetail' AND NAME = 'RateTableAccountServiceFormula'");
 			long old = _site.Execute("INSERT INTO EVENTHANDLER (EVENTKEY, HANDLERDISPLAYNAME) VALUES (@p0, 'Old Formula')", eventKey);
-			long setup = _site.Execute("INSERT INTO RATETABLESETUP (RATECODEKEY, EFFECTIVEDATE) VALUES (@p0, '2026-01-01 00:00:00')", Code("FMX1", "", RateCodeType.ServiceBasedCharge));
+			long setup = _site.Setup(_site.Code("FMX1"));
 			long detail = _site.Execute("INSERT INTO RATETABLEDETAIL (RATETABLESETUPKEY, BRANCHKEY, NODENAME, RATETYPE) VALUES (@p0, 1, 'Only', 2)", setup);
-			Browser manager = new Browser(_site).Get("/?moniker=Welririx.Resources.RateTable.ManageRateTableDetailApplet&arg=" + setup)
+			Browser manager = _site.Manager(setup)
 				.Post("OnExpandNode", Service + "Table_" + setup).Post("OnClickContextMenuModify", Service + "Detail_" + detail);
 			Browser popup = manager.Post("OnClickFormulaPopup").Window;
 			Assert.Contains("Old Formula", popup.Cells("grdFormula"));
@@ -56,9 +51,9 @@ namespace Welririx.Resources.RateTable.Tests
 		[Fact]
 		public void TheRateCodeSearchListsTheCodesOfItsTypeThatMatchCodeAndDescription()
 		{
-			Code("SRX1", "Meadow water", RateCodeType.ServiceBasedCharge);
-			Code("SRX2", "Meadow sewer", RateCodeType.ServiceBasedCharge);
-			Code("SRX3", "Meadow water", RateCodeType.OneOffCharge);
+			_site.Code("SRX1", 1, RateCodeType.ServiceBasedCharge, "Meadow water");
+			_site.Code("SRX2", 1, RateCodeType.ServiceBasedCharge, "Meadow sewer");
+			_site.Code("SRX3", 1, RateCodeType.OneOffCharge, "Meadow water");
 			Browser search = new Browser(_site).Get("/?moniker=Welririx.Resources.RateTable.RateCodePopupApplet&arg=SRX%25&arg=ServiceBasedCharge");
 			Assert.Equal("SRX%", search.Value("ebRateCode"));
 			Assert.Equal(new[] { "SRX1", "Meadow water", "ServiceBasedCharge", "SRX2", "Meadow sewer", "ServiceBasedCharge" }, search.Cells("gdSearchResults"));

@@ -16,21 +16,6 @@ namespace Welririx.Resources.RateTable.Tests
 			_site = p_site;
 		}
 
-		private long Category(string p_name, long p_parentKey)
-		{
-			return _site.Execute("INSERT INTO RATECODECATEGORY (CATEGORYNAME, RATECODETYPE, CHILDKEY) VALUES (@p0, 1, @p1)", p_name, p_parentKey);
-		}
-
-		private long Code(string p_code, long p_categoryKey)
-		{
-			return _site.Execute("INSERT INTO RATECODE (RATECODE, DESCRIPTION, CODETYPE, RATECODECATEGORYKEY) VALUES (@p0, 'levy', 1, @p1)", p_code, p_categoryKey);
-		}
-
-		private long Setup(long p_codeKey, string p_date)
-		{
-			return _site.Execute("INSERT INTO RATETABLESETUP (RATECODEKEY, EFFECTIVEDATE) VALUES (@p0, @p1)", p_codeKey, p_date);
-		}
-
 		private long Detail(long p_setupKey, string p_name, int p_rateType, string p_columns = "", params object[] p_values)
 		{
 			return _site.Execute("INSERT INTO RATETABLEDETAIL (RATETABLESETUPKEY, BRANCHKEY, NODENAME, NODESOURCE, RATETYPE" + p_columns + ") VALUES (@p0, 1, @p1, 'Meter.Size', @p2"
@@ -50,15 +35,14 @@ namespace Welririx.Resources.RateTable.Tests
 		/// <summary>Opens the manager at a setup, with its details shown.</summary>
 		private Browser OpenSetup(long p_setupKey)
 		{
-			return new Browser(_site).Get("/?moniker=Welririx.Resources.RateTable.ManageRateTableDetailApplet&arg=" + p_setupKey)
-				.Post("OnExpandNode", Service + "Table_" + p_setupKey);
+			return _site.Manager(p_setupKey).Post("OnExpandNode", Service + "Table_" + p_setupKey);
 		}
 
 		[Fact]
 		public void CategoriesAreCreatedModifiedAndRemoved()
 		{
-			long pines = Category("Pines", 1);
-			Code("PNX1", pines);
+			long pines = _site.Category("Pines", 1);
+			_site.Code("PNX1", pines);
 			Browser browser = Search("Pines", "Category").Post("OnClickContextMenuAddRateCodeCategory", Service + "Category_" + pines);
 
 			browser.Post("DefaultSaveRule", null, null, "ebRateCodeCategory", "");
@@ -82,8 +66,8 @@ namespace Welririx.Resources.RateTable.Tests
 		[Fact]
 		public void RateCodesAreCreatedMovedAndRemoved()
 		{
-			long oaks = Category("Oaks", 1), elms = Category("Elms", 1), used = Code("OKX1", oaks);
-			Setup(used, "2026-01-01 00:00:00");
+			long oaks = _site.Category("Oaks", 1), elms = _site.Category("Elms", 1), used = _site.Code("OKX1", oaks);
+			_site.Setup(used);
 			Browser browser = Search("Oaks", "Category").Post("OnClickContextMenuAddRateCode", Service + "Category_" + oaks);
 
 			browser.Post("DefaultSaveRule", null, null, "ebRateCode", "");
@@ -106,7 +90,7 @@ namespace Welririx.Resources.RateTable.Tests
 		[Fact]
 		public void SetupsAreCreatedWithTheirProrationModifiedAndRemoved()
 		{
-			long code = Code("STX1", 1), old = Setup(code, "2026-01-01 00:00:00");
+			long code = _site.Code("STX1"), old = _site.Setup(code);
 			Detail(old, "Only", 2);
 			Browser browser = Search("STX1", "RateCode").Post("OnClickContextMenuAddRateTable", Service + "Code_" + code);
 
@@ -137,7 +121,7 @@ namespace Welririx.Resources.RateTable.Tests
 		[Fact]
 		public void ASingleValueDetailIsModifiedAndAnUnknownFormulaNameIsRefused()
 		{
-			long setup = Setup(Code("SVX1", 1), "2026-01-01 00:00:00"), detail = Detail(setup, "Alpha", 2, ", VALUE", 1);
+			long setup = _site.Setup(_site.Code("SVX1")), detail = Detail(setup, "Alpha", 2, ", VALUE", 1);
 			Browser browser = OpenSetup(setup).Post("OnClickContextMenuModify", Service + "Detail_" + detail);
 
 			browser.Post("OnFormulaChange", null, null, "ebFormula", "No Such Formula");
@@ -151,7 +135,7 @@ namespace Welririx.Resources.RateTable.Tests
 		[Fact]
 		public void ARangeDetailTakesItsStepsInOrderAndARecurringRangeTakesValidMonthDays()
 		{
-			long setup = Setup(Code("RGX1", 1), "2026-01-01 00:00:00");
+			long setup = _site.Setup(_site.Code("RGX1"));
 			long detail = Detail(setup, "Gamma", (int)RateTableRateType.CONSUMPTION, ", NUMBEROFSTEPS, RATEPERUNIT, UOM, RATESTEP1, RATEFORSTEP1, RATESTEP2, RATEFORSTEP2", 2, 100, "Gallons", 0, 1.5, 1000, 2.5);
 			Browser browser = OpenSetup(setup).Post("OnClickContextMenuModify", Service + "Detail_" + detail);
 			Assert.Contains("Rate per 100 Gallons", browser.Html);
@@ -173,7 +157,7 @@ namespace Welririx.Resources.RateTable.Tests
 		[Fact]
 		public void RemovingADetailIsRefusedForTheDefaultNodeWithSiblingsAndALinkedNode()
 		{
-			long setup = Setup(Code("RMX1", 1), "2026-01-01 00:00:00");
+			long setup = _site.Setup(_site.Code("RMX1"));
 			long kept = Detail(setup, "OTHER", 2), linked = Detail(setup, "Linked", 2), free = Detail(setup, "Free", 2);
 			_site.Execute("INSERT INTO CALCULATIONDETAIL (RATETABLEDETAILKEY) VALUES (@p0)", linked);
 			Browser browser = OpenSetup(setup);
@@ -192,7 +176,7 @@ namespace Welririx.Resources.RateTable.Tests
 		[Fact]
 		public void EditUnlocksTheSelectedNodeAndCancelDropsTheEdit()
 		{
-			long setup = Setup(Code("CNX1", 1), "2026-01-01 00:00:00"), detail = Detail(setup, "Delta", 2, ", VALUE", 4);
+			long setup = _site.Setup(_site.Code("CNX1")), detail = Detail(setup, "Delta", 2, ", VALUE", 4);
 			Browser browser = OpenSetup(setup).Post("OnClickNode", Service + "Detail_" + detail).Post("InfoEditButtonClicked");
 			Assert.DoesNotContain("disabled=", browser.Control("ebValue"));
 

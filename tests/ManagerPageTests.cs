@@ -16,16 +16,6 @@ namespace Welririx.Resources.RateTable.Tests
 			_site = p_site;
 		}
 
-		private long Category(string p_name, long p_parentKey)
-		{
-			return _site.Execute("INSERT INTO RATECODECATEGORY (CATEGORYNAME, RATECODETYPE, CHILDKEY) VALUES (@p0, 1, @p1)", p_name, p_parentKey);
-		}
-
-		private long Code(string p_code, long p_categoryKey)
-		{
-			return _site.Execute("INSERT INTO RATECODE (RATECODE, DESCRIPTION, CODETYPE, RATECODECATEGORYKEY) VALUES (@p0, @p1, 1, @p2)", p_code, p_code + " levy", p_categoryKey);
-		}
-
 		private long Setup(long p_codeKey, string p_date)
 		{
 			return _site.Execute("INSERT INTO RATETABLESETUP (RATECODEKEY, EFFECTIVEDATE, ISPRORATED, USEFORPRORATING, CYCLEDAYS, FINALCYCLEDAYS) VALUES (@p0, @p1, 1, 1, 30, 5)", p_codeKey, p_date);
@@ -61,7 +51,7 @@ namespace Welririx.Resources.RateTable.Tests
 		[Fact]
 		public void SearchShowsEachMatchUnderItsAncestorsAndClearResetsTheTree()
 		{
-			long lakes = Category("Lakes", 1), shore = Category("Shore", lakes), code = Code("LKX1", shore);
+			long lakes = _site.Category("Lakes", 1), shore = _site.Category("Shore", lakes), code = _site.Code("LKX1", shore);
 			long setup = Setup(code, "2026-01-01 00:00:00"), pier = Detail(setup, 1, "Pier", 1), dock = Detail(setup, pier, "Dockside", 2);
 			string root = Service + "Root_1/" + Service + "Category_" + lakes + "/" + Service + "Category_" + shore;
 			string codePath = root + "/" + Service + "Code_" + code;
@@ -82,7 +72,7 @@ namespace Welririx.Resources.RateTable.Tests
 		[Fact]
 		public void ExpandingShowsSubCategoriesThenCodesThenSetupsThenDetails()
 		{
-			long hills = Category("Hills", 1), slope = Category("Slope", hills), code = Code("HLX1", hills);
+			long hills = _site.Category("Hills", 1), slope = _site.Category("Slope", hills), code = _site.Code("HLX1", hills);
 			long setup = Setup(code, "2026-03-01 00:00:00"), top = Detail(setup, 1, "Summit", 1), peak = Detail(setup, top, "Peak", 2);
 			Browser browser = Search("Hills", "Category");
 
@@ -103,7 +93,7 @@ namespace Welririx.Resources.RateTable.Tests
 		[Fact]
 		public void SelectingShowsEachNodeLockedAndAnEditedNodeAsksBeforeChanging()
 		{
-			long vale = Category("Vale", 1), code = Code("VLX1", vale), setup = Setup(code, "2026-02-01 00:00:00");
+			long vale = _site.Category("Vale", 1), code = _site.Code("VLX1", vale), setup = Setup(code, "2026-02-01 00:00:00");
 			long north = Detail(setup, 1, "North", 7.25m), south = Detail(setup, 1, "South", 3), inner = Detail(setup, north, "Inner", 4.5m);
 			Browser browser = Search("VLX1", "RateCode");
 
@@ -133,10 +123,10 @@ namespace Welririx.Resources.RateTable.Tests
 		[Fact]
 		public void OpeningAtASetupShowsTheSetupsOfItsRateCode()
 		{
-			long code = Code("OPX1", 1), first = Setup(code, "2025-01-01 00:00:00");
+			long code = _site.Code("OPX1", 1), first = Setup(code, "2025-01-01 00:00:00");
 			Setup(code, "2026-01-01 00:00:00");
 
-			Browser browser = new Browser(_site).Get("/?moniker=Welririx.Resources.RateTable.ManageRateTableDetailApplet&arg=" + first);
+			Browser browser = _site.Manager(first);
 
 			Assert.Equal(2, browser.Nodes.Count);
 			Assert.All(browser.Nodes, n => Assert.StartsWith("OPX1 (", n));
@@ -145,8 +135,8 @@ namespace Welririx.Resources.RateTable.Tests
 		[Fact]
 		public void AnUnknownRuleShowsAnErrorAndATextThatIsNotANumberStaysInItsBox()
 		{
-			long code = Code("UKX1", 1), setup = Setup(code, "2026-01-01 00:00:00"), detail = Detail(setup, 1, "Lone", 2);
-			Browser browser = new Browser(_site).Get("/?moniker=Welririx.Resources.RateTable.ManageRateTableDetailApplet&arg=" + setup);
+			long code = _site.Code("UKX1", 1), setup = Setup(code, "2026-01-01 00:00:00"), detail = Detail(setup, 1, "Lone", 2);
+			Browser browser = _site.Manager(setup);
 
 			browser.Post("NoSuchRule");
 			Assert.Contains("class=\"w-pagemsg\">The applet ManageRateTableDetailApplet has no rule NoSuchRule.", browser.Html);

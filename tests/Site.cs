@@ -61,6 +61,30 @@ namespace Welririx.Resources.RateTable.Tests
 			return TestDatabase.Execute(DatabasePath, p_sql, p_values);
 		}
 
+		/// <summary>Adds a category of service based charges under a parent (1: the root).</summary>
+		public long Category(string p_name, long p_parentKey)
+		{
+			return Execute("INSERT INTO RATECODECATEGORY (CATEGORYNAME, RATECODETYPE, CHILDKEY) VALUES (@p0, 1, @p1)", p_name, p_parentKey);
+		}
+
+		/// <summary>Adds a rate code in a category (1: the root); its description is "&lt;code&gt; levy" unless given.</summary>
+		public long Code(string p_code, long p_categoryKey = 1, RateCodeType p_type = RateCodeType.ServiceBasedCharge, string p_description = null)
+		{
+			return Execute("INSERT INTO RATECODE (RATECODE, DESCRIPTION, CODETYPE, RATECODECATEGORYKEY) VALUES (@p0, @p1, @p2, @p3)",
+				p_code, p_description ?? p_code + " levy", (int)p_type, p_categoryKey);
+		}
+
+		public long Setup(long p_codeKey, string p_date = "2026-01-01 00:00:00")
+		{
+			return Execute("INSERT INTO RATETABLESETUP (RATECODEKEY, EFFECTIVEDATE) VALUES (@p0, @p1)", p_codeKey, p_date);
+		}
+
+		/// <summary>The manager, opened through the launcher at the setups of a setup's rate code.</summary>
+		public Browser Manager(long p_setupKey)
+		{
+			return new Browser(this).Get("/?moniker=Welririx.Resources.RateTable.ManageRateTableDetailApplet&arg=" + p_setupKey);
+		}
+
 		/// <summary>The first value of a query on the site's database; null when it finds no row.</summary>
 		public object Query(string p_sql, params object[] p_values)
 		{
