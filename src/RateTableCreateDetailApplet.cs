@@ -905,11 +905,11 @@ namespace Welririx.Resources.RateTable
 						// case DisableRangeValue clears the box.
 						if (nodeSource.ToUpper().Contains("METER.SIZE") && CurrentUser.HasLicense( _BILLINGLicense ) )
 						{
-							res += DisableRangeValue(false);
+							res += DisableRangeValue(true);
 						}
 						else
 						{
-							res += DisableRangeValue(true);
+							res += DisableRangeValue(false);
 						}
 						
 					}

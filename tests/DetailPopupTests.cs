@@ -54,15 +54,15 @@ namespace Welririx.Resources.RateTable.Tests
 		}
 
 		[Fact]
-		public void ARangeValueAddsItsDefaultNodeAtOnceAndTradeWasteTakesOnlyTheNoneRateType()
+		public void TheRangeValueIsNotOfferedWithoutTheBillingLicenceAndTradeWasteTakesOnlyTheNoneRateType()
 		{
 			long setup = Setup("DPX2");
 			Browser manager, create = OpenCreate(setup, out manager);
-			create.Post("OnSelectCommonSourceGrid", null, null, "gdCommonSource$sel", "0").Post("OnClickRangeValue", null, null, "cbRangeValue", "on");
+			Assert.NotEmpty(create.Control("cbRangeValue"));
+			create.Post("OnSelectCommonSourceGrid", null, null, "gdCommonSource$sel", "0", "cbRangeValue", "on");
+			Assert.Empty(create.Control("cbRangeValue"));
 			create.Post("DefaultSaveRule", null, null, "cboRateType", ((int)RateTableRateType.CONSUMPTION).ToString());
-			Assert.Null(create.Window);
-			manager.CloseWindow(create);
-			Assert.Equal(new[] { "Meter.Size" }, manager.Nodes.Skip(1));
+			Assert.Contains("gdNodeInfo", create.Window.Html);
 
 			long waste = Setup("DPX3", RateCodeType.TradeLicense);
 			create = OpenCreate(waste, out manager, "TradeLicense_").Post("OnSelectCommonSourceGrid", null, null, "gdCommonSource$sel", "0");
