@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Welririx.Resources.RateTable.Tests
@@ -80,6 +81,8 @@ namespace Welririx.Resources.RateTable.Tests
 
 			browser.Post("OnClickContextMenuModifyRateCode", Service + "Code_" + code).Post("DefaultSaveRule", null, null, "ddbCategory", elms.ToString());
 			Assert.Equal(elms, Stored("SELECT RATECODECATEGORYKEY FROM RATECODE WHERE RATECODEKEY = @p0", code));
+			Assert.Contains(Service + "Root_1/" + Service + "Category_" + oaks + "/" + Service + "Code_" + used, browser.NodePaths);
+			Assert.DoesNotContain(browser.NodePaths, path => path.Contains("Category_" + oaks + "/" + Service + "Code_" + code));
 
 			browser.Post("OnClickContextMenuRemoveRateCode", Service + "Code_" + used).Post("__answer", null, "Yes");
 			Assert.Contains("This node has child nodes: remove them first.", browser.Html);
@@ -144,6 +147,9 @@ namespace Welririx.Resources.RateTable.Tests
 			Assert.Contains("Each quantity step must be greater than the one before.", browser.Html);
 			browser.Post("OnChangeNumberOfSteps", null, null, "ddbNumberOfSteps", "3");
 			Assert.NotEmpty(browser.Control("ebQuantityStep3"));
+			string units = Regex.Match(browser.Html, "<select[^>]*ddbUOM.*?</select>", RegexOptions.Singleline).Value;
+			Assert.Equal(new[] { "Cubic Feet", "Gallons", "Cubic Meters", "Liters" }, Regex.Matches(units, ">([^<]*)</option>").Cast<Match>().Select(m => m.Groups[1].Value));
+			Assert.Contains("selected=\"selected\" value=\"Gallons\"", units);
 			browser.Post("DefaultSaveRule", null, null, "ebQuantityStep2", "900", "ebQuantityStep3", "9000", "ebRateStep3", "4");
 			Assert.Equal(9000.0, Stored("SELECT RATESTEP3 FROM RATETABLEDETAIL WHERE RATETABLEDETAILKEY = @p0 AND NUMBEROFSTEPS = 3 AND RATESTEP2 = 900", detail));
 

@@ -195,9 +195,14 @@ namespace Welririx.UI.Web.Controls
 		/// <summary>The rule posted when the selection changes.</summary>
 		public string ChangeRule { get; set; }
 
+		/// <summary>Adds an item; an item of a value the list already holds replaces it in its place, so a reload lists each value once and keeps the selection.</summary>
 		public void AddItem(DropDownItem p_item)
 		{
-			Items.Add(p_item);
+			ListItem held = Items.FindByValue(p_item.Value ?? "");
+			if (held == null)
+				Items.Add(p_item);
+			else
+				held.Text = p_item.Text;
 		}
 
 		/// <summary>Selects the item of the value; a value that no item has leaves none selected, shown as an empty choice.</summary>

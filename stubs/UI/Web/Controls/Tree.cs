@@ -177,10 +177,10 @@ namespace Welririx.UI.Web.Controls
 			Nodes.Nodes.RemoveAll(n => n.NodeId == p_nodeId);
 		}
 
-		/// <summary>Removes the nodes under a node, so that they load again; a node id that is not a node resets the whole tree.</summary>
+		/// <summary>Removes the nodes under a node, so that they load again; the tree's root id, "Root", resets the whole tree, and an id that is not a node changes nothing.</summary>
 		internal void ResetNode(string p_nodeId)
 		{
-			if (Node(p_nodeId) == null)
+			if (p_nodeId == "Root")
 				Nodes.Nodes.Clear();
 			else
 				RemoveChildren(p_nodeId);
