@@ -62,9 +62,8 @@ namespace Welririx.Resources.RateTable
                 //filter to choose only fee LCs
                 lineItemSetupCollection.RateCode = p_rateCodeKey;
                 result += lineItemSetupCollection.Load();
-                // The load result is not checked before Count is read. A failed load with an empty
-                // collection reports the code as unused while the error is still returned.
-                if (lineItemSetupCollection.Count == NullDefault.IntDefault)//LCs dont exisit
+                // A failed load leaves the code reported as used.
+                if (result.IsSuccess && lineItemSetupCollection.Count == NullDefault.IntDefault)//LCs dont exisit
                 {
                     isUsed = NullDefault.BoolDefault;
                 }

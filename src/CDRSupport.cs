@@ -49,7 +49,7 @@ namespace Welririx.Resources.RateTable
         {
             Result result = Result.Success;
             // As in BillingSupport, the code counts as used unless the collection loads with zero
-            // fee type versions. A creation failure leaves it marked used.
+            // fee type versions. A creation or load failure leaves it marked used.
             bool isUsed = true;
             
             // Get the FeetypeVersions collections to check if the rate code is attached
@@ -59,7 +59,7 @@ namespace Welririx.Resources.RateTable
                 //filter to choose only fee type version's with the specified rate code
                 feeTypeVersionCollection.ValueRateCode = p_rateCodeKey;
                 result += feeTypeVersionCollection.Load();
-                if (feeTypeVersionCollection.Count == NullDefault.IntDefault)//feeTypeVersion's dont exisit
+                if (result.IsSuccess && feeTypeVersionCollection.Count == NullDefault.IntDefault)//feeTypeVersion's dont exisit
                 {
                     isUsed = NullDefault.BoolDefault;
                 }

@@ -150,6 +150,9 @@ namespace Welririx.Resources.RateTable.Tests
 			Assert.True(isUsed);
 			new BillingSupport(User).ValidateRateCodeUsed(6, out isUsed);
 			Assert.False(isUsed);
+			Execute("DROP TABLE LINEITEMSETUP");
+			Assert.False(new BillingSupport(User).ValidateRateCodeUsed(6, out isUsed).IsSuccess);
+			Assert.True(isUsed);
 		}
 
 		[Fact]
@@ -161,6 +164,9 @@ namespace Welririx.Resources.RateTable.Tests
 			Assert.True(isUsed);
 			new CDRSupport(User).ValidateRateCodeUsed(6, out isUsed);
 			Assert.False(isUsed);
+			Execute("DROP TABLE FEETYPEVERSION");
+			Assert.False(new CDRSupport(User).ValidateRateCodeUsed(6, out isUsed).IsSuccess);
+			Assert.True(isUsed);
 		}
 	}
 }
