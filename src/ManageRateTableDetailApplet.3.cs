@@ -394,9 +394,7 @@ namespace Welririx.Resources.RateTable
 
 			if (loadCategoryCollection != null)
 			{
-				// The returned result of this load is not added, so the following success check
-				// always sees the prior value.
-				loadCategoryCollection.LoadRateCodeCategories((RateCodeType)Enum.Parse(typeof(RateCodeType), p_rateCodeType) , p_rateCodeCategoryKey);
+				result += loadCategoryCollection.LoadRateCodeCategories((RateCodeType)Enum.Parse(typeof(RateCodeType), p_rateCodeType) , p_rateCodeCategoryKey);
 				if (result.IsSuccess)
 				{
 					if (loadCategoryCollection.Count > Welririx.Core.Business.NullDefault.IntDefault)

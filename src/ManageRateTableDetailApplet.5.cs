@@ -370,10 +370,10 @@ namespace Welririx.Resources.RateTable
                         }
                     }
 
-                    // Runs even when the load above failed, with whatever keys the component
-                    // holds; the errors already added keep the result a failure.
-                    result += OpenRateTableDetailWindow(rateTableDetail.RateTableSetup.RateTableSetupKey,
-                                                        rateTableDetail.RateTableDetailKey, branchKey);
+                    // The window opens only when the selected node's component has loaded.
+                    if (result.IsSuccess)
+                        result += OpenRateTableDetailWindow(rateTableDetail.RateTableSetup.RateTableSetupKey,
+                                                            rateTableDetail.RateTableDetailKey, branchKey);
                 }
             }
             else

@@ -331,7 +331,7 @@ namespace Welririx.Resources.RateTable
                     //disable page contorls if in view mode
 
                     object oCurrentMode = GetStateValue(_SVActiveContextMenuMode);
-                    if (oCurrentMode.Equals(RateTableMode.NONE))
+                    if (Converter.CastToString(oCurrentMode) == Converter.CastToString(RateTableMode.NONE))
                     {
                         r += DisablePageControls(pageHeaderGroup);
                     }

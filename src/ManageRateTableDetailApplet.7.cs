@@ -320,7 +320,7 @@ namespace Welririx.Resources.RateTable
                         if (index > 1 && quantityStep >= Converter.CastToDouble(quantityValue))
                         {
                             // Display error message.
-                            result += DisplayMessage("INVALIDQuantity", GetDecoratedName(_QUANTITYSTEPEditBox + index));
+                            result += DisplayMessage("INVALIDQuantity", _QUANTITYSTEPEditBox + index);
 
                             isValid = false;
                             // Checking stops at the first bad step so only one field message is
@@ -331,7 +331,7 @@ namespace Welririx.Resources.RateTable
                     }
                     else
                     {
-                        result += DisplayMessage("INVALIDQuantity", GetDecoratedName(_QUANTITYSTEPEditBox + index));
+                        result += DisplayMessage("INVALIDQuantity", _QUANTITYSTEPEditBox + index);
 
                         isValid = false;
                         break; // Quantity step header is invalid.

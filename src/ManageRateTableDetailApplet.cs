@@ -473,7 +473,7 @@ namespace Welririx.Resources.RateTable
 						category.RateCodeCategoryKey = rtkeys.NODEKey;
 
 						result += category.LoadByKey();
-						if (result.IsSuccess)
+						if (result.IsSuccess && !result.IsNoDataFound)
 						{							
 							// checks to see if any Rate Code relation to the category exist
 							if (category.RateCodes.Count > 0)
@@ -664,7 +664,7 @@ namespace Welririx.Resources.RateTable
 						rtc.RateCodeKey = rtkeys.NODEKey;
 
 						result += rtc.LoadByKey();
-						if (result.IsSuccess)
+						if (result.IsSuccess && !result.IsNoDataFound)
 						{							
 							// checks to see if any Rate Table Setup relation to the Rate Code exist
 							bool rcAssociated = NullDefault.BoolDefault;
@@ -800,16 +800,20 @@ namespace Welririx.Resources.RateTable
 					IRateTableSetup rts = CompList.GetByID(_RATETABLESETUP) as IRateTableSetup;
 					if(rts != null)
 					{						
-						// The modify mode is saved before the setup is loaded.
-						SaveStateValue(_SVActiveContextMenuMode,RateTableMode.MODIFYTABLE);
-
 						rts.RateTableSetupKey = rtkeys.NODEKey;
 						result += rts.LoadByKey();
+						// The modify mode is saved only after the setup has loaded.
 						if(result.IsSuccess && !result.IsNoDataFound)
 						{
+							SaveStateValue(_SVActiveContextMenuMode,RateTableMode.MODIFYTABLE);
 							CurrentGroupName = GroupName.Table;
 
 							result += SwapPageInContainer(_RATETABLESETUPINFORMATIONPage);
+						}
+						else
+						{
+							result += new Result(this, 2L, ResultSeverity.Error,
+							   "Failed to load  Rate Table Setup component in OnClickContextMenuModifyRateTableSetup().");
 						}
 					}
 					else

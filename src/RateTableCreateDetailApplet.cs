@@ -1907,15 +1907,13 @@ namespace Welririx.Resources.RateTable
 				if ( rateTableDetail.UseForProrating == UseForProrating.CycleDays &&
 					 rateTableDetail.CycleDays < 1)
 				{
-					// The bare control name is passed here, whereas the other validation messages
-					// use GetDecoratedName.
-					res += DisplayMessage( "INVALIDCycleDays", NullDefault.StringDefault, _CYCLEDAYSEditBox );  
+					res += DisplayMessage( "INVALIDCycleDays", NullDefault.StringDefault, GetDecoratedName( _CYCLEDAYSEditBox ) );  
 					validatePageControls = false;
 				}
 				
 				if ( rateTableDetail.FinalCycleDays < 1) 
 				{
-					res += DisplayMessage( "INVALIDFinalCycleDays", NullDefault.StringDefault, _FINALCYCLEDAYSEditBox );  
+					res += DisplayMessage( "INVALIDFinalCycleDays", NullDefault.StringDefault, GetDecoratedName( _FINALCYCLEDAYSEditBox ) );  
 					validatePageControls = false;
 				}
 			}

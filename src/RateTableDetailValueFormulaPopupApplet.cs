@@ -367,9 +367,9 @@ namespace Welririx.Resources.RateTable
                 }
                 else
                 {
-                    // Result codes come from this applet's own struct: FAILEDOperation is 1 and
-                    // FAILEDLoad is 2, which differs from BillingSupport's numbering.
-                    result += new Result(this, ResultCodesApplet.FAILEDOperation, ResultSeverity.Error, "Load Failed  of component in OnClickDeleteFormula().");
+                    // Result codes come from this applet's own struct: FAILEDLoad is 2, which differs
+                    // from BillingSupport's numbering.
+                    result += new Result(this, ResultCodesApplet.FAILEDLoad, ResultSeverity.Error, "Load Failed  of component in OnClickDeleteFormula().");
                 }
             }
             else

@@ -119,6 +119,10 @@ namespace Welririx.Resources.RateTable.Tests
 			browser.Post("OnClickContextMenuRemoveRateTableSetup", Service + "Table_" + setup).Post("__answer", null, "Yes");
 			Assert.DoesNotContain("STX1 ( 7/1/2026 )", browser.Nodes);
 			Assert.Null(Stored("SELECT 1 FROM RATETABLESETUP WHERE RATETABLESETUPKEY = @p0", setup));
+
+			_site.Execute("DELETE FROM RATETABLESETUP WHERE RATETABLESETUPKEY = @p0", old);
+			browser.Post("OnClickContextMenuModifyRateTableSetup", Service + "Table_" + old);
+			Assert.Contains("disabled=", browser.Control("btnSave"));
 		}
 
 		[Fact]
