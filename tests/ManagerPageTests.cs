@@ -53,10 +53,10 @@ namespace Welririx.Resources.RateTable.Tests
 		{
 			long lakes = _site.Category("Lakes", 1), shore = _site.Category("Shore", lakes), code = _site.Code("LKX1", shore);
 			long setup = Setup(code, "2026-01-01 00:00:00"), pier = Detail(setup, 1, "Pier", 1), dock = Detail(setup, pier, "Dockside", 2);
-			string root = Service + "Root_1/" + Service + "Category_" + lakes + "/" + Service + "Category_" + shore;
-			string codePath = root + "/" + Service + "Code_" + code;
+			string shorePath = Service + "Root_1/" + Service + "Category_" + lakes + "/" + Service + "Category_" + shore;
+			string codePath = shorePath + "/" + Service + "Code_" + code;
 
-			Assert.Equal(root, Search("Shore", "Category").NodePaths.Last());
+			Assert.Equal(shorePath, Search("Shore", "Category").NodePaths.Last());
 			Assert.Equal(codePath, Search("LKX1", "RateCode").NodePaths.Last());
 			Assert.Equal(codePath, Search("LKX1 levy", "Description").NodePaths.Last());
 			Assert.Equal(codePath + "/" + Service + "Table_" + setup + "/" + Service + "Detail_" + pier + "/" + Service + "Detail_" + dock,
