@@ -217,7 +217,7 @@ namespace Welririx.Resources.RateTable
 				}
 				else
 				{
-					objResult += new Result(this, (long)ResultCodesApplet.FAILEDLoad, ResultSeverity.Error,
+					objResult += new Result(this, ResultCodesApplet.FAILEDLoad, ResultSeverity.Error,
 						"RateTableDetail failed to load in DefaultSaveRule().");
 				}
 			}
@@ -253,7 +253,7 @@ namespace Welririx.Resources.RateTable
 				if (!objResult.IsSuccess)
 				{
 					objResult += new Result(this,
-						(long)ResultCodesApplet.FAILEDOperation,
+						ResultCodesApplet.FAILEDOperation,
 						ResultSeverity.Error
 						, "Display Message failed in DisplayMessage()."
 						);
@@ -262,7 +262,7 @@ namespace Welririx.Resources.RateTable
 			else
 			{
 				objResult += new Result(this,
-					(long)ResultCodesApplet.FAILEDOperation,
+					ResultCodesApplet.FAILEDOperation,
 					ResultSeverity.Error
 					, "Unable to read resource file in DisplayMessage()."
 					);
