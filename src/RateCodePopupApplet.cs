@@ -36,7 +36,7 @@ namespace Welririx.Resources.RateTable
 		/// <summary>
 		/// Page URL for the RateCodePopup applet.
 		/// </summary>
-		private const string m_RATETABLESETUP_POPUPPage = "RateCodePopup.ascx";
+		private const string m_RATECODE_POPUPPage = "RateCodePopup.ascx";
 
 		#endregion
 		#region Properties
@@ -48,7 +48,7 @@ namespace Welririx.Resources.RateTable
 		{
 			get
 			{
-				return PagePath + "/" + m_RATETABLESETUP_POPUPPage;
+				return PagePath + "/" + m_RATECODE_POPUPPage;
 			}
 		}
 
