@@ -155,11 +155,7 @@ namespace Welririx.Resources.RateTable
 		/// </summary>
 		public Result PerformSearchOnLoad()
 		{
-			Result objResult = Result.Success;
-			
-			objResult = PerformCustomSearch();
-			
-			return objResult;
+			return PerformCustomSearch();
 		}
 
 		/// <summary>
@@ -168,11 +164,7 @@ namespace Welririx.Resources.RateTable
 		/// </summary>
 		public override Result PerformSearch()
 		{
-			Result objResult = Result.Success;
-
-			objResult = PerformCustomSearch();
-
-			return objResult;
+			return PerformCustomSearch();
 		}
 
 		/// <summary>
