@@ -264,13 +264,13 @@ namespace Welririx.Resources.RateTable
         {
             RateCodeType enRateCodeType = RateCodeType.None;
 
-            object objVT = GetStateValue(m_SVTypeIndicator);
+            object objTypeIndicator = GetStateValue(m_SVTypeIndicator);
 
-            if (objVT != null)
+            if (objTypeIndicator != null)
             {
                 // The stored value is cast straight to RateCodeType, so only values saved by
                 // InitView belong under this key.
-                enRateCodeType = (RateCodeType)objVT;
+                enRateCodeType = (RateCodeType)objTypeIndicator;
             }
 
             return enRateCodeType;
