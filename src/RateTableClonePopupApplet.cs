@@ -23,7 +23,7 @@ namespace Welririx.Resources.RateTable
     private const int _WIDTH = 320;
     private const int _HEIGHT = 390;
     private const string _EFFECTIVEDATEEditBox = "ebNewEffectiveDate";
-    private const string _PERCENTINCREAESEEditBox = "ebPercentIncrease";
+    private const string _PERCENTINCREASEEditBox = "ebPercentIncrease";
     private const string _DECIMALPLACESEditBox = "ebDecimalPlaces";
     #endregion
 
@@ -283,7 +283,7 @@ namespace Welririx.Resources.RateTable
             // The names are decorated so the commands reach the controls as they are named on the
             // page. Both boxes stop being required only for CDR root nodes. For other rate tables
             // the page's own required settings stay in force.
-            l_rResult += Page.AddCommand(new CmdSetControlAttribute(GetDecoratedName(_PERCENTINCREAESEEditBox), "Required", false));
+            l_rResult += Page.AddCommand(new CmdSetControlAttribute(GetDecoratedName(_PERCENTINCREASEEditBox), "Required", false));
             l_rResult += Page.AddCommand(new CmdSetControlAttribute(GetDecoratedName(_DECIMALPLACESEditBox), "Required", false));
           }
         }
