@@ -171,7 +171,7 @@ namespace Welririx.Resources.RateTable
 			}
 			else
 			{
-				res += new Result(this, (long)ResultCodesApplet.FAILEDLoad, ResultSeverity.Error, 
+				res += new Result(this, ResultCodesApplet.FAILEDLoad, ResultSeverity.Error, 
 								  "Unable to retrieve RateTableDetail component in InitView().");
 			}
 
@@ -184,7 +184,7 @@ namespace Welririx.Resources.RateTable
 				}
 				else
 				{
-					res += new Result( this, (long)ResultCodesApplet.FAILEDLoad, ResultSeverity.Error, 
+					res += new Result( this, ResultCodesApplet.FAILEDLoad, ResultSeverity.Error, 
 									  "Unable to retrieve RateTableDetail component in InitView().");
 				}
 			}
@@ -227,7 +227,7 @@ namespace Welririx.Resources.RateTable
 				}
 				else
 				{
-					res += new Result( this, (long)ResultCodesApplet.FAILEDLoad, ResultSeverity.Error, 
+					res += new Result( this, ResultCodesApplet.FAILEDLoad, ResultSeverity.Error, 
 									 "Unable to retrieve RateTableDetail component in InitialLoad().");
 				}
 			}				
@@ -292,7 +292,7 @@ namespace Welririx.Resources.RateTable
 			}
 			else
 			{
-				res += new Result( this, (long)ResultCodesApplet.FAILEDLoad, ResultSeverity.Error, 
+				res += new Result( this, ResultCodesApplet.FAILEDLoad, ResultSeverity.Error, 
 								   "Unable to retrieve RateTableDetail component in DefaultSaveRule().");
 			}
 			return res;
@@ -340,7 +340,7 @@ namespace Welririx.Resources.RateTable
 						}
 					}
 					else{
-						res += new Result( this, (long)ResultCodesApplet.FAILEDLoad, ResultSeverity.Error, 
+						res += new Result( this, ResultCodesApplet.FAILEDLoad, ResultSeverity.Error, 
 										   "Unable to create RateTableDetailCollection component in SaveDetailNodes().");
 					}
 				}else{
@@ -398,7 +398,7 @@ namespace Welririx.Resources.RateTable
 						}
 						else
 						{
-							res += new Result( this, (long)ResultCodesApplet.NOTFOUNDControl, ResultSeverity.Error,
+							res += new Result( this, ResultCodesApplet.NOTFOUNDControl, ResultSeverity.Error,
 											   "Unable to find 'EffectiveDate' Editbox control in OnChangeRecurringSelection().");
 						}
 						if ( res.IsSuccess)
@@ -420,7 +420,7 @@ namespace Welririx.Resources.RateTable
 							}
 							else
 							{
-								res += new Result( this, (long)ResultCodesApplet.NOTFOUNDControl, ResultSeverity.Error,
+								res += new Result( this, ResultCodesApplet.NOTFOUNDControl, ResultSeverity.Error,
 									"Unable to find 'EffectiveToDate' Editbox control in OnChangeRecurringSelection().");
 							}
 						}
@@ -439,7 +439,7 @@ namespace Welririx.Resources.RateTable
 						}
 						else
 						{
-							res += new Result( this, (long)ResultCodesApplet.NOTFOUNDControl, ResultSeverity.Error,
+							res += new Result( this, ResultCodesApplet.NOTFOUNDControl, ResultSeverity.Error,
 								"Unable to find 'EffectiveDate' Editbox control in OnChangeRecurringSelection().");
 						}
 					}
@@ -447,7 +447,7 @@ namespace Welririx.Resources.RateTable
 			}
 			else
 			{
-				res += new Result( this, (long)ResultCodesApplet.NULLComponent, ResultSeverity.Error, 
+				res += new Result( this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, 
 								   "Unable to retrieve RateTableDetail component in OnChangeRecurringSelection().");
 			}
 			
@@ -537,7 +537,7 @@ namespace Welririx.Resources.RateTable
 			}
 			else
 			{
-				res += new Result( this, (long)ResultCodesApplet.NULLComponent, ResultSeverity.Error, 
+				res += new Result( this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, 
 									"Unable to retrieve RateTableDetail component in OnSelectRangeType().");
 			}
 			return res;
@@ -648,7 +648,7 @@ namespace Welririx.Resources.RateTable
 			}
 			catch( Exception ex )
 			{
-				res += new Result( this, (long)ResultCodesApplet.FAILEDOperation, ResultSeverity.Error, ex.ToString() );
+				res += new Result( this, ResultCodesApplet.FAILEDOperation, ResultSeverity.Error, ex.ToString() );
 			}
 			return res;
           }
@@ -697,7 +697,7 @@ namespace Welririx.Resources.RateTable
 					SaveStateValue( _SVOtherTable, otherTable );
 				}else
 				{
-					res += new Result( this, (long)ResultCodesApplet.NULLComponent, ResultSeverity.Error,
+					res += new Result( this, ResultCodesApplet.NULLComponent, ResultSeverity.Error,
 									   "Unable to EditBox in LoadCreateDetail().");
 				}
 				
@@ -771,7 +771,7 @@ namespace Welririx.Resources.RateTable
 					}
 					else
 					{
-						res += new Result( this, (long)ResultCodesApplet.NULLComponent, ResultSeverity.Error, 
+						res += new Result( this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, 
 										   "Unable to retrieve RateTableDetail component in LoadCreateDetail().");
 					}
 				}
@@ -779,7 +779,7 @@ namespace Welririx.Resources.RateTable
 			}
 			else
 			{
-				res += new Result( this, (long)ResultCodesApplet.NULLComponent, ResultSeverity.Error, 
+				res += new Result( this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, 
 								   "Unable to retrieve RateTableDetail component in LoadCreateDetail().");
 			}
 			return res;
@@ -814,7 +814,7 @@ namespace Welririx.Resources.RateTable
 			} 
 			else
 			{
-				res += new Result( this, (long)ResultCodesApplet.NULLComponent, ResultSeverity.Error, 
+				res += new Result( this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, 
 								   "Unable to retrieve RateTableDetail component in LoadCommonSourceGrid().");
 			}
 			return res;
@@ -843,7 +843,7 @@ namespace Welririx.Resources.RateTable
 				}
 				else
 				{
-					res += new Result( this, (long)ResultCodesApplet.NOTFOUNDControl, ResultSeverity.Error, 
+					res += new Result( this, ResultCodesApplet.NOTFOUNDControl, ResultSeverity.Error, 
 									   "Unable to find Common Source Grid in LoadGrid().");
 				}
 			}
@@ -865,7 +865,7 @@ namespace Welririx.Resources.RateTable
 			}
 			else
 			{
-				res += new Result( this, (long)ResultCodesApplet.NULLComponent, ResultSeverity.Error, 
+				res += new Result( this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, 
 								   "Unable to create RateTableDetailCollection component in LoadCommonSourceGridElements().");
 			}
 			return res;
@@ -916,7 +916,7 @@ namespace Welririx.Resources.RateTable
 				}
 			}else
 			{
-				res += new Result( this, (long)ResultCodesApplet.NULLComponent, ResultSeverity.Error, 
+				res += new Result( this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, 
 								   "Unable to find grid Control in ProcessCommonSourceSelection().");
 			}
 			return res;
@@ -951,13 +951,13 @@ namespace Welririx.Resources.RateTable
 					}
 				}else
 				{
-					res += new Result( this, (long)ResultCodesApplet.FAILEDLoad, ResultSeverity.Error, 
+					res += new Result( this, ResultCodesApplet.FAILEDLoad, ResultSeverity.Error, 
 									   "Unable to load RateTableDetail component in GetNodeSourceForNode().");
 				}
 			}
 			else
 			{
-				res += new Result( this, (long)ResultCodesApplet.NULLComponent, ResultSeverity.Error, 
+				res += new Result( this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, 
 								   "Unable to create RateTableDetail component in GetNodeSourceForNode().");
 			}
 			return res;
@@ -988,7 +988,7 @@ namespace Welririx.Resources.RateTable
 				}
 			}else
 			{
-				res += new Result( this, (long)ResultCodesApplet.NULLComponent, ResultSeverity.Error, 
+				res += new Result( this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, 
 								   "Unable to find grid Control in ClearCommonSourceGrid().");
 			}
 			return res;
@@ -1012,7 +1012,7 @@ namespace Welririx.Resources.RateTable
 			}
 			else
 			{
-				res += new Result( this, (long)ResultCodesApplet.NULLComponent, ResultSeverity.Error, 
+				res += new Result( this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, 
 								   "Unable to retrieve RateTableDetail component in ClearOtherTable().");
 			}
 			return res;
@@ -1031,7 +1031,7 @@ namespace Welririx.Resources.RateTable
 				ddbParentValue.DefaultValue = "Ignore";
 			}else
 			{
-				res += new Result( this, (long)ResultCodesApplet.NULLComponent, ResultSeverity.Error, 
+				res += new Result( this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, 
 								   "Unable to retrieve drop down box in SetDefaultParentValue().");
 			}
 			return res;
@@ -1079,7 +1079,7 @@ namespace Welririx.Resources.RateTable
 				}
 			}else
 			{
-				res += new Result( this, (long)ResultCodesApplet.NULLComponent, ResultSeverity.Error, 
+				res += new Result( this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, 
 								   "Unable to retrieve drop down box in RemoveRangeTypeSelection().");
 			}
 			return res;
@@ -1106,7 +1106,7 @@ namespace Welririx.Resources.RateTable
 				}
 			}else
 			{
-				res += new Result( this, (long)ResultCodesApplet.NULLComponent, ResultSeverity.Error, 
+				res += new Result( this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, 
 								   "Unable to retrieve editbox in ClearOtherTable().");
 			}
 			return res;
@@ -1128,7 +1128,7 @@ namespace Welririx.Resources.RateTable
 			}
 			else
 			{
-				res += new Result( this, (long)ResultCodesApplet.NOTFOUNDControl, ResultSeverity.Error, 
+				res += new Result( this, ResultCodesApplet.NOTFOUNDControl, ResultSeverity.Error, 
 								   "Label control " + p_labelName + " not found in SetLabelText().");
 			}
 			return res;
@@ -1154,7 +1154,7 @@ namespace Welririx.Resources.RateTable
 				}
 			}else
 			{
-				res += new Result( this, (long)ResultCodesApplet.NULLComponent, ResultSeverity.Error, 
+				res += new Result( this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, 
 								   "Unable to find 'Inherent From Parent' checkbox control in OnClickInherentFromParent().");
 			}
 			return res;
@@ -1196,7 +1196,7 @@ namespace Welririx.Resources.RateTable
 						
 			}else
 			{
-				res += new Result( this, (long)ResultCodesApplet.NULLComponent, ResultSeverity.Error, 
+				res += new Result( this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, 
 								   "Unable to retrieve RateTableDetail component in SetProrateByControls().");
 			}
 			return res; 
@@ -1250,7 +1250,7 @@ namespace Welririx.Resources.RateTable
 
 			}else
 			{
-				res += new Result( this, (long)ResultCodesApplet.NULLComponent, ResultSeverity.Error, 
+				res += new Result( this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, 
 								   "Unable to retrieve RateTableDetail component in SetProrateByControls().");
 			}
 			return res; 
@@ -1309,7 +1309,7 @@ namespace Welririx.Resources.RateTable
 				}
 			}else
 			{
-				res += new Result( this, (long)ResultCodesApplet.NULLComponent, ResultSeverity.Error, 
+				res += new Result( this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, 
 								   "Unable to retrieve RateTableDetail component in SetProrateByControls().");
 			}
 			return res; 
@@ -1357,7 +1357,7 @@ namespace Welririx.Resources.RateTable
 				}
 			}else
 			{
-				res += new Result( this, (long)ResultCodesApplet.NULLComponent, ResultSeverity.Error, 
+				res += new Result( this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, 
 								   "Unable to retrieve RateTableDetail component in SetOverageBasedOnProrate().");
 			}
 			return res;
@@ -1384,7 +1384,7 @@ namespace Welririx.Resources.RateTable
 				}
 			}else
 			{
-				res += new Result( this, (long)ResultCodesApplet.NULLComponent, ResultSeverity.Error, 
+				res += new Result( this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, 
 								   "Unable to retrieve RateTableDetail component in SetOverageBasedOnProrate().");
 			}
 			return res;
@@ -1425,7 +1425,7 @@ namespace Welririx.Resources.RateTable
 			}
 			else
 			{
-				res += new Result( this, (long)ResultCodesApplet.NULLComponent, ResultSeverity.Error, 
+				res += new Result( this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, 
 								   "Unable to retrieve RateTableDetail component in SetVisibilityBasedOnRangeType().");
 			}	
 			return res;
@@ -1462,7 +1462,7 @@ namespace Welririx.Resources.RateTable
 			}
 			else
 			{
-				res += new Result( this, (long)ResultCodesApplet.NULLComponent, ResultSeverity.Error, 
+				res += new Result( this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, 
 								   "Unable to retrieve RateTableDetail component in SetOverageBasedOnProrate().");
 			}
 			return res; 
@@ -1543,7 +1543,7 @@ namespace Welririx.Resources.RateTable
 				}
 			}else
 			{
-				res += new Result( this, (long)ResultCodesApplet.NULLComponent, ResultSeverity.Error,
+				res += new Result( this, ResultCodesApplet.NULLComponent, ResultSeverity.Error,
 								   "Unable to create RateTableDetail component in GetMonikerByRootNode().");
 			}
 			return res;
@@ -1613,11 +1613,11 @@ namespace Welririx.Resources.RateTable
 			
 				if (!res.IsSuccess)
 				{
-					res += new Result( this, (long)ResultCodesApplet.FAILEDOperation, ResultSeverity.Error, 
+					res += new Result( this, ResultCodesApplet.FAILEDOperation, ResultSeverity.Error, 
 									   "Display Message failed in DisplayMessage().");
 				}
 			}else{
-				res += new Result( this, (long)ResultCodesApplet.FAILEDOperation, ResultSeverity.Error, 
+				res += new Result( this, ResultCodesApplet.FAILEDOperation, ResultSeverity.Error, 
 								   "Unable to read resource file in DisplayMessage().");
 			}  
 			return res;
@@ -1688,18 +1688,18 @@ namespace Welririx.Resources.RateTable
 						}
 						else
 						{
-							res += new Result( this, (long)ResultCodesApplet.NULLComponent, ResultSeverity.Error, 
+							res += new Result( this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, 
 											   "Unable to create RateTableDetail component in GetSharedBranchDetails().");
 						}
 					}
 				}else
 				{
-					res += new Result( this, (long)ResultCodesApplet.NULLComponent, ResultSeverity.Error, 
+					res += new Result( this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, 
 									   "Unable to find InheritFromParent drop down box in GetSharedBranchDetails().");
 				}
 			}else
 			{
-				res += new Result( this, (long)ResultCodesApplet.NULLComponent, ResultSeverity.Error, 
+				res += new Result( this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, 
 								   "Unable to retrieve RateTableDetail component in GetSharedBranchDetails().");
 			}
 			// The prorate and recurring views are rebuilt after every inherit change, because the
@@ -1753,7 +1753,7 @@ namespace Welririx.Resources.RateTable
 			}
 			else
 			{
-				res += new Result(this, (long)ResultCodesApplet.NOTFOUNDControl, ResultSeverity.Error, 
+				res += new Result(this, ResultCodesApplet.NOTFOUNDControl, ResultSeverity.Error, 
 								  "Effective Date control not found in GetRecurringEffectiveDates().");
 			}
 
@@ -1776,7 +1776,7 @@ namespace Welririx.Resources.RateTable
 				}
 				else
 				{
-					res += new Result(this, (long)ResultCodesApplet.NOTFOUNDControl, ResultSeverity.Error, 
+					res += new Result(this, ResultCodesApplet.NOTFOUNDControl, ResultSeverity.Error, 
 									   "Effective To Date control not found in GetRecurringEffectiveDates().");
 				}
 			}
