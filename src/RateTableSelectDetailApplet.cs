@@ -142,7 +142,7 @@ namespace Welririx.Resources.RateTable
             }
             else
             {
-                lo_result += new Result(this, (long)ResultCodesApplet.NULLComponent, ResultSeverity.Error,
+                lo_result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error,
                                         "Unable to retrieve RateTableDetail component from complist in InitView().");
             }
             if (lo_result.IsSuccess)
@@ -186,7 +186,7 @@ namespace Welririx.Resources.RateTable
                     }
                     else
                     {
-                        lo_result += new Result(this, (long)ResultCodesApplet.NULLComponent, ResultSeverity.Error,
+                        lo_result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error,
                                                 "Unable to create RateTableDetail component in InitView().");
                     }
                 }
@@ -214,7 +214,7 @@ namespace Welririx.Resources.RateTable
             }
             else
             {
-                lo_result += new Result(this, (long)ResultCodesApplet.NULLComponent, ResultSeverity.Error,
+                lo_result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error,
                                         "Unable to retrieve RateTableDetail component from complist in InitView().");
             }
             if (lo_result.IsSuccess)
@@ -310,7 +310,7 @@ namespace Welririx.Resources.RateTable
             }
             else
             {
-                lo_result += new Result(this, (long)ResultCodesApplet.FAILEDOperation, ResultSeverity.Error,
+                lo_result += new Result(this, ResultCodesApplet.FAILEDOperation, ResultSeverity.Error,
                                         "Unable to find popup list control in DefaultSelectRule().");
             }
 
@@ -379,7 +379,7 @@ namespace Welririx.Resources.RateTable
                         }
                         else
                         {
-                            loResult += new Result(this, (long)ResultCodesApplet.NULLComponent, ResultSeverity.Error,
+                            loResult += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error,
                                               "Unable to retrieve RateTableDetail component in OnUpdateRateTableDetailNode().");
                         }
 
@@ -395,7 +395,7 @@ namespace Welririx.Resources.RateTable
             }
             else
             {
-                loResult += new Result(this, (long)ResultCodesApplet.NOTFOUNDControl, ResultSeverity.Error,
+                loResult += new Result(this, ResultCodesApplet.NOTFOUNDControl, ResultSeverity.Error,
                           "Unable to find Grid State in OnUpdateRateTableDetailNode().");
             }
 
@@ -518,7 +518,7 @@ namespace Welririx.Resources.RateTable
                 }
                 else
                 {
-                    lo_result += new Result(this, (long)ResultCodesApplet.NULLComponent, ResultSeverity.Error,
+                    lo_result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error,
                                             "Unable to create RateTableDetailCollection component in LoadChildGridForCommonSource().");
                 }
             }
@@ -578,21 +578,21 @@ namespace Welririx.Resources.RateTable
                         }
                         else
                         {
-                            lo_result += new Result(this, (long)ResultCodesApplet.FAILEDLoad, ResultSeverity.Error,
+                            lo_result += new Result(this, ResultCodesApplet.FAILEDLoad, ResultSeverity.Error,
                                       "Unable to get NodeSource in GetNodeSource().");
                         }
                     }
                 }
                 else
                 {
-                    lo_result += new Result(this, (long)ResultCodesApplet.FAILEDLoad, ResultSeverity.Error,
+                    lo_result += new Result(this, ResultCodesApplet.FAILEDLoad, ResultSeverity.Error,
                                             "Unable to load RateTableDetail component in GetNodeSource().");
                 }
 
             }
             else
             {
-                lo_result += new Result(this, (long)ResultCodesApplet.NULLComponent, ResultSeverity.Error,
+                lo_result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error,
                                         "Unable to retrieve RateTableDetail component from complist in GetNodeSource().");
             }
             return lo_result;
@@ -610,7 +610,7 @@ namespace Welririx.Resources.RateTable
             }
             else
             {
-                lo_result += new Result(this, (long)ResultCodesApplet.FAILEDOperation, ResultSeverity.Error, "Unable to retrieve Session values in GetNodeSource().");
+                lo_result += new Result(this, ResultCodesApplet.FAILEDOperation, ResultSeverity.Error, "Unable to retrieve Session values in GetNodeSource().");
             }
             return lo_result;
         }
@@ -667,7 +667,7 @@ namespace Welririx.Resources.RateTable
                         }
                         else
                         {
-                            lo_result += new Result(this, (long)ResultCodesApplet.NULLComponent, ResultSeverity.Error,
+                            lo_result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error,
                                                     "Unable to create RateTableDetail component in BindChildGrid().");
                         }
                         // Stops before Add, so a null component never enters the collection.
@@ -678,7 +678,7 @@ namespace Welririx.Resources.RateTable
             }
             else
             {
-                lo_result += new Result(this, (long)ResultCodesApplet.NULLComponent, ResultSeverity.Error,
+                lo_result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error,
                                         "Unable to retrieve RateTableDetail component in BindChildGrid().");
             }
             if (lo_result.IsSuccess)
@@ -756,7 +756,7 @@ namespace Welririx.Resources.RateTable
                 }
                 else
                 {
-                    lo_result += new Result(this, (long)ResultCodesApplet.NOTFOUNDControl, ResultSeverity.Error,
+                    lo_result += new Result(this, ResultCodesApplet.NOTFOUNDControl, ResultSeverity.Error,
                       "Unable to find List control in BindChildGrid().");
                 }
             }
@@ -778,7 +778,7 @@ namespace Welririx.Resources.RateTable
             }
             else
             {
-                lo_result += new Result(this, (long)ResultCodesApplet.FAILEDOperation, ResultSeverity.Error,
+                lo_result += new Result(this, ResultCodesApplet.FAILEDOperation, ResultSeverity.Error,
                                         "Unable to retrieve state values in AddRateTableDetailNode().");
             }
             return lo_result;
@@ -808,13 +808,13 @@ namespace Welririx.Resources.RateTable
                 }
                 else
                 {
-                    lo_result += new Result(this, (long)ResultCodesApplet.FAILEDLoad, ResultSeverity.Error,
+                    lo_result += new Result(this, ResultCodesApplet.FAILEDLoad, ResultSeverity.Error,
                                             "Unable to load popup list in BuildNodeList().");
                 }
             }
             else
             {
-                lo_result += new Result(this, (long)ResultCodesApplet.NULLComponent, ResultSeverity.Error,
+                lo_result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error,
                                         "Unable to retrieve RateTableDetail component in BuildNodeList().");
             }
 
@@ -848,13 +848,13 @@ namespace Welririx.Resources.RateTable
                 }
                 if (!lo_result.IsSuccess)
                 {
-                    lo_result += new Result(this, (long)ResultCodesApplet.FAILEDOperation, ResultSeverity.Error,
+                    lo_result += new Result(this, ResultCodesApplet.FAILEDOperation, ResultSeverity.Error,
                                   "Display Message failed in DisplayMessage().");
                 }
             }
             else
             {
-                lo_result += new Result(this, (long)ResultCodesApplet.FAILEDOperation, ResultSeverity.Error,
+                lo_result += new Result(this, ResultCodesApplet.FAILEDOperation, ResultSeverity.Error,
                          "Unable to read resource file in DisplayMessage().");
             }
             return lo_result;
@@ -895,13 +895,13 @@ namespace Welririx.Resources.RateTable
                                 }
                                 else
                                 {
-                                    lo_result += new Result(this, (long)ResultCodesApplet.FAILEDOperation, ResultSeverity.Error,
+                                    lo_result += new Result(this, ResultCodesApplet.FAILEDOperation, ResultSeverity.Error,
                                                         "Unable to add selected RateTableDetails nodes in SaveRateTableDetailNodes().");
                                 }
                             }
                             else
                             {
-                                lo_result += new Result(this, (long)ResultCodesApplet.NULLComponent, ResultSeverity.Error,
+                                lo_result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error,
                                                         "Unable to create RateTableDetailCollection component in SaveRateTableDetailNodes().");
                             }
                         }
@@ -909,13 +909,13 @@ namespace Welririx.Resources.RateTable
                 }
                 else
                 {
-                    lo_result += new Result(this, (long)ResultCodesApplet.NULLComponent, ResultSeverity.Error,
+                    lo_result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error,
                                             "Unable to retrieve RateTableDetail component from complist in AddRateTableDetailNode().");
                 }
             }
             else
             {
-                lo_result += new Result(this, (long)ResultCodesApplet.NULLComponent, ResultSeverity.Error,
+                lo_result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error,
                                         "Unable to create RateTableDetailCollection component in SaveRateTableDetailNodes().");
             }
 
@@ -989,19 +989,19 @@ namespace Welririx.Resources.RateTable
                                 // is already failed.
                                 if (!lo_result.IsSuccess)
                                 {
-                                    lo_result += new Result(this, (long)ResultCodesApplet.FAILEDOperation, ResultSeverity.Error,
+                                    lo_result += new Result(this, ResultCodesApplet.FAILEDOperation, ResultSeverity.Error,
                                                             "Unable to add RateTableDetail class to the collection in AddRateTableDetailNode().");
                                 }
                             }
                             else
                             {
-                                lo_result += new Result(this, (long)ResultCodesApplet.FAILEDOperation, ResultSeverity.Error,
+                                lo_result += new Result(this, ResultCodesApplet.FAILEDOperation, ResultSeverity.Error,
                                                         "Unable to copy RateTableDetail component in AddRateTableDetailNode().");
                             }
                         }
                         else
                         {
-                            lo_result += new Result(this, (long)ResultCodesApplet.NULLComponent, ResultSeverity.Error,
+                            lo_result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error,
                                                     "Unable to create RateTableDetail component in AddRateTableDetailNode().");
                         }
                     } // end foreach
@@ -1023,7 +1023,7 @@ namespace Welririx.Resources.RateTable
             }
             else
             {
-                lo_result += new Result(this, (long)ResultCodesApplet.NOTFOUNDControl, ResultSeverity.Error,
+                lo_result += new Result(this, ResultCodesApplet.NOTFOUNDControl, ResultSeverity.Error,
                   "Unable to find Grid State in AddRateTableDetailNode().");
             }
             return lo_result;
@@ -1072,13 +1072,13 @@ namespace Welririx.Resources.RateTable
                 }
                 else
                 {
-                    lo_result += new Result(this, (long)ResultCodesApplet.NULLComponent, ResultSeverity.Error,
+                    lo_result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error,
                                             "Unable to create RateTableDetail component in OpenChildWindow().");
                 }
             }
             else
             {
-                lo_result += new Result(this, (long)ResultCodesApplet.NULLComponent, ResultSeverity.Error,
+                lo_result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error,
                                         "Unable to retrieve RateTableDetail component from complist in OpenChildWindow().");
             }
             return lo_result;
@@ -1226,7 +1226,7 @@ namespace Welririx.Resources.RateTable
             }
             else
             {
-                lo_Result += new Result(this, (long)ResultCodesApplet.NULLComponent, ResultSeverity.Error,
+                lo_Result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error,
                           "Unable to retrieve RateTableDetail component in RenderAddNewMeterSizePage().");
             }
             return lo_Result;
@@ -1315,14 +1315,14 @@ namespace Welririx.Resources.RateTable
                     }
                     else
                     {
-                        loResult += new Result(this, (long)ResultCodesApplet.NULLComponent, ResultSeverity.Error,
+                        loResult += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error,
                               "Unable to create MeterSizeCollection component in OnSaveNewMeter().");
                     } 
                 }
             }
             else
             {
-                loResult += new Result(this, (long)ResultCodesApplet.NULLComponent, ResultSeverity.Error,
+                loResult += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error,
                           "Unable to create MeterSize component in OnSaveNewMeter().");
             }
             return loResult;
@@ -1469,19 +1469,19 @@ namespace Welririx.Resources.RateTable
                     }
                     else
                     {
-                        lo_result += new Result(this, (long)ResultCodesApplet.FAILEDLoad, ResultSeverity.Error,
+                        lo_result += new Result(this, ResultCodesApplet.FAILEDLoad, ResultSeverity.Error,
                                                 "Unable to load popup list in BuildNodeListForMeters().");
                     }
                 }
                 else
                 {
-                    lo_result += new Result(this, (long)ResultCodesApplet.NULLComponent, ResultSeverity.Error,
+                    lo_result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error,
                                             "Unable to create RateTableDetail component in BuildNodeListForMeters().");
                 }
             }
             else
             {
-                lo_result += new Result(this, (long)ResultCodesApplet.NULLComponent, ResultSeverity.Error,
+                lo_result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error,
                                         "Unable to retrieve RateTableDetail component in BuildNodeListForMeters().");
             }
 
