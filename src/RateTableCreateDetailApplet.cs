@@ -633,7 +633,7 @@ namespace Welririx.Resources.RateTable
 					// A parent key above 1 means a real parent node, so inheriting can be offered.
 					// At the root or with no parent, inheriting is forced off and the shared
 					// controls are enabled again.
-					if (parentBranch > 1)
+					if (parentBranch > _ROOTNODEKey)
 					{
 						res += Page.AddCommand( new CmdSetControlAttribute( GetDecoratedName( _FROMPARENTCheckBox ), "enabled", true ));
 					}
@@ -758,7 +758,7 @@ namespace Welririx.Resources.RateTable
 						// The parent key is kept in state for OnClickRangeValue. The parent is
 						// loaded and the inherit controls are shown only when the key is above 1.
 						SaveStateValue( _SVParentBranch, parentRateTableDetail.RateTableDetailKey );
-						if (parentRateTableDetail.RateTableDetailKey > 1)
+						if (parentRateTableDetail.RateTableDetailKey > _ROOTNODEKey)
 						{
 							res += parentRateTableDetail.LoadByKey();
 							if ( res.IsSuccess )
