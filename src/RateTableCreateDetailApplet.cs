@@ -192,8 +192,8 @@ namespace Welririx.Resources.RateTable
 			{
 				// The dialog title includes the code type of the loaded setup, so the setup has to
 				// load before the window opens.
-				string rateCode = rateTableDetail.RateTableSetup.RateCode.CodeType.ToString();
-				res += OpenModalWindow(PageUrl, 780, 476, Welririx.Core.ServerApplication.Strings.LoadLocalString( "CreateNewRateTableDetail", this, rateCode));
+				string codeType = rateTableDetail.RateTableSetup.RateCode.CodeType.ToString();
+				res += OpenModalWindow(PageUrl, 780, 476, Welririx.Core.ServerApplication.Strings.LoadLocalString( "CreateNewRateTableDetail", this, codeType));
 			}
 			return res;
 		}
@@ -1046,8 +1046,8 @@ namespace Welririx.Resources.RateTable
 		{
 			Result res = Result.Success;
 			bool shouldRemove = NullDefault.BoolDefault;
-			DropDownBox ruleTypeList = (DropDownBox) FindControl( _RATETYPEDropDown );
-			if (ruleTypeList != null)
+			DropDownBox rateTypeList = (DropDownBox) FindControl( _RATETYPEDropDown );
+			if (rateTypeList != null)
 			{
 				EnumerationUtil enumUtil = Welririx.Core.ServerApplication.EnumerationsConfig.GetEnumerationUtil(typeof(RateTableRateType));
 				
@@ -1073,7 +1073,7 @@ namespace Welririx.Resources.RateTable
 							DropDownItem item = new DropDownItem();
 							item.Text = eRangeType.ToString();
 							item.Value = Converter.CastToString((int)eRangeType);
-							ruleTypeList.Items.Add( item );  
+							rateTypeList.Items.Add( item );  
 						}
 					}
 				}
@@ -1243,9 +1243,9 @@ namespace Welririx.Resources.RateTable
 				{
 					// Outside the root-node CDR and one-off cases, the Prorate By drop down
 					// follows the current state of the prorate checkbox.
-					bool pC = System.Convert.ToBoolean( GetControlValueContaining( GetDecoratedName( _PRORATECheckBox )) );
-					res += Page.AddCommand( new CmdSetControlAttribute( GetDecoratedName( _PRORATEBYDropDown ), "Visible", pC ));
-					res += SetProrateByControls( pC );
+					bool isProrateChecked = System.Convert.ToBoolean( GetControlValueContaining( GetDecoratedName( _PRORATECheckBox )) );
+					res += Page.AddCommand( new CmdSetControlAttribute( GetDecoratedName( _PRORATEBYDropDown ), "Visible", isProrateChecked ));
+					res += SetProrateByControls( isProrateChecked );
 				}
 
 			}else
@@ -1642,16 +1642,16 @@ namespace Welririx.Resources.RateTable
 					// for a Simple rate and IsProrateSteps for every other rate type.
 					if (!System.Convert.ToBoolean( inheritFromParent ))
 					{
-						object isProportionateBase = GetControlValueContaining( _PRORATECheckBox );
-						if (isProportionateBase != null)
+						object prorateChecked = GetControlValueContaining( _PRORATECheckBox );
+						if (prorateChecked != null)
 						{
 							if (rateTableDetail.RateType == RateTableRateType.Simple)
 							{
-								rateTableDetail.IsProrateBase = (bool) isProportionateBase;
+								rateTableDetail.IsProrateBase = (bool) prorateChecked;
 							}
 							else
 							{
-								rateTableDetail.IsProrateSteps = (bool) isProportionateBase;
+								rateTableDetail.IsProrateSteps = (bool) prorateChecked;
 							}
 						}
 					}
