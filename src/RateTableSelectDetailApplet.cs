@@ -1240,14 +1240,14 @@ namespace Welririx.Resources.RateTable
         {
             Result loResult = Result.Success;
 
-            SELECTED_NODE_SOURCE lsNodeSource = (SELECTED_NODE_SOURCE)GetStateValue(_SVNodeSource);
+            SELECTED_NODE_SOURCE loNodeSource = (SELECTED_NODE_SOURCE)GetStateValue(_SVNodeSource);
 
             string lsCaption = NullDefault.StringDefault;
             lsCaption = ServerApplication.Strings.LoadLocalString("AddMeterSize", this);
             // The localized caption is a format string. Its first placeholder takes the root
             // display name.
             if (lsCaption != NullDefault.StringDefault)
-                lsCaption = string.Format(lsCaption, lsNodeSource.DisplayName);
+                lsCaption = string.Format(lsCaption, loNodeSource.DisplayName);
 
             loResult += OpenModalWindow(PagePath + "/" + _AddNewMeterSizePage, 
                                         336, 336, lsCaption);
@@ -1423,14 +1423,14 @@ namespace Welririx.Resources.RateTable
 
             if (lo_rateTableDetail != null)
             {
-                IRateTableDetail lbRateTableDetail = (IRateTableDetail)ServerApplication.NewComponent(_RATETABLEDETAILMoniker, CurrentUser);
+                IRateTableDetail loBranchRateTableDetail = (IRateTableDetail)ServerApplication.NewComponent(_RATETABLEDETAILMoniker, CurrentUser);
 
-                if (lbRateTableDetail != null)
+                if (loBranchRateTableDetail != null)
                 {
                     // Loads the branch node first, and the filters and list are read only if that
                     // load succeeds.
-                    lbRateTableDetail.RateTableDetailKey = lo_rateTableDetail.Branch.RateTableDetailKey;
-                    lo_result += lbRateTableDetail.LoadByKey();
+                    loBranchRateTableDetail.RateTableDetailKey = lo_rateTableDetail.Branch.RateTableDetailKey;
+                    lo_result += loBranchRateTableDetail.LoadByKey();
 
                     bool lbShowExpired = NullDefault.BoolDefault;
                     bool lbShowFuture = NullDefault.BoolDefault;
