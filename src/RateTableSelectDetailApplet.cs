@@ -170,8 +170,8 @@ namespace Welririx.Resources.RateTable
                             // Only the first loaded detail decides the root source. GetNodeSource
                             // treats all rows of this load as sharing one node source, so the
                             // others are not checked.
-                            IRateTableDetail lo_rateTableDetail1 = (IRateTableDetail)lo_rateTableDetails[0];
-                            lo_result += ValidatesNodeSource(lo_rateTableDetail1.RateTableSetup.RateCode.CodeType, lo_rateTableDetail1, ref lo_rootNodeSource, ref lo_rateTableDetails);
+                            IRateTableDetail lo_firstRateTableDetail = (IRateTableDetail)lo_rateTableDetails[0];
+                            lo_result += ValidatesNodeSource(lo_firstRateTableDetail.RateTableSetup.RateCode.CodeType, lo_firstRateTableDetail, ref lo_rootNodeSource, ref lo_rateTableDetails);
                             //add the root node name,type and data vlaue to session
                             if (lo_result.IsSuccess)
                             {
@@ -547,13 +547,13 @@ namespace Welririx.Resources.RateTable
                     RateCodeType lo_enum_rateCodeType = ((IRateTableDetail)p_rateTableDetails[0]).RateTableSetup.RateCode.CodeType;
                     if (lo_result.IsSuccess)
                     {
-                        foreach (IRateTableDetail lo_rateTableDetail1 in p_rateTableDetails)
+                        foreach (IRateTableDetail lo_childRateTableDetail in p_rateTableDetails)
                         {
                             // Hashtable.Add throws on a duplicate key, so the Contains check keeps
                             // repeated child node names from stopping the load.
-                            if (!p_alreadyAddedNodes.Contains(lo_rateTableDetail1.NodeName))
+                            if (!p_alreadyAddedNodes.Contains(lo_childRateTableDetail.NodeName))
                             {
-                                p_alreadyAddedNodes.Add(lo_rateTableDetail1.NodeName, NullDefault.StringDefault);      
+                                p_alreadyAddedNodes.Add(lo_childRateTableDetail.NodeName, NullDefault.StringDefault);      
                             }
 
                             // Both fields start at their defaults, so only the first row is
@@ -561,9 +561,9 @@ namespace Welririx.Resources.RateTable
                             if ((strNodeSource == NullDefault.StringDefault) &&
                                 (enumRateType == RateTableRateType.InvalidType))
                             {
-                                strNodeSource = lo_rateTableDetail1.NodeSource;
-                                enumRateType = lo_rateTableDetail1.RateType;
-                                strMoniker = lo_rateTableDetail1.Moniker;
+                                strNodeSource = lo_childRateTableDetail.NodeSource;
+                                enumRateType = lo_childRateTableDetail.RateType;
+                                strMoniker = lo_childRateTableDetail.Moniker;
                             }
                         }
                         // If the first row's NodeSource equals the default string, this fails even
@@ -654,16 +654,16 @@ namespace Welririx.Resources.RateTable
                 lo_rateTableDetails.AutoPage = false;
                 if (lo_result.IsSuccess)
                 {
-                    IRateTableDetail lo_rateTableDetail1;
+                    IRateTableDetail lo_nodeRateTableDetail;
                     foreach (System.Data.DataRow row in p_commonSources.Rows)
                     {
-                        lo_rateTableDetail1 = ServerApplication.NewComponent(_RATETABLEDETAILMoniker, CurrentUser) as IRateTableDetail;
-                        if (lo_rateTableDetail1 != null)
+                        lo_nodeRateTableDetail = ServerApplication.NewComponent(_RATETABLEDETAILMoniker, CurrentUser) as IRateTableDetail;
+                        if (lo_nodeRateTableDetail != null)
                         {
-                            lo_rateTableDetail1.NodeName = Converter.CastToString(row["gcNodeName"]);
+                            lo_nodeRateTableDetail.NodeName = Converter.CastToString(row["gcNodeName"]);
                             // Every row takes the parent's rate type, not the value in the table's
                             // rate type column. Both hold the same value at build time.
-                            lo_rateTableDetail1.RateType = lo_rateTableDetail.RateType;
+                            lo_nodeRateTableDetail.RateType = lo_rateTableDetail.RateType;
                         }
                         else
                         {
@@ -672,7 +672,7 @@ namespace Welririx.Resources.RateTable
                         }
                         // Stops before Add, so a null component never enters the collection.
                         if (!lo_result.IsSuccess) break;
-                        lo_result += lo_rateTableDetails.Add(lo_rateTableDetail1);
+                        lo_result += lo_rateTableDetails.Add(lo_nodeRateTableDetail);
                     }
                 }
             }
@@ -1041,13 +1041,13 @@ namespace Welririx.Resources.RateTable
             //load RateTableDetail component for common load to get specs about edit and delete and select
             if (lo_rateTableDetail != null)
             {
-                IRateTableDetail lo_rateTableDetail1 = NewComponent(_RATETABLEDETAILMoniker, this.CurrentUser.UserInfo) as IRateTableDetail;
-                if (lo_rateTableDetail1 != null)
+                IRateTableDetail lo_branchRateTableDetail = NewComponent(_RATETABLEDETAILMoniker, this.CurrentUser.UserInfo) as IRateTableDetail;
+                if (lo_branchRateTableDetail != null)
                 {
                     // Loads the branch node only to confirm it exists. A failed load opens no
                     // window and returns the error.
-                    lo_rateTableDetail1.RateTableDetailKey = lo_rateTableDetail.Branch.RateTableDetailKey;
-                    lo_result += lo_rateTableDetail1.LoadByKey();
+                    lo_branchRateTableDetail.RateTableDetailKey = lo_rateTableDetail.Branch.RateTableDetailKey;
+                    lo_result += lo_branchRateTableDetail.LoadByKey();
                     if (lo_result.IsSuccess)
                     {
                         // Meter size gets its own page only under the Billing license. The flag
