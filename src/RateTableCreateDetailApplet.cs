@@ -1763,11 +1763,11 @@ namespace Welririx.Resources.RateTable
 				if (effectiveToDate != null)
 				{
 					DateTime confToEffDate = NullDefault.DateTimeDefault;
-					string effecDate = Converter.CastToString(effectiveToDate);
+					string effecToDate = Converter.CastToString(effectiveToDate);
 					
-					if ( effecDate.Length > 0 )
+					if ( effecToDate.Length > 0 )
 					{
-						res += ConvertMonthDayTextToDate( ref appletUtilities, effecDate, out confToEffDate);
+						res += ConvertMonthDayTextToDate( ref appletUtilities, effecToDate, out confToEffDate);
 					}
 					if ( res.IsSuccess )
 					{
