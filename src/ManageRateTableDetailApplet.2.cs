@@ -44,16 +44,16 @@ namespace Welririx.Resources.RateTable
                 r += TreeNodeGetSelected();
                 if (r.IsSuccess)
                     {
-                    RateTableKeys al;
-                    al = default(RateTableKeys);
-                    r += TreeNodeParse(out al);
+                    RateTableKeys rtkeys;
+                    rtkeys = default(RateTableKeys);
+                    r += TreeNodeParse(out rtkeys);
                     if (r.IsSuccess)
                         {
                         IRateTableDetail rtdComp;
                         rtdComp = NewComponent(_RATETABLEDETAILMoniker, CurrentUser) as IRateTableDetail;
                         if (rtdComp != null)
                             {
-                            rtdComp.RateTableSetup.RateTableSetupKey = al.NODEKey;
+                            rtdComp.RateTableSetup.RateTableSetupKey = rtkeys.NODEKey;
                             r += rtdComp.RateTableSetup.LoadByKey();
                             if (r.IsSuccess)
                                 {
@@ -175,9 +175,9 @@ namespace Welririx.Resources.RateTable
             r += TreeNodeGetSelected();
             if (r.IsSuccess)
                 {
-                RateTableKeys al;
-                al = default(RateTableKeys);
-                r += TreeNodeParse(out al);
+                RateTableKeys rtkeys;
+                rtkeys = default(RateTableKeys);
+                r += TreeNodeParse(out rtkeys);
                 if (r.IsSuccess)
                     {
 
@@ -189,7 +189,7 @@ namespace Welririx.Resources.RateTable
                         // The mode is saved before loading so that DefaultSaveRule later takes the
                         // detail branch.
                         SaveStateValue(_SVActiveContextMenuMode, RateTableMode.MODIFYDETAIL);
-                        compRTD.RateTableDetailKey = al.NODEKey;
+                        compRTD.RateTableDetailKey = rtkeys.NODEKey;
                         r += LoadRateTableDetails(compRTD);
                         }
                     else
@@ -261,14 +261,14 @@ namespace Welririx.Resources.RateTable
                 && 0 < p_parameters.Length
                 && (Converter.CastToString(p_parameters[0])).Equals("Yes"))
                 {
-                RateTableKeys al;
-                al = default(RateTableKeys);
-                r += TreeNodeParse(out al);
+                RateTableKeys rtkeys;
+                rtkeys = default(RateTableKeys);
+                r += TreeNodeParse(out rtkeys);
                 if (r.IsSuccess)
                     {
                     //Create and populate a new RateTableDetail object               
                     IRateTableDetail rtdComp = NewComponent(_RATETABLEDETAILMoniker, CurrentUser) as IRateTableDetail;
-                    rtdComp.RateTableDetailKey = al.NODEKey;
+                    rtdComp.RateTableDetailKey = rtkeys.NODEKey;
                     r += rtdComp.LoadByKey();
                     // A successful load can still return no row, so IsNoDataFound is checked too;
                     // either failure is reported as error 2.
@@ -383,8 +383,8 @@ namespace Welririx.Resources.RateTable
 
             if (r.IsSuccess)
                 {
-                RateTableKeys alNODEKeys;
-                r += TreeNodeParse(out alNODEKeys);
+                RateTableKeys rtkeys;
+                r += TreeNodeParse(out rtkeys);
 
                 if (r.IsSuccess)
                     {
@@ -392,7 +392,7 @@ namespace Welririx.Resources.RateTable
                     // node against the detail moniker, and the method signature follows the same
                     // split.
                     string _methodmoniker = CurrentGroupName == GroupName.Table ? _RATETABLESETUPMoniker : _RATETABLEDETAILMoniker;
-                    string _methodsig = GetMethodSigBasedOnRoot(alNODEKeys.NODERoot, CurrentGroupName == GroupName.Table);
+                    string _methodsig = GetMethodSigBasedOnRoot(rtkeys.NODERoot, CurrentGroupName == GroupName.Table);
 
                     r += CallChildApplet(_RATETABLEDETAILFORMULAPOPUPApplet, new EventDelegate(OnRateCodeFormulaPopupClose),
                         _methodmoniker, _methodsig, ServerApplication.Strings.LoadLocalString("FormulaPopup", this), 0, 0, 0);
@@ -491,14 +491,14 @@ namespace Welririx.Resources.RateTable
             r += TreeNodeGetSelected();
             if (r.IsSuccess)
                 {
-                RateTableKeys al;
-                al = default(RateTableKeys);
-                r += TreeNodeParse(out al);
+                RateTableKeys rtkeys;
+                rtkeys = default(RateTableKeys);
+                r += TreeNodeParse(out rtkeys);
 
                 if (r.IsSuccess)
                     {
                     IRateTableDetail rtdColl = (IRateTableDetail)CompList.GetByID(_RATETABLEDETAIL);
-                    rtdColl.RateTableDetailKey = al.NODEKey;
+                    rtdColl.RateTableDetailKey = rtkeys.NODEKey;
                     r += rtdColl.LoadByKey();
                     if (r.IsSuccess && !r.IsNoDataFound)
                         {
@@ -508,7 +508,7 @@ namespace Welririx.Resources.RateTable
                         if (rtdColl.RangeValue == true)
                             {
                             IRateTableDetail rtdCollTemp = ServerApplication.NewComponent<IRateTableDetail>();
-                            rtdCollTemp.RateTableDetailKey = al.NODEKey;
+                            rtdCollTemp.RateTableDetailKey = rtkeys.NODEKey;
                             r += rtdCollTemp.LoadByKey();
 
                             if (r.IsSuccess)
@@ -533,7 +533,7 @@ namespace Welririx.Resources.RateTable
                                 {
                                 // Open up the Clone Popup Applet
                                 r += CallChildApplet(_RATETABLEDETAILCLONEApplet,
-                                                         new EventDelegate(OnCloneRateTableDetailPopupClose), al.NODEKey);
+                                                         new EventDelegate(OnCloneRateTableDetailPopupClose), rtkeys.NODEKey);
                                 }
                             else
                                 {
@@ -664,9 +664,9 @@ namespace Welririx.Resources.RateTable
             {
             Result r = Result.Success;
 
-            RateTableKeys alNODEKeys;
-            alNODEKeys = default(RateTableKeys);
-            r += TreeNodeParse(out alNODEKeys);
+            RateTableKeys rtkeys;
+            rtkeys = default(RateTableKeys);
+            r += TreeNodeParse(out rtkeys);
             if (r.IsSuccess)
                 {
                 IRateTableDetail detail = (IRateTableDetail)CompList.GetByID(_RATETABLEDETAIL);
@@ -676,7 +676,7 @@ namespace Welririx.Resources.RateTable
                     // A blank or all-space name clears the formula instead of validating it.
                     if (detail.Formula.HandlerDisplayName.Trim().Length > 0)
                         {
-                        string _methodsig = GetMethodSigBasedOnRoot(alNODEKeys.NODERoot, CurrentGroupName == GroupName.Table);
+                        string _methodsig = GetMethodSigBasedOnRoot(rtkeys.NODERoot, CurrentGroupName == GroupName.Table);
 
                         int intFormulaKey = NullDefault.IntDefault;
                         string strHandlerName = NullDefault.StringDefault;
@@ -847,15 +847,15 @@ namespace Welririx.Resources.RateTable
                 {
                 IComponent component = null;
 
-                RateTableKeys al;
-                al = default(RateTableKeys);
-                r += TreeNodeParse(out al);
+                RateTableKeys rtkeys;
+                rtkeys = default(RateTableKeys);
+                r += TreeNodeParse(out rtkeys);
 
                 if (r.IsSuccess)
                     {
                     // NODEGroup must match a GroupName member name, because Enum.Parse throws on
                     // any other text.
-                    switch ((GroupName)Enum.Parse(typeof(GroupName), al.NODEGroup))
+                    switch ((GroupName)Enum.Parse(typeof(GroupName), rtkeys.NODEGroup))
                         {
                         case GroupName.Category:
                             component = CompList.GetByID(_RATECODECATEGORY);
@@ -876,7 +876,7 @@ namespace Welririx.Resources.RateTable
                 // ShowWarningMessage; otherwise the node is selected straight away.
                 if (component != null)
                     {
-                    r += ShowWarningMessage(component, al.NODEGroup);
+                    r += ShowWarningMessage(component, rtkeys.NODEGroup);
                     }
                 else
                     {
@@ -943,9 +943,9 @@ namespace Welririx.Resources.RateTable
                 else
                     {
                     // store node type
-                    RateTableKeys al;
-                    al = default(RateTableKeys);
-                    r += TreeNodeParse(out al);
+                    RateTableKeys rtkeys;
+                    rtkeys = default(RateTableKeys);
+                    r += TreeNodeParse(out rtkeys);
                     if (r.IsSuccess)
                         {
                         object stateValue = GetStateValue(_SVActiveContextMenuMode);
@@ -955,7 +955,7 @@ namespace Welririx.Resources.RateTable
                             {
                             #endregion [Section 2:Preliminary check for Exceptional Conditions]
 
-                            switch ((GroupName)Enum.Parse(typeof(GroupName), al.NODEGroup))
+                            switch ((GroupName)Enum.Parse(typeof(GroupName), rtkeys.NODEGroup))
                                 {
                                 // Under Root, CREATECATEGORY makes a category and any other mode
                                 // makes a rate code.
@@ -965,12 +965,12 @@ namespace Welririx.Resources.RateTable
                                     if (Converter.CastToString(stateValue) == Converter.CastToString(RateTableMode.CREATECATEGORY))
                                         {
                                         groupName = _RATECODECATEGORYGroupArea;
-                                        r += CreateRateCodeCategory(al.NODEKey, al.NODERoot, out IsFormSubmitted);
+                                        r += CreateRateCodeCategory(rtkeys.NODEKey, rtkeys.NODERoot, out IsFormSubmitted);
                                         }
                                     else
                                         {
                                         groupName = _RATECODEDETAILGroupArea;
-                                        r += CreateRateCode(al.NODERoot, al.NODEKey, out IsFormSubmitted);
+                                        r += CreateRateCode(rtkeys.NODERoot, rtkeys.NODEKey, out IsFormSubmitted);
                                         }
                                     break;
 
@@ -985,12 +985,12 @@ namespace Welririx.Resources.RateTable
                                     else if (Converter.CastToString(stateValue) == Converter.CastToString(RateTableMode.CREATECATEGORY))
                                         {
                                         groupName = _RATECODECATEGORYGroupArea;
-                                        r += CreateRateCodeCategory(al.NODEKey, al.NODERoot, out IsFormSubmitted);
+                                        r += CreateRateCodeCategory(rtkeys.NODEKey, rtkeys.NODERoot, out IsFormSubmitted);
                                         }
                                     else
                                         {
                                         groupName = _RATECODEDETAILGroupArea;
-                                        r += CreateRateCode(al.NODERoot, al.NODEKey, out IsFormSubmitted);
+                                        r += CreateRateCode(rtkeys.NODERoot, rtkeys.NODEKey, out IsFormSubmitted);
                                         }
 
                                     break;
@@ -1006,7 +1006,7 @@ namespace Welririx.Resources.RateTable
                                     else
                                         {
                                         groupName = _RATETABLESETUPDETAILGroupArea;
-                                        r += CreateRateTableSetup(al.NODERoot, out IsFormSubmitted);
+                                        r += CreateRateTableSetup(rtkeys.NODERoot, out IsFormSubmitted);
                                         }
                                     break;
 
@@ -1117,14 +1117,14 @@ namespace Welririx.Resources.RateTable
 
             if (r.IsSuccess)
                 {
-                RateTableKeys al;
-                al = default(RateTableKeys);
-                r += TreeNodeParse(out al);
+                RateTableKeys rtkeys;
+                rtkeys = default(RateTableKeys);
+                r += TreeNodeParse(out rtkeys);
                 if (r.IsSuccess)
                     {
                     // Root has no case here; it swaps no page but still changes the button state
                     // below.
-                    GroupName eNode = (GroupName)Enum.Parse(typeof(GroupName), al.NODEGroup);
+                    GroupName eNode = (GroupName)Enum.Parse(typeof(GroupName), rtkeys.NODEGroup);
                     switch (eNode)
                         {
                         case GroupName.Category:

@@ -349,32 +349,32 @@ namespace Welririx.Resources.RateTable
 		private Welririx.Core.Result LoadChildrenForNode()
 		{
 			Welririx.Core.Result result = Welririx.Core.Result.Success;
-			RateTableKeys nodeArray = new RateTableKeys();
+			RateTableKeys rtkeys = new RateTableKeys();
 
-			result += this.TreeNodeParse(out nodeArray);
+			result += this.TreeNodeParse(out rtkeys);
 			if (result.IsSuccess)
 			{
 				// Enum.Parse throws if the parsed group text is not a GroupName name; unknown but
 				// valid groups fall to the detail loader.
-				switch ((GroupName)System.Enum.Parse(typeof(GroupName), nodeArray.NODEGroup))
+				switch ((GroupName)System.Enum.Parse(typeof(GroupName), rtkeys.NODEGroup))
 				{
 					// A root node reuses the category loader with its own key 1, so root and
 					// category children are loaded in the same way.
 					case GroupName.Root:
-						result += this.LoadChildForRateCodeCategory(nodeArray.NODEKey, nodeArray.NODERoot);
+						result += this.LoadChildForRateCodeCategory(rtkeys.NODEKey, rtkeys.NODERoot);
 						break;
 					case GroupName.Category:
-						result += this.LoadChildForRateCodeCategory(nodeArray.NODEKey, nodeArray.NODERoot);
+						result += this.LoadChildForRateCodeCategory(rtkeys.NODEKey, rtkeys.NODERoot);
 						break;
 					case GroupName.Code:
-						result += this.LoadChildForRateCode(nodeArray.NODEKey);
+						result += this.LoadChildForRateCode(rtkeys.NODEKey);
 						break;
 					case GroupName.Table:
-						result += this.LoadChildForRateTableSetup(nodeArray.NODEKey);
+						result += this.LoadChildForRateTableSetup(rtkeys.NODEKey);
 						break;
 					case GroupName.Detail:
 					default:
-						result += this.LoadChildForRateTableDetail(nodeArray.NODEKey);
+						result += this.LoadChildForRateTableDetail(rtkeys.NODEKey);
 						break;
 				}
 			}
