@@ -667,7 +667,7 @@ namespace Welririx.Resources.RateTable
 						if (result.IsSuccess && !result.IsNoDataFound)
 						{							
 							// checks to see if any Rate Table Setup relation to the Rate Code exist
-							bool rcAssociated = NullDefault.BoolDefault;
+							bool isSafeToRemove = NullDefault.BoolDefault;
 
 							if (rtc.RateTableSetups.Count > 0)
 								result += DisplayMessage("CHILDExists", NullDefault.StringDefault);
@@ -675,12 +675,12 @@ namespace Welririx.Resources.RateTable
 							{
 								// This second check runs only after the rate code is known to have
 								// no rate table setups under it.
-								result += CheckRateCodeAssociation(rtc.RateCodeKey, out rcAssociated);
+								result += CheckRateCodeAssociation(rtc.RateCodeKey, out isSafeToRemove);
 							}
 
 							// This flag is the only gate for RemoveRateCodeNode. Results from
 							// DisplayMessage or CheckRateCodeAssociation do not decide it.
-							if (rcAssociated)
+							if (isSafeToRemove)
 							{
 								result += RemoveRateCodeNode(rtc);
 								if (result.IsSuccess)
