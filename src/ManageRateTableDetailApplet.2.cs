@@ -497,39 +497,39 @@ namespace Welririx.Resources.RateTable
 
                 if (r.IsSuccess)
                     {
-                    IRateTableDetail rtdColl = (IRateTableDetail)CompList.GetByID(_RATETABLEDETAIL);
-                    rtdColl.RateTableDetailKey = rtkeys.NODEKey;
-                    r += rtdColl.LoadByKey();
+                    IRateTableDetail rtdComp = (IRateTableDetail)CompList.GetByID(_RATETABLEDETAIL);
+                    rtdComp.RateTableDetailKey = rtkeys.NODEKey;
+                    r += rtdComp.LoadByKey();
                     if (r.IsSuccess && !r.IsNoDataFound)
                         {
                         // Range-valued details are cloned directly, with no popup, from a separate
                         // instance loaded by the same key, so the CompList component stays as it
                         // was loaded.
-                        if (rtdColl.RangeValue == true)
+                        if (rtdComp.RangeValue == true)
                             {
-                            IRateTableDetail rtdCollTemp = ServerApplication.NewComponent<IRateTableDetail>();
-                            rtdCollTemp.RateTableDetailKey = rtkeys.NODEKey;
-                            r += rtdCollTemp.LoadByKey();
+                            IRateTableDetail rtdToClone = ServerApplication.NewComponent<IRateTableDetail>();
+                            rtdToClone.RateTableDetailKey = rtkeys.NODEKey;
+                            r += rtdToClone.LoadByKey();
 
                             if (r.IsSuccess)
                                 {
-                                r += CloneRateTableDetail(rtdCollTemp);
+                                r += CloneRateTableDetail(rtdToClone);
                                 }
                             }
                         else
                             {
                             // Determine if the Rate Table Detail has a NULL Default value
-                            bool drcState = true;
+                            bool canClone = true;
                             // A default node with no range value is never cloned, and the user
                             // gets the DONTCLONEDEFAULT message.
-                            if ((rtdColl.NodeName == RateTableSetupDefaultNode.NodeName) && (rtdColl.RangeValue == false))
+                            if ((rtdComp.NodeName == RateTableSetupDefaultNode.NodeName) && (rtdComp.RangeValue == false))
                                 {
                                 //The Rate Table Detail has a NULL Default value
                                 // Disable the Clone Context Menu
-                                drcState = false;
+                                canClone = false;
                                 }
 
-                            if (drcState == true)
+                            if (canClone == true)
                                 {
                                 // Open up the Clone Popup Applet
                                 r += CallChildApplet(_RATETABLEDETAILCLONEApplet,
@@ -680,14 +680,14 @@ namespace Welririx.Resources.RateTable
 
                         int intFormulaKey = NullDefault.IntDefault;
                         string strHandlerName = NullDefault.StringDefault;
-                        AppletUtilities _applestupuities = new AppletUtilities();
+                        AppletUtilities _appletUtilities = new AppletUtilities();
 
                         // The moniker follows the current group, but the result is always written
                         // to the detail component below.
                         if (CurrentGroupName == GroupName.Table)
-                            r += _applestupuities.ValidateFormula(CurrentUser, _RATETABLESETUPMoniker, _methodsig, detail.Formula.HandlerDisplayName, out intFormulaKey, out strHandlerName);
+                            r += _appletUtilities.ValidateFormula(CurrentUser, _RATETABLESETUPMoniker, _methodsig, detail.Formula.HandlerDisplayName, out intFormulaKey, out strHandlerName);
                         else
-                            r += _applestupuities.ValidateFormula(CurrentUser, _RATETABLEDETAILMoniker, _methodsig, detail.Formula.HandlerDisplayName, out intFormulaKey, out strHandlerName);
+                            r += _appletUtilities.ValidateFormula(CurrentUser, _RATETABLEDETAILMoniker, _methodsig, detail.Formula.HandlerDisplayName, out intFormulaKey, out strHandlerName);
 
 
                         if (r.IsSuccess)
