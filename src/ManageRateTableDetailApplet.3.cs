@@ -802,10 +802,10 @@ namespace Welririx.Resources.RateTable
 
 			// A missing mode value means state was lost and is treated as an error rather than as
 			// NONE.
-			object isContextMenuClicked = this.GetStateValue(_SVActiveContextMenuMode);
-			if (isContextMenuClicked != null)
+			object contextMenuMode = this.GetStateValue(_SVActiveContextMenuMode);
+			if (contextMenuMode != null)
 			{
-				if (Welririx.Core.Converter.CastToString(isContextMenuClicked) != Welririx.Core.Converter.CastToString(RateTableMode.NONE))
+				if (Welririx.Core.Converter.CastToString(contextMenuMode) != Welririx.Core.Converter.CastToString(RateTableMode.NONE))
 				{
 					// For details, the recurring date check must run before IsDirty so edited
 					// recurring dates count as changes.
@@ -822,12 +822,12 @@ namespace Welririx.Resources.RateTable
 				{
 					// The prompt appears only while an edit mode is active and the component is
 					// dirty; in any other case the node changes at once.
-					if (Welririx.Core.Converter.CastToString(isContextMenuClicked) != Welririx.Core.Converter.CastToString(RateTableMode.NONE) && isDirty.Equals(true))
+					if (Welririx.Core.Converter.CastToString(contextMenuMode) != Welririx.Core.Converter.CastToString(RateTableMode.NONE) && isDirty.Equals(true))
 					{
-						string messageBoxTitle = base.LoadLocalString("WARNING", typeof(ManageRateTableDetailApplet));
+						string warningMessage = base.LoadLocalString("WARNING", typeof(ManageRateTableDetailApplet));
 						// The answer is handled later by OnChangeNodeWithoutSave, so the selection
 						// change is deferred until the user replies.
-						result += this.OpenMessageBox(messageBoxTitle, Welririx.UI.Web.Controls.CmdShowMessageBox.MessageBoxType.YesNoCancel, this.OnChangeNodeWithoutSave, Welririx.UI.Web.Controls.CmdShowMessageBox.MessageBoxButton.Yes);
+						result += this.OpenMessageBox(warningMessage, Welririx.UI.Web.Controls.CmdShowMessageBox.MessageBoxType.YesNoCancel, this.OnChangeNodeWithoutSave, Welririx.UI.Web.Controls.CmdShowMessageBox.MessageBoxButton.Yes);
 					}
 					else
 					{
