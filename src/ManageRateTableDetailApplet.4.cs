@@ -231,18 +231,18 @@ namespace Welririx.Resources.RateTable
 			DropDownBox ddbParentCategory = FindControl(_PARENTCATEGORYDropDown) as DropDownBox;
 			if (ddbParentCategory != null)
 			{
-				IRateCodeCategoryCollection _RateCodeCateogoryCO = NewComponent(_RATECODECATEGORYSMoniker, this.CurrentUser) as IRateCodeCategoryCollection;
-				if (_RateCodeCateogoryCO != null)
+				IRateCodeCategoryCollection _RateCodeCategoryCollectionCO = NewComponent(_RATECODECATEGORYSMoniker, this.CurrentUser) as IRateCodeCategoryCollection;
+				if (_RateCodeCategoryCollectionCO != null)
 				{
 					// Only categories of the rate code's CodeType are offered as parents.
-					result += _RateCodeCateogoryCO.LoadRateCodeCategories (p_rateCode.CodeType);
+					result += _RateCodeCategoryCollectionCO.LoadRateCodeCategories (p_rateCode.CodeType);
 					if (result.IsSuccess == true)
 					{
 						// An empty collection leaves the drop down with no items, and this still
 						// counts as success.
-						if(_RateCodeCateogoryCO.Count > 0)
+						if(_RateCodeCategoryCollectionCO.Count > 0)
 						{
-							foreach (IRateCodeCategory category in _RateCodeCateogoryCO)
+							foreach (IRateCodeCategory category in _RateCodeCategoryCollectionCO)
 							{
 								ddbParentCategory.Items.Add (new DropDownItem(category.CategoryName, category.RateCodeCategoryKey.ToString(), NullDefault.StringDefault));
                                 // The current parent category is selected when its key is in the
@@ -575,16 +575,16 @@ namespace Welririx.Resources.RateTable
 		{
 			Result result = Result.Success;
 
-			TreeNodeWeb tree = new TreeNodeWeb(p_childNodeID, p_childNodeName);
-			if (tree != null)
+			TreeNodeWeb treeNode = new TreeNodeWeb(p_childNodeID, p_childNodeName);
+			if (treeNode != null)
 			{
 				//Set extra properties
-                tree.MightHaveChildren = p_hasChildren;
+                treeNode.MightHaveChildren = p_hasChildren;
 				// MightHaveChildren lets the tree show the node as expandable before its children
 				// are loaded.
-				tree.IconUrl = p_imagePath;								
+				treeNode.IconUrl = p_imagePath;								
 				//Add command to page collection
-				result += Page.AddCommand(new CmdAddTreeNode(_TREEControl, p_parentNodeID, tree));
+				result += Page.AddCommand(new CmdAddTreeNode(_TREEControl, p_parentNodeID, treeNode));
 			}
 			else
 			{
@@ -621,11 +621,11 @@ namespace Welririx.Resources.RateTable
 		private Result TreeNodeGetSelected()
 		{
 			Result result = Result.Success;
-			TreeSelectionState tsColl = (TreeSelectionState)GetControlValue(_TREEControl);
-			if (tsColl != null)
+			TreeSelectionState treeState = (TreeSelectionState)GetControlValue(_TREEControl);
+			if (treeState != null)
 			{
 				_selectedNodeID = NullDefault.StringDefault;
-				_selectedNodeID = tsColl.ActionNodeId;
+				_selectedNodeID = treeState.ActionNodeId;
 				// The node ID is saved to state so that TreeNodeParse and later requests can read
 				// it.
 				SaveStateValue(_SVSelectedNodeID, _selectedNodeID);
