@@ -268,7 +268,7 @@ namespace Welririx.Resources.RateTable
 			bool hasChildren = Welririx.Core.Business.NullDefault.BoolDefault;
 			// Node IDs follow "Type_Group_Key"; the root uses key 1, e.g. "CASE_Root_1", which
 			// TreeNodeParse later splits back into type, group and key.
-			string rootNodeID = p_nodeID + "_" + GroupName.Root.ToString() + "_" + 1;
+			string rootNodeID = p_nodeID + "_" + GroupName.Root.ToString() + "_" + _ROOTNODEKey;
 
 			// p_nodeID must be the enum name itself, since it is parsed back to RateCodeType;
 			// Enum.Parse throws on any other text.
@@ -467,7 +467,7 @@ namespace Welririx.Resources.RateTable
 			{
 				// Branch key 1 selects the top-level details of the setup, matching the root key
 				// used elsewhere.
-				result += loadDetailCollection.LoadParentRateTableDetails(p_rateTableSetupKey, 1);
+				result += loadDetailCollection.LoadParentRateTableDetails(p_rateTableSetupKey, _ROOTNODEKey);
 				if (result.IsSuccess)
 				{
 					if (loadDetailCollection.Count > 0)
@@ -558,7 +558,7 @@ namespace Welririx.Resources.RateTable
 				string currentNodeSource = Welririx.Core.Business.NullDefault.StringDefault;
 				// Node source is taken from the first top-level detail; with no details it stays
 				// the default string.
-				result += this.GetRateTableDetailNodeSource(p_rateTableSetup.RateTableSetupKey, 1, out currentNodeSource);
+				result += this.GetRateTableDetailNodeSource(p_rateTableSetup.RateTableSetupKey, _ROOTNODEKey, out currentNodeSource);
 				if (result.IsSuccess)
 				{
 					result += ContextMenuAddRateTableSetup(setupNodeID, p_rateTableSetup.RateCode.RateCode, currentNodeSource);
