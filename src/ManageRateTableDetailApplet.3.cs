@@ -623,11 +623,11 @@ namespace Welririx.Resources.RateTable
 
 			if (sourceElements > 1)
 			{
-				p_displaySource = splitNodeSource[sourceElements - 2].ToString() + " " + splitNodeSource[sourceElements - 1].ToString();
+				p_displaySource = splitNodeSource[sourceElements - 2] + " " + splitNodeSource[sourceElements - 1];
 			}
 			else
 			{
-				p_displaySource = splitNodeSource[sourceElements - 1].ToString();
+				p_displaySource = splitNodeSource[sourceElements - 1];
 			}
 			return result;
 		}

@@ -657,8 +657,8 @@ namespace Welririx.Resources.RateTable
 					// With fewer than three parts the indexing throws, and the catch turns that
 					// into a failure result. Parts after the third are ignored.
 					string[] strArry = _selectedNodeID.Split(new char[1]{'_'});
-					p_rateTableKeys.NODERoot = strArry[0].ToString();
-					p_rateTableKeys.NODEGroup = strArry[1].ToString();
+					p_rateTableKeys.NODERoot = strArry[0];
+					p_rateTableKeys.NODEGroup = strArry[1];
 					p_rateTableKeys.NODEKey = Converter.CastToInt(strArry[2]);
 				}
 				else
