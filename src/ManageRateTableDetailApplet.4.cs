@@ -349,11 +349,10 @@ namespace Welririx.Resources.RateTable
             IRateTableDetailCollection collection = CompList.GetByID(_RATETABLEDETAILS) as IRateTableDetailCollection;
             if (collection != null)
             {
-                int rateTableSetupKey = p_rateTableDetail.RateTableSetup.RateTableSetupKey;
                 // This fills the shared RateTableDetailCollection for this setup and branch, using
                 // the default node name. SelectDetailStructureData only reads that loaded
                 // collection, so the order of these two steps matters.
-                result += FetchColumnData(rateTableSetupKey, p_rateTableDetail.Branch.RateTableDetailKey, RateTableSetupDefaultNode.NodeName);
+                result += FetchColumnData(p_rateTableDetail.RateTableSetup.RateTableSetupKey, p_rateTableDetail.Branch.RateTableDetailKey, RateTableSetupDefaultNode.NodeName);
                 if (result.IsSuccess == true)
                 {
                     DataTable dt = new DataTable();
