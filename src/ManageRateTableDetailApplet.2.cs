@@ -563,7 +563,7 @@ namespace Welririx.Resources.RateTable
         public Result OnCloneRateTableDetailPopupClose(params object[] p_objParams)
             {
             Result r;
-            r = r = Result.Success;
+            r = Result.Success;
 
             if (p_objParams != null
                 && 0 < p_objParams.Length
