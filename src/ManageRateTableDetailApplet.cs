@@ -339,7 +339,7 @@ namespace Welririx.Resources.RateTable
 				}
 				else
 				{
-					result += new Result(this, 0L, ResultSeverity.Error,
+					result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error,
 					   "Failed to create Rate Code component in OnClickContextMenuAddRateCodeCategory().");
 				}
 			}
@@ -393,13 +393,13 @@ namespace Welririx.Resources.RateTable
 						}
 						else
 						{
-							result += new Result(this, 2L, ResultSeverity.Error,
+							result += new Result(this, ResultCodesApplet.FAILEDLoad, ResultSeverity.Error,
 							   "Failed to load Rate Code object in OnClickContextMenuModifyRateCodeCategory().");
 						}
 					}
 					else
 					{
-						result += new Result(this, 0L, ResultSeverity.Error,
+						result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error,
 						   "Null Rate Code object in OnClickContextMenuModifyRateCodeCategory().");
 					}
 				}
@@ -438,7 +438,7 @@ namespace Welririx.Resources.RateTable
 
 				if (!result.IsSuccess)
 				{
-					result += new Result(this, 4L, ResultSeverity.Error,
+					result += new Result(this, ResultCodesApplet.FAILEDOperation, ResultSeverity.Error,
 						"Unable to open messagebox in OnClickContextMenuRemoveRateCodeCategory().");
 				}
 			}
@@ -491,13 +491,13 @@ namespace Welririx.Resources.RateTable
                        }
 						else
 						{
-							result += new Result(this, 2L, ResultSeverity.Error,
+							result += new Result(this, ResultCodesApplet.FAILEDLoad, ResultSeverity.Error,
 							   "Unable to load RateCodeCategory in OnClickContextMenuRemoveRateCodeCategory().");
 						}
 					}
 					else
 					{
-						result += new Result(this, 0L, ResultSeverity.Error,
+						result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error,
 						   "NULL component RateCodeCategory in OnClickContextMenuRemoveRateCodeCategory().");
 					}
 				}
@@ -538,7 +538,7 @@ namespace Welririx.Resources.RateTable
 				}
 				else
 				{
-					result += new Result(this, 0L, ResultSeverity.Error,
+					result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error,
 					   "Failed to create Rate Code component in OnClickContextMenuAddRateCode().");
 				}
 			}
@@ -587,13 +587,13 @@ namespace Welririx.Resources.RateTable
 						}
 						else
 						{
-							result += new Result(this, 2L, ResultSeverity.Error,
+							result += new Result(this, ResultCodesApplet.FAILEDLoad, ResultSeverity.Error,
 							   "Failed to load Rate Code object in OnClickContextMenuModifyRateCode().");
 						}
 					}
 					else
 					{
-						result += new Result(this, 0L, ResultSeverity.Error,
+						result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error,
 						   "Null Rate Code object in OnClickContextMenuModifyRateCode().");
 					}
 				}
@@ -631,7 +631,7 @@ namespace Welririx.Resources.RateTable
 
 				if (!result.IsSuccess)
 				{
-					result += new Result(this, 4L, ResultSeverity.Error,
+					result += new Result(this, ResultCodesApplet.FAILEDOperation, ResultSeverity.Error,
 						"Unable to open messagebox in OnClickContextMenuRemoveRateCode().");
 				}
 			}
@@ -691,13 +691,13 @@ namespace Welririx.Resources.RateTable
 						}
 						else
 						{
-							result += new Result(this, 2L, ResultSeverity.Error,
+							result += new Result(this, ResultCodesApplet.FAILEDLoad, ResultSeverity.Error,
 							   "Unable to load RateCodeCategory in OnClickContextMenuRemoveRateCodeCategory().");
 						}
 					}
 					else
 					{
-						result += new Result(this, 0L, ResultSeverity.Error,
+						result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error,
 						   "NULL component RateCodeCategory in OnClickContextMenuRemoveRateCodeCategory().");
 					}
 				}
@@ -758,14 +758,14 @@ namespace Welririx.Resources.RateTable
                             }
                             else
 							{
-								result += new Result(this, 2L, ResultSeverity.Error,
+								result += new Result(this, ResultCodesApplet.FAILEDLoad, ResultSeverity.Error,
 								   "Failed to load  Rate Table Setup component in OnClickContextMenuAddRateTable().");
 							}
                          }
                     }
                     else
                     {
-                        result += new Result(this, 0L, ResultSeverity.Error,
+                        result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error,
                            "Failed to create  Rate Table Setup component in OnClickContextMenuAddRateTable().");
                     }
                 }
@@ -812,13 +812,13 @@ namespace Welririx.Resources.RateTable
 						}
 						else
 						{
-							result += new Result(this, 2L, ResultSeverity.Error,
+							result += new Result(this, ResultCodesApplet.FAILEDLoad, ResultSeverity.Error,
 							   "Failed to load  Rate Table Setup component in OnClickContextMenuModifyRateTableSetup().");
 						}
 					}
 					else
 					{
-						result += new Result(this, 4L, ResultSeverity.Error,
+						result += new Result(this, ResultCodesApplet.FAILEDOperation, ResultSeverity.Error,
 							 "Failed to create  Rate Table Setup object in OnClickContextMenuModifyRateTableSetup().");
 					}
 				}
@@ -856,7 +856,7 @@ namespace Welririx.Resources.RateTable
 
 				if (!result.IsSuccess)
 				{
-					result += new Result(this, 4L, ResultSeverity.Error,
+					result += new Result(this, ResultCodesApplet.FAILEDOperation, ResultSeverity.Error,
 						"Unable to open messagebox in OnClickContextMenuRemoveRateCode().");
 				}
 			}
@@ -909,13 +909,13 @@ namespace Welririx.Resources.RateTable
                         }
 						else
 						{
-							result += new Result(this, 2L, ResultSeverity.Error,
+							result += new Result(this, ResultCodesApplet.FAILEDLoad, ResultSeverity.Error,
 							   "Failed to load Rate Table Setup object in OnRateTableSetupRemovePopupClose().");
 						}
 					}
 					else
 					{
-						result += new Result(this, 0L, ResultSeverity.Error,
+						result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error,
 						   "Null Rate Table Setup object in OnRateTableSetupRemovePopupClose().");
 					}
 				}
