@@ -199,7 +199,7 @@ namespace Welririx.Resources.RateTable
                         // Message      : Null Rate Table Detail object in					|
                         //					OnClickContextMenuModify().								\
                         //--------------------------------------------------------------/
-                        r += new Result(this, 0, ResultSeverity.Error, "Null Rate Table Detail object in OnClickContextMenuModify().");
+                        r += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, "Null Rate Table Detail object in OnClickContextMenuModify().");
                         }
                     }
                 }
@@ -237,7 +237,7 @@ namespace Welririx.Resources.RateTable
                 r += OpenMessageBox(strMessage, CmdShowMessageBox.MessageBoxType.Question, new EventDelegate(OnRateTableDetailRemovePopupClose), new CmdShowMessageBox.MessageBoxButton[] { CmdShowMessageBox.MessageBoxButton.YesNo });
                 if (!(r.IsSuccess))
                     {
-                    r += new Result(this, 4, ResultSeverity.Error, "Unable to open messagebox in OnClickContextMenuRemove().");
+                    r += new Result(this, ResultCodesApplet.FAILEDOperation, ResultSeverity.Error, "Unable to open messagebox in OnClickContextMenuRemove().");
                     }
                 }
             return r;
@@ -289,7 +289,7 @@ namespace Welririx.Resources.RateTable
                         // Message      : Failed to load RateTableDetail in 				|
                         //                       OnRateTableDetailRemovePopupClose().	|
                         //--------------------------------------------------------------/
-                        r += new Result(this, 2, ResultSeverity.Error, "Failed to load RateTableDetail in OnRateTableDetailRemovePopupClose().");
+                        r += new Result(this, ResultCodesApplet.FAILEDLoad, ResultSeverity.Error, "Failed to load RateTableDetail in OnRateTableDetailRemovePopupClose().");
                         }
                     }
                 }
@@ -548,7 +548,7 @@ namespace Welririx.Resources.RateTable
                         // Message      : Unable to load RateTableDetail object in 								|
                         //					OnClickContextMenuCloneRateTableDetails().							|
                         //---------------------------------------------------------------------------------------/
-                        r += new Result(this, 2, ResultSeverity.Error, "Unable to load RateTableDetail object in OnClickContextMenuCloneRateTableDetails().");
+                        r += new Result(this, ResultCodesApplet.FAILEDLoad, ResultSeverity.Error, "Unable to load RateTableDetail object in OnClickContextMenuCloneRateTableDetails().");
                         }
                     }
                 }
@@ -628,7 +628,7 @@ namespace Welririx.Resources.RateTable
                 // Error Number   : 0  																																				|
                 // Message  : Null RateTableDetail component OnChangeNumberOfSteps().																				|
                 //--------------------------------------------------------------------------/
-                r += new Result(this, 0, ResultSeverity.Error, "Null RateTableDetail component OnChangeNumberOfSteps().");
+                r += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, "Null RateTableDetail component OnChangeNumberOfSteps().");
                 }
             return r;
             }
@@ -650,7 +650,7 @@ namespace Welririx.Resources.RateTable
                 }
             else
                 {
-                r += new Result(this, 0, ResultSeverity.Error, "Null component Rate Table Detail in OnClickChkRecurring().");
+                r += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, "Null component Rate Table Detail in OnClickChkRecurring().");
                 }
 
             return r;
@@ -723,7 +723,7 @@ namespace Welririx.Resources.RateTable
                     // Message      : Null RATETABLEDETAIL component in CompList					|
                     //					in OnFormulaChange().												|
                     //------------------------------------------------------------------/
-                    r += new Result(this, 0, ResultSeverity.Error, "Null RATETABLEDETAIL component in CompList in OnFormulaChange().");
+                    r += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, "Null RATETABLEDETAIL component in CompList in OnFormulaChange().");
                     }
                 }
             return r;
@@ -937,7 +937,7 @@ namespace Welririx.Resources.RateTable
                     // Message      : Failed to retrieve from session in			    |
                     // DefaultSaveRule().											    |
                     //--------------------------------------------------------------/
-                    r += new Result(this, 4, ResultSeverity.Error, "Failed to retrieve from session in DefaultSaveRule().");
+                    r += new Result(this, ResultCodesApplet.FAILEDOperation, ResultSeverity.Error, "Failed to retrieve from session in DefaultSaveRule().");
                     }
                 #endregion [Null Check for Node]
                 else
@@ -1054,7 +1054,7 @@ namespace Welririx.Resources.RateTable
                                         // Message      : Null RateTableDetail object in				|
                                         //					DefaultSaveRule().							|
                                         //--------------------------------------------------------------/
-                                        r += new Result(this, 0, ResultSeverity.Error, "Null RateTableDetail object in DefaultSaveRule().");
+                                        r += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, "Null RateTableDetail object in DefaultSaveRule().");
                                         }
                                     break;
                                 }
@@ -1067,7 +1067,7 @@ namespace Welririx.Resources.RateTable
                             // Message      : Failed to retrieve from session in			    |
                             // DefaultSaveRule().											    |
                             //--------------------------------------------------------------/
-                            r += new Result(this, 4, ResultSeverity.Error, "Failed to retrieve from session in DefaultSaveRule().");
+                            r += new Result(this, ResultCodesApplet.FAILEDOperation, ResultSeverity.Error, "Failed to retrieve from session in DefaultSaveRule().");
                             }
                         }
                     }
@@ -1151,7 +1151,7 @@ namespace Welririx.Resources.RateTable
                                 // Error Number     : 0																							|
                                 // Message      : Null Rate Code object in InfoEditButtonClicked().												|
                                 //--------------------------------------------------------------------------/
-                                r += new Result(this, 0, ResultSeverity.Error, "Null Rate Code object in InfoEditButtonClicked().");
+                                r += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, "Null Rate Code object in InfoEditButtonClicked().");
                                 }
                             break;
 
@@ -1178,7 +1178,7 @@ namespace Welririx.Resources.RateTable
                                 // Error Number	: 0																							|
                                 // Message      : Null Rate Table Detail object in InfoEditButtonClicked().										|
                                 //--------------------------------------------------------------------------/
-                                r += new Result(this, 0, ResultSeverity.Error, "Null Rate Table Detail object in InfoEditButtonClicked().");
+                                r += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, "Null Rate Table Detail object in InfoEditButtonClicked().");
                                 }
                             break;
                         }
