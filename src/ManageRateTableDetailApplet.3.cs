@@ -39,7 +39,7 @@ namespace Welririx.Resources.RateTable
 			}
 			else
 			{
-				result += new Welririx.Core.Result(this, 0L, Welririx.Core.ResultSeverity.Error, "Could not retrieve the RateTableDetail component from CompList in OnClickCancelNodeInformation().");
+				result += new Welririx.Core.Result(this, ResultCodesApplet.NULLComponent, Welririx.Core.ResultSeverity.Error, "Could not retrieve the RateTableDetail component from CompList in OnClickCancelNodeInformation().");
 			}
 			return result;
 		}
@@ -89,7 +89,7 @@ namespace Welririx.Resources.RateTable
 				}
 				else
 				{
-					result += new Welririx.Core.Result(this, 4L, Welririx.Core.ResultSeverity.Error, "Cound not clone the RateTableDetail node in OnClickContextMenuCloneRateTableDetails().");
+					result += new Welririx.Core.Result(this, ResultCodesApplet.FAILEDOperation, Welririx.Core.ResultSeverity.Error, "Cound not clone the RateTableDetail node in OnClickContextMenuCloneRateTableDetails().");
 				}
 				if (result.IsSuccess)
 				{
@@ -148,7 +148,7 @@ namespace Welririx.Resources.RateTable
 			}
 			catch (Exception e)
 			{				
-				result += new Welririx.Core.Result(this, 4L, Welririx.Core.ResultSeverity.Error, Welririx.Core.ServerApplication.Strings.LoadLocalString("Failed to populate images in PopulateImagePaths()."), e);
+				result += new Welririx.Core.Result(this, ResultCodesApplet.FAILEDOperation, Welririx.Core.ResultSeverity.Error, Welririx.Core.ServerApplication.Strings.LoadLocalString("Failed to populate images in PopulateImagePaths()."), e);
 			}
 			return result;
 		}
@@ -177,7 +177,7 @@ namespace Welririx.Resources.RateTable
 			}
 			catch (Exception e)
 			{
-				result += new Welririx.Core.Result(this, 4L, Welririx.Core.ResultSeverity.Error, Welririx.Core.ServerApplication.Strings.LoadLocalString("Failed to populate images in PopulateImagePaths()."), e);
+				result += new Welririx.Core.Result(this, ResultCodesApplet.FAILEDOperation, Welririx.Core.ResultSeverity.Error, Welririx.Core.ServerApplication.Strings.LoadLocalString("Failed to populate images in PopulateImagePaths()."), e);
 			}
 			return result;
 		}
@@ -310,7 +310,7 @@ namespace Welririx.Resources.RateTable
 			}
 			else
 			{
-				result += new Welririx.Core.Result(this, 0L, Welririx.Core.ResultSeverity.Error, "NULL Component RateCodeCategory found in CheckForRootNodeChildren().");
+				result += new Welririx.Core.Result(this, ResultCodesApplet.NULLComponent, Welririx.Core.ResultSeverity.Error, "NULL Component RateCodeCategory found in CheckForRootNodeChildren().");
 			}
 			// The out value is assigned on every path, so it stays false when the component cannot
 			// be created.
@@ -336,7 +336,7 @@ namespace Welririx.Resources.RateTable
 			}
 			else
 			{
-				result += new Welririx.Core.Result(this, 0L, Welririx.Core.ResultSeverity.Error, "NULL Component RateCode found in CheckForRootNodeRateCodes().");
+				result += new Welririx.Core.Result(this, ResultCodesApplet.NULLComponent, Welririx.Core.ResultSeverity.Error, "NULL Component RateCode found in CheckForRootNodeRateCodes().");
 			}
 			p_hasChildren = hasChildren;
 			return result;
@@ -410,12 +410,12 @@ namespace Welririx.Resources.RateTable
 				}
 				else
 				{
-					result += new Welririx.Core.Result(this, 2L, Welririx.Core.ResultSeverity.Error, "Unable to load RateCode Collection component in LoadChildForRateCodeCategory().");
+					result += new Welririx.Core.Result(this, ResultCodesApplet.FAILEDLoad, Welririx.Core.ResultSeverity.Error, "Unable to load RateCode Collection component in LoadChildForRateCodeCategory().");
 				}
 			}
 			else
 			{
-				result += new Welririx.Core.Result(this, 0L, Welririx.Core.ResultSeverity.Error, "Unable to create RateCode Collection component in LoadChildForRateCodeCategory().");
+				result += new Welririx.Core.Result(this, ResultCodesApplet.NULLComponent, Welririx.Core.ResultSeverity.Error, "Unable to create RateCode Collection component in LoadChildForRateCodeCategory().");
 			}
 			return result;
 		}
@@ -443,12 +443,12 @@ namespace Welririx.Resources.RateTable
 				}
 				else
 				{
-					result += new Welririx.Core.Result(this, 2L, Welririx.Core.ResultSeverity.Error, "Unable to load RateTableSetup Collection component in LoadChildForRateCode().");
+					result += new Welririx.Core.Result(this, ResultCodesApplet.FAILEDLoad, Welririx.Core.ResultSeverity.Error, "Unable to load RateTableSetup Collection component in LoadChildForRateCode().");
 				}
 			}
 			else
 			{
-				result += new Welririx.Core.Result(this, 0L, Welririx.Core.ResultSeverity.Error, "Unable to create RateTableSetup Collection component in LoadChildForRateCode().");
+				result += new Welririx.Core.Result(this, ResultCodesApplet.NULLComponent, Welririx.Core.ResultSeverity.Error, "Unable to create RateTableSetup Collection component in LoadChildForRateCode().");
 			}
 			return result;
 		}
@@ -482,12 +482,12 @@ namespace Welririx.Resources.RateTable
 				}
 				else
 				{
-					result += new Welririx.Core.Result(this, 2L, Welririx.Core.ResultSeverity.Error, "Unable to load RateTableDetailCollection in LoadChildForRateTableSetup().");
+					result += new Welririx.Core.Result(this, ResultCodesApplet.FAILEDLoad, Welririx.Core.ResultSeverity.Error, "Unable to load RateTableDetailCollection in LoadChildForRateTableSetup().");
 				}
 			}
 			else
 			{
-				result += new Welririx.Core.Result(this, 0L, Welririx.Core.ResultSeverity.Error, "Unable to create RateTableDetailCollection component in LoadChildForRateTableSetup().");
+				result += new Welririx.Core.Result(this, ResultCodesApplet.NULLComponent, Welririx.Core.ResultSeverity.Error, "Unable to create RateTableDetailCollection component in LoadChildForRateTableSetup().");
 			}
 			return result;
 		}
@@ -524,12 +524,12 @@ namespace Welririx.Resources.RateTable
 				}
 				else
 				{
-					result += new Welririx.Core.Result(this, 2L, Welririx.Core.ResultSeverity.Error, "Unable to load RateTableDetailCollection in LoadChildForRateTableDetail().");
+					result += new Welririx.Core.Result(this, ResultCodesApplet.FAILEDLoad, Welririx.Core.ResultSeverity.Error, "Unable to load RateTableDetailCollection in LoadChildForRateTableDetail().");
 				}
 			}
 			else
 			{
-				result += new Welririx.Core.Result(this, 0L, Welririx.Core.ResultSeverity.Error, "Unable to create RateTableDetailCollection component in LoadChildForRateTableDetail().");
+				result += new Welririx.Core.Result(this, ResultCodesApplet.NULLComponent, Welririx.Core.ResultSeverity.Error, "Unable to create RateTableDetailCollection component in LoadChildForRateTableDetail().");
 			}
 			return result;
 		}
@@ -566,7 +566,7 @@ namespace Welririx.Resources.RateTable
 			}
 			else
 			{
-				result += new Welririx.Core.Result(this, 4L, Welririx.Core.ResultSeverity.Error, "Unable to create tree node in LoadRateCodeAndRateTableSetupChildNodes().");
+				result += new Welririx.Core.Result(this, ResultCodesApplet.FAILEDOperation, Welririx.Core.ResultSeverity.Error, "Unable to create tree node in LoadRateCodeAndRateTableSetupChildNodes().");
 			}
 			return result;
 		}
@@ -596,12 +596,12 @@ namespace Welririx.Resources.RateTable
 				}
 				else
 				{
-					result += new Welririx.Core.Result(this, 2L, Welririx.Core.ResultSeverity.Error, "Unable to load RateTableDetailCollection in GetRateTableDetailNodeSource().");
+					result += new Welririx.Core.Result(this, ResultCodesApplet.FAILEDLoad, Welririx.Core.ResultSeverity.Error, "Unable to load RateTableDetailCollection in GetRateTableDetailNodeSource().");
 				}
 			}
 			else
 			{
-				result += new Welririx.Core.Result(this, 0L, Welririx.Core.ResultSeverity.Error, "Unable to create RateTableDetailCollection component in GetRateTableDetailNodeSource().");
+				result += new Welririx.Core.Result(this, ResultCodesApplet.NULLComponent, Welririx.Core.ResultSeverity.Error, "Unable to create RateTableDetailCollection component in GetRateTableDetailNodeSource().");
 			}
 			p_displayNodeSource = displayNodeSource;
 			return result;
@@ -688,7 +688,7 @@ namespace Welririx.Resources.RateTable
 				}
 				else
 				{
-					result += new Welririx.Core.Result(this, 4L, Welririx.Core.ResultSeverity.Error, "Unable to create tree node in AddRateTableDetailNode().");
+					result += new Welririx.Core.Result(this, ResultCodesApplet.FAILEDOperation, Welririx.Core.ResultSeverity.Error, "Unable to create tree node in AddRateTableDetailNode().");
 				}
 			}
 			return result;
@@ -777,13 +777,13 @@ namespace Welririx.Resources.RateTable
 						}
 						else
 						{
-							result += new Welririx.Core.Result(this, 3L, Welririx.Core.ResultSeverity.Error, "Data not found for loaded RateTableSetup in LoadRateTableSetupNode().");
+							result += new Welririx.Core.Result(this, ResultCodesApplet.NOTFOUNDData, Welririx.Core.ResultSeverity.Error, "Data not found for loaded RateTableSetup in LoadRateTableSetupNode().");
 						}
 					}
 				}
 				else
 				{
-					result += new Welririx.Core.Result(this, 0L, Welririx.Core.ResultSeverity.Error, "Null RateTableDetail object in LoadRateTableSetupNode().");
+					result += new Welririx.Core.Result(this, ResultCodesApplet.NULLComponent, Welririx.Core.ResultSeverity.Error, "Null RateTableDetail object in LoadRateTableSetupNode().");
 				}
 			}
 			return result;
@@ -837,7 +837,7 @@ namespace Welririx.Resources.RateTable
 			}
 			else
 			{
-				result += new Welririx.Core.Result(this, 4L, Welririx.Core.ResultSeverity.Error, "Failed to retrieve from session in ShowWarningMessage().");
+				result += new Welririx.Core.Result(this, ResultCodesApplet.FAILEDOperation, Welririx.Core.ResultSeverity.Error, "Failed to retrieve from session in ShowWarningMessage().");
 			}
 			return result;
 		}
