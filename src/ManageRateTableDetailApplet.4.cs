@@ -88,7 +88,7 @@ namespace Welririx.Resources.RateTable
                             }
                             else
                             {
-                                result += new Result(this, 0, ResultSeverity.Severe, "Null RateTableDetail object in SelectNode().");
+                                result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Severe, "Null RateTableDetail object in SelectNode().");
                             }
                             break;
                     }
@@ -102,7 +102,7 @@ namespace Welririx.Resources.RateTable
                 else
                 {
                     // This failure result also prevents the button state change below.
-                    result += new Result(this, 4, ResultSeverity.Severe, "Failed to retrieve Keys in SelectNode().");
+                    result += new Result(this, ResultCodesApplet.FAILEDOperation, ResultSeverity.Severe, "Failed to retrieve Keys in SelectNode().");
                 }
                 if (result.IsSuccess == true)
                 {
@@ -152,17 +152,17 @@ namespace Welririx.Resources.RateTable
 					}
 					else //data does not exist
 					{
-						result += new Result(this, 3, ResultSeverity.Severe, "Rate Code Category data not found in LoadRateCodeCategoryDetails().");
+						result += new Result(this, ResultCodesApplet.NOTFOUNDData, ResultSeverity.Severe, "Rate Code Category data not found in LoadRateCodeCategoryDetails().");
 					}
 				}
 				else
 				{
-					result += new Result(this, 2, ResultSeverity.Severe, "Failed to load Rate Code Category object in LoadRateCodeCategoryDetails().");
+					result += new Result(this, ResultCodesApplet.FAILEDLoad, ResultSeverity.Severe, "Failed to load Rate Code Category object in LoadRateCodeCategoryDetails().");
 				}
 			}
 			else
 			{
-				result += new Result(this, 0, ResultSeverity.Severe, "Null RateCode Category object in LoadRateCodeCategoryDetails().");
+				result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Severe, "Null RateCode Category object in LoadRateCodeCategoryDetails().");
 			}
 			return result;
 		}
@@ -204,17 +204,17 @@ namespace Welririx.Resources.RateTable
 					}
 					else //data does not exist
 					{
-						result += new Result(this, 3, ResultSeverity.Severe, "Rate Code data not found in LoadRateCodeDetails().");
+						result += new Result(this, ResultCodesApplet.NOTFOUNDData, ResultSeverity.Severe, "Rate Code data not found in LoadRateCodeDetails().");
 					}
 				}
 				else
 				{
-					result += new Result(this, 2, ResultSeverity.Severe, "Failed to load Rate Code object in LoadRateCodeDetails().");
+					result += new Result(this, ResultCodesApplet.FAILEDLoad, ResultSeverity.Severe, "Failed to load Rate Code object in LoadRateCodeDetails().");
 				}
 			}
 			else
 			{
-				result += new Result(this, 0, ResultSeverity.Severe, "Null RateCode object in LoadRateCodeDetails().");
+				result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Severe, "Null RateCode object in LoadRateCodeDetails().");
 			}
 			return result;
 		}
@@ -303,7 +303,7 @@ namespace Welririx.Resources.RateTable
 			}
 			else
 			{
-				result += new Result(this, 0, ResultSeverity.Severe, "Null RateTableSetup object in SelectNode().");
+				result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Severe, "Null RateTableSetup object in SelectNode().");
 			}
 			return result;
 		}
@@ -328,12 +328,12 @@ namespace Welririx.Resources.RateTable
 				}
 				else //data does not exist
 				{
-					result += new Result(this, 3, ResultSeverity.Severe, "Cound not found the RateTableDetail record in LoadRateTableDetails().");
+					result += new Result(this, ResultCodesApplet.NOTFOUNDData, ResultSeverity.Severe, "Cound not found the RateTableDetail record in LoadRateTableDetails().");
 				}
 			}
 			else
 			{
-				result += new Result(this, 2, ResultSeverity.Severe, "Unable to load RateTableDetail in LoadRateTableDetails().");
+				result += new Result(this, ResultCodesApplet.FAILEDLoad, ResultSeverity.Severe, "Unable to load RateTableDetail in LoadRateTableDetails().");
 			}
 			return result;
 		}
@@ -372,12 +372,12 @@ namespace Welririx.Resources.RateTable
                 }
                 else
                 {
-                    result += new Result(this, 4, ResultSeverity.Severe, "Unable to fetch column data in SelectDetailStructureData().");
+                    result += new Result(this, ResultCodesApplet.FAILEDOperation, ResultSeverity.Severe, "Unable to fetch column data in SelectDetailStructureData().");
                 }
             }
             else
             {
-                result += new Result(this, 0, ResultSeverity.Severe, "Unable to create RateTableDetailCollection component in FetchColumnData().");
+                result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Severe, "Unable to create RateTableDetailCollection component in FetchColumnData().");
             }
 			return result;
 		}
@@ -458,7 +458,7 @@ namespace Welririx.Resources.RateTable
             }
             else
             {
-                result += new Result(this, 0, ResultSeverity.Severe, "Unable to create RateTableDetailCollection component in FetchColumnData().");
+                result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Severe, "Unable to create RateTableDetailCollection component in FetchColumnData().");
             }
 			return result;
 		}
@@ -482,7 +482,7 @@ namespace Welririx.Resources.RateTable
 			}
 			else
 			{
-				result += new Result(this, 0, ResultSeverity.Severe, "Unable to create RateTableDetailCollection component in FetchColumnData().");
+				result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Severe, "Unable to create RateTableDetailCollection component in FetchColumnData().");
 			}
 			return result;
 		}
@@ -587,7 +587,7 @@ namespace Welririx.Resources.RateTable
 			}
 			else
 			{
-				result += new Result(this, 4, ResultSeverity.Severe, "Unable to create tree node in TreeNodeAdd().");
+				result += new Result(this, ResultCodesApplet.FAILEDOperation, ResultSeverity.Severe, "Unable to create tree node in TreeNodeAdd().");
 			}
 			return result;
 		}
@@ -607,7 +607,7 @@ namespace Welririx.Resources.RateTable
 
 			if (!result.IsSuccess)
 			{
-				result += new Result(this, 4, ResultSeverity.Severe, "Failed to add to tree context menu in TreeNodeAddContext().");
+				result += new Result(this, ResultCodesApplet.FAILEDOperation, ResultSeverity.Severe, "Failed to add to tree context menu in TreeNodeAddContext().");
 			}
 
 			return result;
@@ -631,7 +631,7 @@ namespace Welririx.Resources.RateTable
 			}
 			else
 			{
-				result += new Result(this, 1, ResultSeverity.Severe, "Tree State couldnot be get in TreeNodeGetSelected().");
+				result += new Result(this, ResultCodesApplet.NOTreeState, ResultSeverity.Severe, "Tree State couldnot be get in TreeNodeGetSelected().");
 			}
 			return result;
 		}
@@ -662,12 +662,12 @@ namespace Welririx.Resources.RateTable
 				}
 				else
 				{
-					result += new Result(this, 4, ResultSeverity.Severe, "Node ID does not exist in TreeNodeParse().");
+					result += new Result(this, ResultCodesApplet.FAILEDOperation, ResultSeverity.Severe, "Node ID does not exist in TreeNodeParse().");
 				}
 			}
 			catch
 			{
-				result += new Result(this, 4, ResultSeverity.Severe, "Failed to return RateTableKeys in TreeNodeParse().");
+				result += new Result(this, ResultCodesApplet.FAILEDOperation, ResultSeverity.Severe, "Failed to return RateTableKeys in TreeNodeParse().");
 			}
 			return result;
 		}
@@ -685,7 +685,7 @@ namespace Welririx.Resources.RateTable
 
 			if (!result.IsSuccess)
 			{
-				result += new Result(this, 4, ResultSeverity.Severe, "Failed to delete Node from tree in TreeNodeRemove().");
+				result += new Result(this, ResultCodesApplet.FAILEDOperation, ResultSeverity.Severe, "Failed to delete Node from tree in TreeNodeRemove().");
 			}
 			return result;
 		}
@@ -707,7 +707,7 @@ namespace Welririx.Resources.RateTable
 			}
 			else
 			{
-				result += new Result(this, 4, ResultSeverity.Severe, "Failed to reset Node from tree in TreeNodeReset().");
+				result += new Result(this, ResultCodesApplet.FAILEDOperation, ResultSeverity.Severe, "Failed to reset Node from tree in TreeNodeReset().");
 			}
 			return result;
 		}
@@ -732,7 +732,7 @@ namespace Welririx.Resources.RateTable
 			}
 			if (!result.IsSuccess)
 			{
-				result += new Result(this, 4, ResultSeverity.Severe, "Failed to set focus on Node in TreeNodeSetFocus().");
+				result += new Result(this, ResultCodesApplet.FAILEDOperation, ResultSeverity.Severe, "Failed to set focus on Node in TreeNodeSetFocus().");
 			}
 			return result;
 		}
