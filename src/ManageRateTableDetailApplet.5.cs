@@ -64,13 +64,13 @@ namespace Welririx.Resources.RateTable
             {
                 // Only the effective-date box is resized on a non-recurring Range page; the
                 // effective-to box keeps the layout it already has.
-                EditBox p_edrEndDate = FindControl(_EFFECTIVEDATEEditBox) as EditBox;
-                if (p_edrEndDate != null)
+                EditBox effectiveDate = FindControl(_EFFECTIVEDATEEditBox) as EditBox;
+                if (effectiveDate != null)
                 {
                     // Width 208 with offset 120 is wider than the 160 used for the recurring box,
                     // because a full date needs more room than month/day text.
-                    p_edrEndDate.LabelOffset = 120;
-                    p_edrEndDate.Width = 208;
+                    effectiveDate.LabelOffset = 120;
+                    effectiveDate.Width = 208;
                 }
                 else
                 {
@@ -97,7 +97,7 @@ namespace Welririx.Resources.RateTable
             // error.
             p_effectiveDate = NullDefault.DateTimeDefault;
             p_effectiveToDate = NullDefault.DateTimeDefault;
-            string year = NullDefault.StringDefault;
+            string dateSeparator = NullDefault.StringDefault;
             AppletUtilities appletUtil = new AppletUtilities();
             string dateFormatCode = NullDefault.StringDefault;
             string datePattern = NullDefault.StringDefault;
@@ -107,7 +107,7 @@ namespace Welririx.Resources.RateTable
             {
                 // The pattern is stripped of its "#" placeholders, leaving only the separator;
                 // this remaining text is what the month/day value must contain at index 2.
-                year = datePattern.Replace("#", NullDefault.StringDefault);
+                dateSeparator = datePattern.Replace("#", NullDefault.StringDefault);
             }
 
             if (result.IsSuccess)
@@ -120,7 +120,7 @@ namespace Welririx.Resources.RateTable
                     // Accepts only text shaped like two digits, the separator, and two digits, for
                     // example "03/15" with "/" at index 2. Anything else, including empty text,
                     // leaves the date at the null default without an error.
-                    if (effectiveDateStr.Length == 5 && effectiveDateStr.IndexOf(year) == 2)
+                    if (effectiveDateStr.Length == 5 && effectiveDateStr.IndexOf(dateSeparator) == 2)
                     {
                         result += ConvertMonthDayTextToDate(ref appletUtil, effectiveDateStr, out effectiveDate);
                     }
@@ -146,7 +146,7 @@ namespace Welririx.Resources.RateTable
                     string effectiveToDateStr = Converter.CastToString(effectiveToDateObj);
                     // Same rule as for the effective date: exactly five characters with the
                     // separator at index 2.
-                    if (effectiveToDateStr.Length == 5 && effectiveToDateStr.IndexOf(year) == 2)
+                    if (effectiveToDateStr.Length == 5 && effectiveToDateStr.IndexOf(dateSeparator) == 2)
                     {
                         result += ConvertMonthDayTextToDate(ref appletUtil, effectiveToDateStr, out effectiveToDate);
                     }
@@ -395,13 +395,13 @@ namespace Welririx.Resources.RateTable
         {
             Result result = Result.Success;
             bool isLinked = false;
-            IRateTableDetail _rateTableDetail = NewComponent(_RATETABLEDETAILMoniker, CurrentUser) as IRateTableDetail;
-            if (_rateTableDetail != null)
+            IRateTableDetail rateTableDetail = NewComponent(_RATETABLEDETAILMoniker, CurrentUser) as IRateTableDetail;
+            if (rateTableDetail != null)
             {
                 // CheckForChildren is called with the branch key as parent. When the branch
                 // already has linked children, the select applet opens instead of the create
                 // applet. Only the create applet receives the current detail key.
-                result += _rateTableDetail.CheckForChildren(p_rateTableSetupKey, p_branchKey, ref isLinked);
+                result += rateTableDetail.CheckForChildren(p_rateTableSetupKey, p_branchKey, ref isLinked);
                 if (result.IsSuccess)
                 {
                     if (isLinked)
@@ -690,7 +690,7 @@ namespace Welririx.Resources.RateTable
             {
                 // The branch key, code type and table key are copied before the removal, because
                 // the selection that follows needs the parent's identity once the node is gone.
-                int currentRateTableDetailKey = p_rateTableDetail.Branch.RateTableDetailKey;
+                int branchKey = p_rateTableDetail.Branch.RateTableDetailKey;
                 string codeType = p_rateTableDetail.RateTableSetup.RateCode.CodeType.ToString();
                 int rateTableKey = p_rateTableDetail.RateTableSetup.RateTableSetupKey;
 
@@ -701,7 +701,7 @@ namespace Welririx.Resources.RateTable
 
                 if (result.IsSuccess)
                 {
-                    result += SetDetailParentAsSelected(currentRateTableDetailKey, rateTableKey, codeType);
+                    result += SetDetailParentAsSelected(branchKey, rateTableKey, codeType);
                 }
                 else
                 {

@@ -35,10 +35,10 @@ namespace Welririx.Resources.RateTable
             {
                 // The decorator prefixes the container id, so each context mode gets its own
                 // container.
-                string rangeConfig = sDecorator + _CONTAINER_SteppedRates;
+                string steppedRatesContainer = sDecorator + _CONTAINER_SteppedRates;
                 // The stepped rates view has to be swapped in first, because the headings and the
                 // step controls looked up below only exist once it is in the container.
-                r += this.SwapView(rangeConfig, base.PagePath + "/RateTableModifyDetailRangeSteppedRates.ascx");
+                r += this.SwapView(steppedRatesContainer, base.PagePath + "/RateTableModifyDetailRangeSteppedRates.ascx");
             }
             if (r.IsSuccess)
             {
@@ -67,23 +67,23 @@ namespace Welririx.Resources.RateTable
                         // slot, so the other slots are still set.
                         if (objQuantityStep != null && objTTStep != null && objRateStep != null)
                         {
-                            EditBox oQuantityStop = (EditBox)objQuantityStep;
+                            EditBox oQuantityStep = (EditBox)objQuantityStep;
                             TextTemplate oTextTemplate = (TextTemplate)objTTStep;
-                            EditBox oRateStop = (EditBox)objRateStep;
+                            EditBox oRateStep = (EditBox)objRateStep;
 
                             //Check if the Quantity Step number is valid for the system number of steps. If not, hide the control
 
                             if (i > p_numberOfSteps)
                             {
-                                oQuantityStop.Visible = false;
+                                oQuantityStep.Visible = false;
                                 oTextTemplate.Visible = false;
-                                oRateStop.Visible = false;
+                                oRateStep.Visible = false;
                             }
                             else
                             {
-                                oQuantityStop.Visible = true;
+                                oQuantityStep.Visible = true;
                                 oTextTemplate.Visible = true;
-                                oRateStop.Visible = true;
+                                oRateStep.Visible = true;
                             }
                         }
                         else
@@ -129,9 +129,9 @@ namespace Welririx.Resources.RateTable
             Result r = Result.Success;
 
             IRateTableDetail oRateTableDetail = (IRateTableDetail)this.CompList.GetByID(_RATETABLEDETAIL);
-            RateTableUtilities oClass = new RateTableUtilities(base.CurrentUser);
+            RateTableUtilities oRTU = new RateTableUtilities(base.CurrentUser);
 
-            if (oRateTableDetail != null && oClass != null)
+            if (oRateTableDetail != null && oRTU != null)
             {
                 string rateTitle = NullDefault.StringDefault;
                 string qtyTitle = NullDefault.StringDefault;
@@ -168,7 +168,7 @@ namespace Welririx.Resources.RateTable
 
                     // Root node code types keep their existing rate label, and only the quantity
                     // label is replaced.
-                    if (!oClass.CheckRootNodeCDR(oRateTableDetail.RateTableSetup.RateCode.CodeType))
+                    if (!oRTU.CheckRootNodeCDR(oRateTableDetail.RateTableSetup.RateCode.CodeType))
                     {
                         r += this.Page.AddCommand(new CmdSetControlValue(base.GetDecoratedName(_RATELabel), rateTitle));
                     }
@@ -223,10 +223,10 @@ namespace Welririx.Resources.RateTable
             if (oDropDown != null)
             {
                 DataTable dtUOM = new DataTable();
-                IRateTableDetailCollection oCustomerGrids = (IRateTableDetailCollection)ServerApplication.NewComponent(_RATETABLEDETAILSMoniker, this.CurrentUser);
-                if (oCustomerGrids != null)
+                IRateTableDetailCollection oRateTableDetails = (IRateTableDetailCollection)ServerApplication.NewComponent(_RATETABLEDETAILSMoniker, this.CurrentUser);
+                if (oRateTableDetails != null)
                 {
-                    r += oCustomerGrids.LoadUOMList(p_rangeType, ref dtUOM);
+                    r += oRateTableDetails.LoadUOMList(p_rangeType, ref dtUOM);
                     if (r.IsSuccess)
                     {
                         try
@@ -408,7 +408,7 @@ namespace Welririx.Resources.RateTable
             Result r = Result.Success;
 
             IRateTableDetail oRateTableDetail = (IRateTableDetail)this.CompList.GetByID(_RATETABLEDETAIL);
-            RateTableUtilities oClass = new RateTableUtilities(base.CurrentUser);
+            RateTableUtilities oRTU = new RateTableUtilities(base.CurrentUser);
 
             bool isChecked = NullDefault.BoolDefault;
             // This returns the decorated name of the checkbox that drives proration, and its
@@ -419,7 +419,7 @@ namespace Welririx.Resources.RateTable
             {
                 //if we're dealing with a root node
 
-                if ((oClass.CheckRootNodeCDR(oRateTableDetail.RateTableSetup.RateCode.CodeType)) ||
+                if ((oRTU.CheckRootNodeCDR(oRateTableDetail.RateTableSetup.RateCode.CodeType)) ||
                    (oRateTableDetail.RateTableSetup.RateCode.CodeType == RateCodeType.CUSTOMERGRID))
                 {
                     //make sure we don't pass any of the 'prorate no node' fields through to ex
@@ -508,13 +508,13 @@ namespace Welririx.Resources.RateTable
             else
             {
                 IRateTableDetail oRtDetail = this.CompList.GetByID(_RATETABLEDETAIL) as IRateTableDetail;
-                RateTableUtilities oClass = new RateTableUtilities(base.CurrentUser);
+                RateTableUtilities oRTU = new RateTableUtilities(base.CurrentUser);
                 if (oRtDetail != null)
                 {
                     // Root node and customer grid details never show cycle days. Both day counts
                     // are reset to their defaults so stale values are not kept behind hidden
                     // boxes.
-                    if (oClass.CheckRootNodeCDR(oRtDetail.RateTableSetup.RateCode.CodeType) || oRtDetail.RateTableSetup.RateCode.CodeType == RateCodeType.CUSTOMERGRID)
+                    if (oRTU.CheckRootNodeCDR(oRtDetail.RateTableSetup.RateCode.CodeType) || oRtDetail.RateTableSetup.RateCode.CodeType == RateCodeType.CUSTOMERGRID)
                     {
                         showCycleControlsBasedOnParent = false;
                         //Initialise the cycle days.
@@ -637,14 +637,14 @@ namespace Welririx.Resources.RateTable
             // Declare the result variable.
             Result r = Result.Success;
 
-            RateTableUtilities cls = new RateTableUtilities(base.CurrentUser);
+            RateTableUtilities oRTU = new RateTableUtilities(base.CurrentUser);
             //get the current component and its property values.
 
             IRateTableDetail oRateTableDetail = (IRateTableDetail)this.CompList.GetByID(_RATETABLEDETAIL);
             if (r.IsSuccess)
             {
                 if ((oRateTableDetail.RateType == RateTableRateType.FREQUENCY) ||
-                    (cls.CheckRootNodeCDR(oRateTableDetail.RateTableSetup.RateCode.CodeType)))
+                    (oRTU.CheckRootNodeCDR(oRateTableDetail.RateTableSetup.RateCode.CodeType)))
                 {
                     //set rate per unit = 1
 
@@ -757,10 +757,10 @@ namespace Welririx.Resources.RateTable
                     {
                         //hide the grid
 
-                        object oCustomerGridGroupArea = this.FindControl(_RATETABLEDETAILDATASTRUCTUREGroupArea);
-                        if (oCustomerGridGroupArea != null)
+                        object oDataStructureGroupArea = this.FindControl(_RATETABLEDETAILDATASTRUCTUREGroupArea);
+                        if (oDataStructureGroupArea != null)
                         {
-                            GroupArea oGroupArea = (GroupArea)oCustomerGridGroupArea;
+                            GroupArea oGroupArea = (GroupArea)oDataStructureGroupArea;
                             oGroupArea.Visible = false;
                         }
                         else
@@ -824,9 +824,9 @@ namespace Welririx.Resources.RateTable
         /// <summary>
         /// Disables the page (view mode).<br/>
         /// </summary>
-        /// <param name="p_rateTable">The object control to be enabled or disabled.</param>
+        /// <param name="p_groupArea">The object control to be enabled or disabled.</param>
         /// <returns><see cref="Welririx.Core.Result"/>Returns a <see cref="Welririx.Core.Result"/> that contains the result for the disabling of page controls.</returns>
-        private Result DisablePageControls(GroupArea p_rateTable)
+        private Result DisablePageControls(GroupArea p_groupArea)
         {
             //setting initial value for result
 
@@ -835,7 +835,7 @@ namespace Welririx.Resources.RateTable
             // Nested group areas are handled by recursion. Only edit boxes, dropdowns and
             // checkboxes are disabled, other control types are left as they are, and nothing is
             // ever re-enabled here.
-            foreach (object oControl in p_rateTable.Controls)
+            foreach (object oControl in p_groupArea.Controls)
             {
                 if (oControl is GroupArea)
                 {

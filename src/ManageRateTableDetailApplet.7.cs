@@ -180,15 +180,15 @@ namespace Welririx.Resources.RateTable
             Result result = Result.Success;
             bool isValid = false;
 
-            IRateCodeCollection ratecodecategories = NewComponent(_RATECODESMoniker, CurrentUser) as IRateCodeCollection;
-            if (ratecodecategories != null)
+            IRateCodeCollection rateCodes = NewComponent(_RATECODESMoniker, CurrentUser) as IRateCodeCollection;
+            if (rateCodes != null)
             {
-                result += ratecodecategories.LoadRateCodes(p_iRateCodeKey, p_sRateCode);
+                result += rateCodes.LoadRateCodes(p_iRateCodeKey, p_sRateCode);
                 if (result.IsSuccess)
                 {
                     // The rate code is valid only when the load returns no rows for this key and
                     // code, which marks it as unused.
-                    if (ratecodecategories.Count < 1)
+                    if (rateCodes.Count < 1)
                     {
                         isValid = true;
                     }

@@ -263,14 +263,14 @@ namespace Welririx.Resources.RateTable
 			
 			string[] parentKeys = p_parentNodeID.Split(new char[] { '_' });
 			RateCodeType typeKey = (RateCodeType)Enum.Parse(typeof(RateCodeType), parentKeys[0]);
-			int parentChild = Converter.CastToInt(parentKeys[2]);
+			int parentNodeKey = Converter.CastToInt(parentKeys[2]);
 
 			IRateCodeCategoryCollection rateCategories = (IRateCodeCategoryCollection) NewComponent(_RATECODECATEGORYSMoniker, CurrentUser);
 
 			//get list of categories to add as nodes
 			if (rateCategories != null)
 			{
-				rateCategories.Child = parentChild;
+				rateCategories.Child = parentNodeKey;
 				// Assigns rather than accumulates, so an earlier warning in result is replaced by
 				// this load's outcome.
 				result = rateCategories.Load();
@@ -312,13 +312,13 @@ namespace Welririx.Resources.RateTable
 			
 			string[] parentKeys = p_parentNodeID.Split(new char[] { '_' });
 			RateCodeType typeKey = (RateCodeType)Enum.Parse(typeof(RateCodeType), parentKeys[0]);
-			int parentChild = Converter.CastToInt(parentKeys[2]);
+			int parentNodeKey = Converter.CastToInt(parentKeys[2]);
 
 			IRateCodeCollection rateCodes = (IRateCodeCollection) NewComponent(_RATECODESMoniker, CurrentUser);
 
 			if (rateCodes != null)
 			{
-				rateCodes.RateCodeCategory = parentChild;
+				rateCodes.RateCodeCategory = parentNodeKey;
 				result = rateCodes.Load();
 
 				if(result.IsSuccess == true && result.IsNoDataFound != true)
@@ -354,13 +354,13 @@ namespace Welririx.Resources.RateTable
 			
 			string[] parentKeys = p_parentNodeID.Split(new char[] { '_' });
 			RateCodeType typeKey = (RateCodeType)Enum.Parse(typeof(RateCodeType), parentKeys[0]);
-			int parentChild = Converter.CastToInt(parentKeys[2]);
+			int parentNodeKey = Converter.CastToInt(parentKeys[2]);
 
 			IRateTableSetupCollection rateTableSetups = (IRateTableSetupCollection) NewComponent(_RATETABLESETUPSMoniker, CurrentUser);
 
 			if (rateTableSetups != null)
 			{
-				rateTableSetups.RateCode = parentChild;
+				rateTableSetups.RateCode = parentNodeKey;
 				result = rateTableSetups.Load();
 
 				if(result.IsSuccess == true && result.IsNoDataFound != true)
@@ -410,13 +410,13 @@ namespace Welririx.Resources.RateTable
 			
 			string[] parentKeys = p_parentNodeID.Split(new char[] { '_' });
 			RateCodeType typeKey = (RateCodeType)Enum.Parse(typeof(RateCodeType), parentKeys[0]);
-			int parentChild = Converter.CastToInt(parentKeys[2]);
+			int parentNodeKey = Converter.CastToInt(parentKeys[2]);
 
 			IRateTableDetailCollection rateTableDetailsRoot = (IRateTableDetailCollection) NewComponent(_RATETABLEDETAILSMoniker, CurrentUser);
 
 			if (rateTableDetailsRoot != null)
 			{
-				rateTableDetailsRoot.RateTableSetup = parentChild;
+				rateTableDetailsRoot.RateTableSetup = parentNodeKey;
 				// Branch 1 selects the top-level detail rows of a table setup; deeper rows are
 				// loaded by parent detail key in SearchDetailParentIsDetail.
 				rateTableDetailsRoot.Branch = 1;
@@ -441,7 +441,7 @@ namespace Welririx.Resources.RateTable
 			
 			string[] parentKeys = p_parentNodeID.Split(new char[] { '_' });
 			RateCodeType typeKey = (RateCodeType)Enum.Parse(typeof(RateCodeType), parentKeys[0]);
-			int parentChild = Converter.CastToInt(parentKeys[2]);
+			int parentNodeKey = Converter.CastToInt(parentKeys[2]);
 
 			IRateTableDetailCollection rateTableDetailsRoot = (IRateTableDetailCollection) NewComponent(_RATETABLEDETAILSMoniker, CurrentUser);
 
@@ -449,7 +449,7 @@ namespace Welririx.Resources.RateTable
 			{
 				// Only the branch is set here, so the rows are found by parent detail key alone,
 				// without a table setup filter.
-				rateTableDetailsRoot.Branch = parentChild;
+				rateTableDetailsRoot.Branch = parentNodeKey;
 				result = rateTableDetailsRoot.Load();
 
 				if(result.IsSuccess == true && result.IsNoDataFound != true)

@@ -436,7 +436,7 @@ namespace Welririx.Resources.RateTable
             // Adds one category node under the selected node and attaches its context menu.
             Result result = Result.Success;
             // Filled in by CheckForChildren; it controls whether the node shows as expandable.
-            Boolean childrenExit = NullDefault.BoolDefault;
+            Boolean childrenExist = NullDefault.BoolDefault;
 
             // The code type sets both the node key prefix and the image.
             RateCodeType codeType = p_rateCodeCategory.RateCodeType;
@@ -447,7 +447,7 @@ namespace Welririx.Resources.RateTable
                 + "_" + p_rateCodeCategory.RateCodeCategoryKey;
 
             //Determine if there are any children resources
-            result += p_rateCodeCategory.CheckForChildren(ref childrenExit);
+            result += p_rateCodeCategory.CheckForChildren(ref childrenExist);
 
             // The node is only added when the child check succeeded.
             if(result.IsSuccess)
@@ -457,7 +457,7 @@ namespace Welririx.Resources.RateTable
                     nodeKey, //Category Unique ID - Concatentation of Tableset Name and Welririx Unique Key
                     p_rateCodeCategory.CategoryName, //Category Display Name
                     GetCategoryImagePath(codeType), //Category Image 16x16 
-                    childrenExit); //Indicates whether the resource has children
+                    childrenExist); //Indicates whether the resource has children
 
                 //add the context menu for the node.
                 if (result.IsSuccess)
@@ -852,13 +852,13 @@ namespace Welririx.Resources.RateTable
         private Int32 GetSelectedCategory()
         {
             // Returns the category key selected in the parent dropdown, converted to an integer.
-            String displayField = NullDefault.StringDefault;
+            String selectedValue = NullDefault.StringDefault;
             
             // The dropdown value, not its display text, holds the key.
-            GetFormControlValue(_PARENTCATEGORYDropDown, ref displayField);
+            GetFormControlValue(_PARENTCATEGORYDropDown, ref selectedValue);
             
             // How a blank or non-numeric value converts depends on Converter.CastToInt.
-            return Converter.CastToInt(displayField);
+            return Converter.CastToInt(selectedValue);
         }
 
         /* <summary>
@@ -1288,7 +1288,7 @@ namespace Welririx.Resources.RateTable
                                     tableValid = true;
                                     
                                     //Prepare to reset tree nodes
-                                    String notePath = _selectedNodeID;
+                                    String nodePath = _selectedNodeID;
 
                                     //Prepare to set the selected rate table detail
                                     String newKey = rateTableSetup.RateCode.CodeType.ToString() + "_"
@@ -1299,7 +1299,7 @@ namespace Welririx.Resources.RateTable
                                     SaveParentAsSelected(newKey);
                                     
                                     //Set the Node as Selected
-                                    result += SetParentNodeAsSelected(_RATETABLESETUPINFORMATIONPage, notePath);
+                                    result += SetParentNodeAsSelected(_RATETABLESETUPINFORMATIONPage, nodePath);
 
                                     // The parent rate code is reloaded only after the node was
                                     // selected.
