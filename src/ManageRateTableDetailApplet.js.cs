@@ -156,7 +156,7 @@ namespace Welririx.Resources.RateTable
 			
 					// Pops root first, so each parent node is already in the tree before its
 					// children are added beneath it.
-					while(parentList.Count > 0 && (parent = (object) parentList.Pop()) != null)
+					while(parentList.Count > 0 && (parent = parentList.Pop()) != null)
 					{
 						if(parentListArray.Contains(parent.ToString()) != true)
 						{
