@@ -344,7 +344,7 @@ namespace Welririx.Resources.RateTable
 
                         if (result.IsSuccess)
                         {
-                            branchKey = 1;
+                            branchKey = _ROOTNODEKey;
                         }
                         else
                         {
@@ -488,7 +488,7 @@ namespace Welririx.Resources.RateTable
                         // "Service_Detail_42" or "Service_Table_7". A branch key of 1 or less
                         // means the parent is the table itself.
                         string parentNodeID = p_rateTableDetail.RateTableSetup.RateCode.CodeType.ToString() + "_";
-                        if (p_rateTableDetail.Branch.RateTableDetailKey > 1)
+                        if (p_rateTableDetail.Branch.RateTableDetailKey > _ROOTNODEKey)
                         {
                             parentNodeID += GroupName.Detail.ToString() + "_" + p_rateTableDetail.Branch.RateTableDetailKey;
                         }
@@ -644,7 +644,7 @@ namespace Welririx.Resources.RateTable
             {
                 // Branch key 1 means the parent is the table, so parent-related controls are
                 // turned off.
-                if (p_rateTableDetail.Branch.RateTableDetailKey == 1)
+                if (p_rateTableDetail.Branch.RateTableDetailKey == _ROOTNODEKey)
                 {
                     result += SetParentControls(false);
                 }
@@ -734,7 +734,7 @@ namespace Welririx.Resources.RateTable
         {
             Result result = Result.Success;
             ///if parent node is RateTableSetup
-            if (p_parentKey == 1)
+            if (p_parentKey == _ROOTNODEKey)
             {
                 // Parent key 1 stands for the table, so the table node is rebuilt and selected
                 // with its children and setup details.

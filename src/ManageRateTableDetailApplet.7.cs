@@ -680,7 +680,7 @@ namespace Welririx.Resources.RateTable
                         node = codeType + "_";
                         // A child key of 1 means the category sits directly under the root node of
                         // its code type.
-                        if (childKey == 1)
+                        if (childKey == _ROOTNODEKey)
                         {
                             node += GroupName.Root + "_1";
                         }
@@ -782,7 +782,7 @@ namespace Welririx.Resources.RateTable
             int iCategoryKey = CurrentUser.GetProvider().GetInt(p_row["RATECODECATEGORYKEY"]);
             string strParentID = codeType + "_";
             // Category key 1 is the root node, so the parent id uses the root group with key 1.
-            if (iCategoryKey == 1)
+            if (iCategoryKey == _ROOTNODEKey)
             {
                 strParentID += GroupName.Root + "_1";
             }
@@ -828,13 +828,13 @@ namespace Welririx.Resources.RateTable
                     // Walks up the category chain one level per load until the root key 1 is
                     // reached or a load finds nothing; each visited id is pushed, so the top of
                     // the stack is the outermost ancestor.
-                    while (nodeKey > 1)
+                    while (nodeKey > _ROOTNODEKey)
                     {
                         objRateCodeCategory.RateCodeCategoryKey = nodeKey;
                         result += objRateCodeCategory.LoadByKey();
                         if (result.IsSuccess && !result.IsNoDataFound)
                         {
-                            if (objRateCodeCategory.Child.RateCodeCategoryKey > 1)
+                            if (objRateCodeCategory.Child.RateCodeCategoryKey > _ROOTNODEKey)
                             {
                                 // The category key is swapped by text replacement inside the whole
                                 // id, so a key whose digits also appear in the code type part
@@ -851,7 +851,7 @@ namespace Welririx.Resources.RateTable
                                 // loop ends.
                                 p_parentID = objRateCodeCategory.RateCodeType.ToString() + "_" + GroupName.Root + "_1";
 
-                                nodeKey = 1;
+                                nodeKey = _ROOTNODEKey;
                             }
 
                             p_parentList.Push(p_parentID);
@@ -909,7 +909,7 @@ namespace Welririx.Resources.RateTable
                         branchKey = base.CurrentUser.GetProvider().GetInt(row["BRANCHKEY"]);
                         // A branch key above 1 means the detail hangs under another detail;
                         // otherwise it hangs directly under its rate table setup.
-                        if (branchKey > 1)
+                        if (branchKey > _ROOTNODEKey)
                         {
                             parentIdDetail = codeType + "_" + GroupName.Detail + "_" + branchKey.ToString();
 
@@ -958,13 +958,13 @@ namespace Welririx.Resources.RateTable
                     int nodeKey = Converter.CastToInt(p_parentID.Substring(p_parentID.LastIndexOf("_") + 1));
                     // Walks up the detail branch chain; keys of 1 or less mean the detail sits
                     // directly under its rate table setup.
-                    while (nodeKey > 1)
+                    while (nodeKey > _ROOTNODEKey)
                     {
                         objRateTableDetail.RateTableDetailKey = nodeKey;
                         result += objRateTableDetail.LoadByKey();
                         if (result.IsSuccess && !result.IsNoDataFound)
                         {
-                            if (objRateTableDetail.Branch.RateTableDetailKey > 1)
+                            if (objRateTableDetail.Branch.RateTableDetailKey > _ROOTNODEKey)
                             {
                                 // The detail key is swapped by text replacement in the whole id,
                                 // so matching digits elsewhere in the id are replaced as well; for

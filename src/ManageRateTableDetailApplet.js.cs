@@ -99,7 +99,7 @@ namespace Welririx.Resources.RateTable
 						// Category key 1 is treated as the top of the category tree, so codes
 						// under it attach straight to the type's root node instead of recursing
 						// into a parent category.
-						if(categoryKey > 1)
+						if(categoryKey > _ROOTNODEKey)
 						{
 							// Rebuilds the parent ID with the same "Type_Category_Key" layout the
 							// tree uses, so the later Contains checks against p_matchList line up
@@ -419,7 +419,7 @@ namespace Welririx.Resources.RateTable
 				rateTableDetailsRoot.RateTableSetup = parentNodeKey;
 				// Branch 1 selects the top-level detail rows of a table setup; deeper rows are
 				// loaded by parent detail key in SearchDetailParentIsDetail.
-				rateTableDetailsRoot.Branch = 1;
+				rateTableDetailsRoot.Branch = _ROOTNODEKey;
 				result = rateTableDetailsRoot.Load();
 
 				if(result.IsSuccess == true && result.IsNoDataFound != true)

@@ -319,7 +319,7 @@ namespace Welririx.Resources.RateTable
                                 // lower is treated as root, which always uses key 1. Example: type
                                 // Water with parent key 7 gives "Water_Category_7"; parent key 1
                                 // gives "Water_Root_1".
-                                if (rateCodeCategory.Child.RateCodeCategoryKey > 1)
+                                if (rateCodeCategory.Child.RateCodeCategoryKey > _ROOTNODEKey)
                                     newKey += GroupName.Category.ToString() + "_"
                                      + rateCodeCategory.Child.RateCodeCategoryKey.ToString();
                                 else
@@ -547,11 +547,11 @@ namespace Welririx.Resources.RateTable
             Result result = Result.Success;
 
             // Key 1 is the root; every other key is treated as a category and loaded.
-            if (p_parentKey == 1)
+            if (p_parentKey == _ROOTNODEKey)
             {
                 // Example: type Water gives "Water_Root_1".
                 String rootKey = p_rateCodeType + "_" + GroupName.Root.ToString()
-                    + "_" + 1.ToString();
+                    + "_" + _ROOTNODEKey.ToString();
 
                 //Save the current RateTableDetail in order to set selected in Rate Table Detail page
                 SaveParentAsSelected(rootKey);
@@ -816,7 +816,7 @@ namespace Welririx.Resources.RateTable
                     //Prepare to set the selected rate table detail
                     String newKey = p_rateCode.CodeType.ToString() + "_";
                     // A key above 1 is a category; otherwise the root key "type_Root_1" is used.
-                    if (p_rateCode.RateCodeCategory.RateCodeCategoryKey > 1)
+                    if (p_rateCode.RateCodeCategory.RateCodeCategoryKey > _ROOTNODEKey)
                         newKey += GroupName.Category.ToString() + "_"
                             + p_rateCode.RateCodeCategory.RateCodeCategoryKey.ToString();
                     else
@@ -1069,11 +1069,11 @@ namespace Welririx.Resources.RateTable
             Result result = Result.Success;
 
             // Key 1 is the root key used throughout this file.
-            if (p_parentKey == 1)
+            if (p_parentKey == _ROOTNODEKey)
             {
                 //Save the current RateTableDetail in order to set selected in Rate Table Detail page
                 String rootKey = p_rateCodeType + "_" + GroupName.Root.ToString()
-                    + "_" + 1.ToString();
+                    + "_" + _ROOTNODEKey.ToString();
                 // Example: type Water saves "Water_Root_1".
                 SaveParentAsSelected(rootKey);
                         
