@@ -76,7 +76,7 @@ namespace Welririx.Resources.RateTable
                 {
                     // A missing control is reported as an error rather than skipped, so callers
                     // gated on IsSuccess stop further rendering.
-                    result += new Result(this, 5, ResultSeverity.Error, "Effective Date control not found in SetRateTableDetailEffectiveDate().");
+                    result += new Result(this, ResultCodesApplet.NOTFOUNDControl, ResultSeverity.Error, "Effective Date control not found in SetRateTableDetailEffectiveDate().");
                 }
             }
 
@@ -131,7 +131,7 @@ namespace Welririx.Resources.RateTable
                 }
                 else
                 {
-                    result += new Result(this, 5, ResultSeverity.Error, "Effective Date control not found in GetRecurringEffectiveDates().");
+                    result += new Result(this, ResultCodesApplet.NOTFOUNDControl, ResultSeverity.Error, "Effective Date control not found in GetRecurringEffectiveDates().");
                 }
             }
 
@@ -155,7 +155,7 @@ namespace Welririx.Resources.RateTable
                 }
                 else
                 {
-                    result += new Result(this, 5, ResultSeverity.Error, "Effective To Date control not found in GetRecurringEffectiveDates().");
+                    result += new Result(this, ResultCodesApplet.NOTFOUNDControl, ResultSeverity.Error, "Effective To Date control not found in GetRecurringEffectiveDates().");
                 }
             }
 
@@ -198,7 +198,7 @@ namespace Welririx.Resources.RateTable
                 }
                 else
                 {
-                    result += new Result(this, 5, ResultSeverity.Error, "Effective Date control not found in RenderRecurringEffectiveDateControl().");
+                    result += new Result(this, ResultCodesApplet.NOTFOUNDControl, ResultSeverity.Error, "Effective Date control not found in RenderRecurringEffectiveDateControl().");
                 }
             }
 
@@ -240,7 +240,7 @@ namespace Welririx.Resources.RateTable
                 }
                 else
                 {
-                    result += new Result(this, 5, ResultSeverity.Error, "Effective To Date control not found in RenderRecurringEffectiveToDateControl().");
+                    result += new Result(this, ResultCodesApplet.NOTFOUNDControl, ResultSeverity.Error, "Effective To Date control not found in RenderRecurringEffectiveToDateControl().");
                 }
             }
 
@@ -310,7 +310,7 @@ namespace Welririx.Resources.RateTable
             }
             else
             {
-                result += new Result(this, 0, ResultSeverity.Error,
+                result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error,
                                      "Null component Rate Table Detail in CheckForClonedNode().");
             }
 
@@ -348,7 +348,7 @@ namespace Welririx.Resources.RateTable
                         }
                         else
                         {
-                            result += new Result(this, 2, ResultSeverity.Error,
+                            result += new Result(this, ResultCodesApplet.FAILEDLoad, ResultSeverity.Error,
                                                  "Unable to load RateTableSetup in CreateRateTableDetail().");
                         }
                     }
@@ -365,7 +365,7 @@ namespace Welririx.Resources.RateTable
                         }
                         else
                         {
-                            result += new Result(this, 2, ResultSeverity.Error,
+                            result += new Result(this, ResultCodesApplet.FAILEDLoad, ResultSeverity.Error,
                                                  "Unable to load RateTableDetail in CreateRateTableDetail().");
                         }
                     }
@@ -378,7 +378,7 @@ namespace Welririx.Resources.RateTable
             }
             else
             {
-                result += new Result(this, 0, ResultSeverity.Error,
+                result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error,
                                      "Unable to create Rate Table Detail object in CreateRateTableDetail().");
             }
             return result;
@@ -416,13 +416,13 @@ namespace Welririx.Resources.RateTable
                     // after an add happens there, not here.
                     if (!result.IsSuccess)
                     {
-                        result += new Result(this, 4, ResultSeverity.Error, "Unable to open the child window in OpenRateTableDetailWindow().");
+                        result += new Result(this, ResultCodesApplet.FAILEDOperation, ResultSeverity.Error, "Unable to open the child window in OpenRateTableDetailWindow().");
                     }
                 }
             }
             else
             {
-                result += new Result(this, 0, ResultSeverity.Error,
+                result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error,
                                      "Null component Rate Table Detail in OpenRateTableDetailWindow().");
             }
 
@@ -705,12 +705,12 @@ namespace Welririx.Resources.RateTable
                 }
                 else
                 {
-                    result += new Result(this, 4, ResultSeverity.Error, "Unable to delete node and its childs in RemoveRateTableDetailNode().");
+                    result += new Result(this, ResultCodesApplet.FAILEDOperation, ResultSeverity.Error, "Unable to delete node and its childs in RemoveRateTableDetailNode().");
                 }
             }
             else
             {
-                result += new Result(this, 0, ResultSeverity.Error,
+                result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error,
                                      "Unable to create component for RateTableDetail in RemoveRateTableDetailNode().");
             }
 
@@ -805,7 +805,7 @@ namespace Welririx.Resources.RateTable
             }
             else
             {
-                result += new Result(this, 0, ResultSeverity.Error, "NULL component RateTableDetail in ParentIsDetail().");
+                result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, "NULL component RateTableDetail in ParentIsDetail().");
             }
 
             return result;
@@ -1127,7 +1127,7 @@ namespace Welririx.Resources.RateTable
                 }
                 else
                 {
-                    result += new Result(this, 0, ResultSeverity.Error,
+                    result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error,
                                          "Unable to retrieve RateTableDetail component in ShowHideControlsForRangeType().");
                 }
             }

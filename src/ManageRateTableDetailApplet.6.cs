@@ -88,7 +88,7 @@ namespace Welririx.Resources.RateTable
                         }
                         else
                         {
-                            r += new Result(this, 0x5, ResultSeverity.FatalError, "Could not find the Quantity and Rate Steps controls in ShowHideQuantityRateSteps().");
+                            r += new Result(this, ResultCodesApplet.NOTFOUNDControl, ResultSeverity.FatalError, "Could not find the Quantity and Rate Steps controls in ShowHideQuantityRateSteps().");
                         }
                     }
                     //disable cdr if in view state
@@ -109,7 +109,7 @@ namespace Welririx.Resources.RateTable
                     {
                         // A missing mode in state is reported as fatal, but the step visibility
                         // set above is kept.
-                        r += new Result(this, 0x4, ResultSeverity.FatalError, "Failed to retrieve from session in ShowHideQuantityRateSteps().");
+                        r += new Result(this, ResultCodesApplet.FAILEDOperation, ResultSeverity.FatalError, "Failed to retrieve from session in ShowHideQuantityRateSteps().");
                     }
                 }
             }
@@ -175,12 +175,12 @@ namespace Welririx.Resources.RateTable
                 }
                 else
                 {
-                    r += new Result(this, 0x4, ResultSeverity.FatalError, "Unable to read the resource file in SetSteppedRatesHeadings().");
+                    r += new Result(this, ResultCodesApplet.FAILEDOperation, ResultSeverity.FatalError, "Unable to read the resource file in SetSteppedRatesHeadings().");
                 }
             }
             else
             {
-                r += new Result(this, 0, ResultSeverity.FatalError, "Null component RateTableDetail in SetSteppedRatesHeadings().");
+                r += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.FatalError, "Null component RateTableDetail in SetSteppedRatesHeadings().");
             }
             //return result for operation
 
@@ -252,7 +252,7 @@ namespace Welririx.Resources.RateTable
                         {
                             // Any exception thrown while adding items becomes a fatal result, so
                             // this method does not throw for it.
-                            r += new Result(this, 4, ResultSeverity.FatalError, ex.ToString());
+                            r += new Result(this, ResultCodesApplet.FAILEDOperation, ResultSeverity.FatalError, ex.ToString());
                         }
                     }
                 }
@@ -262,7 +262,7 @@ namespace Welririx.Resources.RateTable
             }
             else
             {
-                r += new Result(this, 5, ResultSeverity.FatalError, "Unable to find the UOM DropDown Box in LoadUOMList().");
+                r += new Result(this, ResultCodesApplet.NOTFOUNDControl, ResultSeverity.FatalError, "Unable to find the UOM DropDown Box in LoadUOMList().");
             }
             return (r);
         }
@@ -347,7 +347,7 @@ namespace Welririx.Resources.RateTable
             }
             else
             {
-                r += new Result(this, 0x4, ResultSeverity.FatalError, "Unable to load RateTableDetailRecurringType page in  SwapRateTableDetailEffectiveDatePage().");
+                r += new Result(this, ResultCodesApplet.FAILEDOperation, ResultSeverity.FatalError, "Unable to load RateTableDetailRecurringType page in  SwapRateTableDetailEffectiveDatePage().");
             }
             //return result for operation
 
@@ -470,7 +470,7 @@ namespace Welririx.Resources.RateTable
             }
             else
             {
-                r += new Result(this, 0, ResultSeverity.FatalError, "Unable to retrieve RateTableDetail component in SetProrateByControls().");
+                r += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.FatalError, "Unable to retrieve RateTableDetail component in SetProrateByControls().");
             }
             return (r);
         }
@@ -537,7 +537,7 @@ namespace Welririx.Resources.RateTable
                 }
                 else
                 {
-                    r += new Result(this, 0, ResultSeverity.FatalError, "Unable to retrieve RateTableDetail component in SetProrateByControls().");
+                    r += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.FatalError, "Unable to retrieve RateTableDetail component in SetProrateByControls().");
                     // Every branch assigns the flag, so the command below is always sent. It hides
                     // the box when the detail is missing.
                     showCycleControlsBasedOnParent = false;
@@ -620,7 +620,7 @@ namespace Welririx.Resources.RateTable
                 }
                 else
                 {
-                    oResult += new Result(this, 0, ResultSeverity.FatalError, "Unable to retrieve RateTableDetail component in SetOverageBasedOnProrate().");
+                    oResult += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.FatalError, "Unable to retrieve RateTableDetail component in SetOverageBasedOnProrate().");
                 }
             }
             return oResult;
@@ -707,7 +707,7 @@ namespace Welririx.Resources.RateTable
             }
             else
             {
-                r += new Result(this, 0x5, ResultSeverity.FatalError, "Control " + p_ControlID + " value is null in GetFormControlValue");
+                r += new Result(this, ResultCodesApplet.NOTFOUNDControl, ResultSeverity.FatalError, "Control " + p_ControlID + " value is null in GetFormControlValue");
             }
             return (r);
         }
@@ -730,7 +730,7 @@ namespace Welririx.Resources.RateTable
             }
             else
             {
-                r += new Result(this, 0, ResultSeverity.FatalError, "Unable to retrieve RateTableDetail component in SetProrateByControls().");
+                r += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.FatalError, "Unable to retrieve RateTableDetail component in SetProrateByControls().");
             }
             return (r);
         }
@@ -765,13 +765,13 @@ namespace Welririx.Resources.RateTable
                         }
                         else
                         {
-                            r += new Result(this, 0x5, ResultSeverity.FatalError, "Group Area control not found in DisablePageControls().");
+                            r += new Result(this, ResultCodesApplet.NOTFOUNDControl, ResultSeverity.FatalError, "Group Area control not found in DisablePageControls().");
                         }
                     }
                 }
                 else
                 {
-                    r += new Result(this, 0, ResultSeverity.FatalError, "Unable to retrieve RateTableDetail component in SetProrateByControls().");
+                    r += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.FatalError, "Unable to retrieve RateTableDetail component in SetProrateByControls().");
                 }
             }
             return (r);
@@ -816,7 +816,7 @@ namespace Welririx.Resources.RateTable
             else
             {
                 // A missing group area is fatal, and no controls are changed.
-                r += new Result(this, 0x5, ResultSeverity.FatalError, "Group Area control not found in DisablePageControls().");
+                r += new Result(this, ResultCodesApplet.NOTFOUNDControl, ResultSeverity.FatalError, "Group Area control not found in DisablePageControls().");
             }
             return (r);
         }

@@ -54,12 +54,12 @@ namespace Welririx.Resources.RateTable
                 }
                 if (!result.IsSuccess)
                 {
-                    result += new Result(this, 4, ResultSeverity.Error, "Display Message failed in DisplayMessage().");
+                    result += new Result(this, ResultCodesApplet.FAILEDOperation, ResultSeverity.Error, "Display Message failed in DisplayMessage().");
                 }
             }
             else
             {
-                result += new Result(this, 4, ResultSeverity.Error, "Unable to read resource file in DisplayMessage().");
+                result += new Result(this, ResultCodesApplet.FAILEDOperation, ResultSeverity.Error, "Unable to read resource file in DisplayMessage().");
             }
             return result;
         }
@@ -91,12 +91,12 @@ namespace Welririx.Resources.RateTable
 
                 if (!objResult.IsSuccess)
                 {
-                    objResult += new Result(this, 4, ResultSeverity.Error, "Display Message failed in DisplayMessage().");
+                    objResult += new Result(this, ResultCodesApplet.FAILEDOperation, ResultSeverity.Error, "Display Message failed in DisplayMessage().");
                 }
             }
             else
             {
-                objResult += new Result(this, 4, ResultSeverity.Error, "Unable to read resource file in DisplayMessage().");
+                objResult += new Result(this, ResultCodesApplet.FAILEDOperation, ResultSeverity.Error, "Unable to read resource file in DisplayMessage().");
             }
             return objResult;
         }
@@ -125,7 +125,7 @@ namespace Welririx.Resources.RateTable
             }
             else
             {
-                result += new Result(this, 4, ResultSeverity.Error, "Unable to Get Decorator ID in GetDecoratorID().");
+                result += new Result(this, ResultCodesApplet.FAILEDOperation, ResultSeverity.Error, "Unable to Get Decorator ID in GetDecoratorID().");
             }
             p_sDecoratorID = strDecorator;
             return result;
@@ -157,12 +157,12 @@ namespace Welririx.Resources.RateTable
                 }
                 else
                 {
-                    result += new Result(this, 4, ResultSeverity.Error, "Failed to Load Rate Code Categories in ValidateRateCodeCategory().");
+                    result += new Result(this, ResultCodesApplet.FAILEDOperation, ResultSeverity.Error, "Failed to Load Rate Code Categories in ValidateRateCodeCategory().");
                 }
             }
             else
             {
-                result += new Result(this, 0, ResultSeverity.Error, "Null RateCodeCategoryCollection object in ValidateRateCodeCategory().");
+                result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, "Null RateCodeCategoryCollection object in ValidateRateCodeCategory().");
             }
             p_isValid = isValid;
             return result;
@@ -195,12 +195,12 @@ namespace Welririx.Resources.RateTable
                 }
                 else
                 {
-                    result += new Result(this, 4, ResultSeverity.Error, "Failed to Load Rate Codes in ValidateRateCode().");
+                    result += new Result(this, ResultCodesApplet.FAILEDOperation, ResultSeverity.Error, "Failed to Load Rate Codes in ValidateRateCode().");
                 }
             }
             else
             {
-                result += new Result(this, 0, ResultSeverity.Error, "Null RateCodeCollection object in ValidateRateCode().");
+                result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, "Null RateCodeCollection object in ValidateRateCode().");
             }
             p_bIsValid = isValid;
             return result;
@@ -226,7 +226,7 @@ namespace Welririx.Resources.RateTable
             }
             else
             {
-                result += new Result(this, 0, ResultSeverity.Error, "Unable to create the RateTableSetupCollection component in ValidateRateCodeAndEffectiveDate().");
+                result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, "Unable to create the RateTableSetupCollection component in ValidateRateCodeAndEffectiveDate().");
             }
             p_bAlreadyExists = bAlreadyExists;
             return result;
@@ -424,7 +424,7 @@ namespace Welririx.Resources.RateTable
             }
             else
             {
-                result += new Result(this, 0, ResultSeverity.Error,
+                result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error,
                     "Unable to create LineItemRateCollection component in ValidateLineItemRates().");
             }
             p_calcDetailExists = bCalcDetailExists;
@@ -628,12 +628,12 @@ namespace Welririx.Resources.RateTable
                     }
                     else
                     {
-                        result = new Result(4, ResultSeverity.Error, "Could not instantiate a parent list in SearchRateTable().");
+                        result = new Result(ResultCodesApplet.FAILEDOperation, ResultSeverity.Error, "Could not instantiate a parent list in SearchRateTable().");
                     }
                 }
                 else
                 {
-                    result = new Result(4, ResultSeverity.Error, "Could not instantiate a match list in SearchRateTable().");
+                    result = new Result(ResultCodesApplet.FAILEDOperation, ResultSeverity.Error, "Could not instantiate a match list in SearchRateTable().");
                 }
             }
             else
@@ -870,7 +870,7 @@ namespace Welririx.Resources.RateTable
             }
             else
             {
-                result = new Result(4, ResultSeverity.Error, "Failed to instantiate a parent list in SearchCategoryParentNodes().");
+                result = new Result(ResultCodesApplet.FAILEDOperation, ResultSeverity.Error, "Failed to instantiate a parent list in SearchCategoryParentNodes().");
             }
             return result;
         }
@@ -1013,7 +1013,7 @@ namespace Welririx.Resources.RateTable
             }
             else
             {
-                result = new Result(4, ResultSeverity.Error, "Failed to instantiate a parent list");
+                result = new Result(ResultCodesApplet.FAILEDOperation, ResultSeverity.Error, "Failed to instantiate a parent list");
             }
 
             return result;
@@ -1058,7 +1058,7 @@ namespace Welririx.Resources.RateTable
             }
             else
             {
-                result = new Result(4, ResultSeverity.Error, "Failed to instantiate a parent list in SearchCodeParentNodes().");
+                result = new Result(ResultCodesApplet.FAILEDOperation, ResultSeverity.Error, "Failed to instantiate a parent list in SearchCodeParentNodes().");
             }
             return result;
         }

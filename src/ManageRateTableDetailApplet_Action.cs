@@ -241,7 +241,7 @@ namespace Welririx.Resources.RateTable
                             else
                             {
                                 //Return Failure Status
-                                result += new Result(this, 4, ResultSeverity.Error, 
+                                result += new Result(this, ResultCodesApplet.FAILEDOperation, ResultSeverity.Error, 
                                     "Failed to Add Rate Code in CreateRateCode().");   
                             }
                         }
@@ -254,7 +254,7 @@ namespace Welririx.Resources.RateTable
             else
             {
                 // A missing category component is reported as code 0; a failed add uses code 4.
-                result += new Result(this, 0, ResultSeverity.Error, 
+                result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, 
                             "Null RateCodeCategory object in CreateRateCodeCategory().");       
             }
             
@@ -335,7 +335,7 @@ namespace Welririx.Resources.RateTable
                             { //Return Failure Status
                                 // This is the same error code as other persistence failures in
                                 // this file.
-                                result += new Result(this, 4, ResultSeverity.Error, 
+                                result += new Result(this, ResultCodesApplet.FAILEDOperation, ResultSeverity.Error, 
                                     "Unable to Modify Rate Code in ModifyRateCode().");     
                             }              
                         }
@@ -348,7 +348,7 @@ namespace Welririx.Resources.RateTable
             else //Indicate NULL Object error
             {
                 // The message names the rate code method even though this is the category path.
-                result += new Result(this, 0, ResultSeverity.Error, 
+                result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, 
                             "Null RateCode object in ModifyRateCode().");     
             }
             
@@ -405,7 +405,7 @@ namespace Welririx.Resources.RateTable
                 else
                 {
                     // Code 2 marks a load failure.
-                    result += new Result(this, 2, ResultSeverity.Error, 
+                    result += new Result(this, ResultCodesApplet.FAILEDLoad, ResultSeverity.Error, 
                         "Failed to load RateCodeCategoryCollection in AddRateCodeCategoryNodes().");     
                     // This returns at once so no rate code nodes are added after a failed load.
                     return result;     
@@ -414,7 +414,7 @@ namespace Welririx.Resources.RateTable
             else
             {
                 // Code 0 marks a component that could not be created.
-                result += new Result(this, 0, ResultSeverity.Error, 
+                result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, 
                     "Unable to retrieve RateCodeCategoryCollection from complist in AddRateCodeCategoryNodes().");
                 // This returns before the rate codes are loaded.
                 return result;     
@@ -466,7 +466,7 @@ namespace Welririx.Resources.RateTable
             else
             {
                 // A failed child check skips both the node and its menu.
-                result += new Result(this, 4, ResultSeverity.Error, 
+                result += new Result(this, ResultCodesApplet.FAILEDOperation, ResultSeverity.Error, 
                     "Check for children failed in AddRateCodeCategoryNode().");     
             }
 
@@ -519,14 +519,14 @@ namespace Welririx.Resources.RateTable
                 else
                 {
                     // This error covers the delete failing.
-                    result += new Result(this, 4, ResultSeverity.Error, 
+                    result += new Result(this, ResultCodesApplet.FAILEDOperation, ResultSeverity.Error, 
                         "Failed to remove Rate Code Category Node in RemoveRateCodeCategoryNode().");     
                 }   
             }
             else
             {
                 // This error covers the tree removal failing; nothing is deleted in that case.
-                result += new Result(this, 4, ResultSeverity.Error, 
+                result += new Result(this, ResultCodesApplet.FAILEDOperation, ResultSeverity.Error, 
                     "Failed to delete Rate Code Category Node from tree in RemoveRateCodeCategoryNode().");     
             }    
 
@@ -631,7 +631,7 @@ namespace Welririx.Resources.RateTable
             else
             {
                 // Code 0 matches the other missing-component errors.
-                result += new Result(this, 0, ResultSeverity.Error, 
+                result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, 
                         "NULL component RateCodeCategory in ParentIsCategory().");     
             }
             
@@ -704,7 +704,7 @@ namespace Welririx.Resources.RateTable
                             else
                             {
                                 //Return Failure Status
-                                result += new Result(this, 4, ResultSeverity.Error, 
+                                result += new Result(this, ResultCodesApplet.FAILEDOperation, ResultSeverity.Error, 
                                     "Failed to Add Rate Code in CreateRateCode().");   
                             }
                         }
@@ -717,7 +717,7 @@ namespace Welririx.Resources.RateTable
             else
             {
                 // Code 0 marks the missing component.
-                result += new Result(this, 0, ResultSeverity.Error, 
+                result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, 
                             "Null RateCode object in CreateRateCode().");       
             }
             
@@ -772,7 +772,7 @@ namespace Welririx.Resources.RateTable
             else //Indicate NULL Object error
             {
                 // Code 0 marks the missing component.
-                result += new Result(this, 0, ResultSeverity.Error, 
+                result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, 
                             "Null RateCode object in ModifyRateCode().");     
             }
 
@@ -836,7 +836,7 @@ namespace Welririx.Resources.RateTable
             else
             { //Return Failure Status
                 // An update failure skips all tree changes.
-                result += new Result(this, 4, ResultSeverity.Error, 
+                result += new Result(this, ResultCodesApplet.FAILEDOperation, ResultSeverity.Error, 
                     "Unable to Modify Rate Code in ModifyRateCode().");     
             }      
 
@@ -900,7 +900,7 @@ namespace Welririx.Resources.RateTable
                 else
                 {
                     // Code 2 marks a load failure.
-                    result += new Result(this, 2, ResultSeverity.Error, 
+                    result += new Result(this, ResultCodesApplet.FAILEDLoad, ResultSeverity.Error, 
                         "Failed to load RateCodeCollection in LoadRateCodeAndRateTableSetupTreeNode().");     
                     // This returns before any nodes are added.
                     return result;     
@@ -909,7 +909,7 @@ namespace Welririx.Resources.RateTable
             else
             {
                 // Code 0 marks the missing component.
-                result += new Result(this, 0, ResultSeverity.Error, 
+                result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, 
                     "Unable to retrieve RateCodeCollection from complist in LoadRateCodeAndRateTableSetupTreeNode().");
                 // This returns early with only the error.
                 return result;     
@@ -947,7 +947,7 @@ namespace Welririx.Resources.RateTable
             if (result.IsSuccess)
                 result += ContextMenuAddRateCode(nodeKey, p_rateCode.RateCode);
             else
-                result += new Result(this, 4, ResultSeverity.Error, 
+                result += new Result(this, ResultCodesApplet.FAILEDOperation, ResultSeverity.Error, 
                     "Unable to create tree node in LoadRateCodeAndRateTableSetupChildNodes().");     
 
             // A failed node add skips the menu and records code 4.
@@ -1040,14 +1040,14 @@ namespace Welririx.Resources.RateTable
                 else
                 {
                     // This covers the delete failing.
-                    result += new Result(this, 4, ResultSeverity.Error, 
+                    result += new Result(this, ResultCodesApplet.FAILEDOperation, ResultSeverity.Error, 
                         "Failed to remove Rate Code Node in RemoveRateCodeNode().");     
                 }   
             }
             else
             {
                 // This covers the tree removal failing; nothing is deleted in that case.
-                result += new Result(this, 4, ResultSeverity.Error, 
+                result += new Result(this, ResultCodesApplet.FAILEDOperation, ResultSeverity.Error, 
                     "Failed to delete Rate Code Node from tree in RemoveRateCodeNode().");     
             }    
 
@@ -1168,7 +1168,7 @@ namespace Welririx.Resources.RateTable
                                 else
                                 {
                                     // Code 4 marks the add failing.
-                                    result += new Result(this, 4, ResultSeverity.Error, 
+                                    result += new Result(this, ResultCodesApplet.FAILEDOperation, ResultSeverity.Error, 
                                         "Failed to add Rate Table Setup in CreateRateTableSetup().");
                                 }
                             }
@@ -1183,7 +1183,7 @@ namespace Welririx.Resources.RateTable
             else
             {
                 // Code 0 marks the missing component.
-                result += new Result(this, 0, ResultSeverity.Error, 
+                result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, 
                     "Null RateTableSetup object in CreateRateTableSetup().");
             }
             
@@ -1309,7 +1309,7 @@ namespace Welririx.Resources.RateTable
                                 else
                                 {
                                     // Code 4 marks the update failing.
-                                    result += new Result(this, 4, ResultSeverity.Error, 
+                                    result += new Result(this, ResultCodesApplet.FAILEDOperation, ResultSeverity.Error, 
                                     "Unable to update Rate Table Setup ModifyRateTableSetup().");
                                 }
                             }
@@ -1324,7 +1324,7 @@ namespace Welririx.Resources.RateTable
             else
             {
                 // Code 0 marks the missing component.
-                result += new Result(this, 0, ResultSeverity.Error, 
+                result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, 
                     "Null RateTableSetup object in ModifyRateTableSetup().");
             }
 
@@ -1378,7 +1378,7 @@ namespace Welririx.Resources.RateTable
             else
             {
                 // This covers the tree removal failing; nothing is deleted in that case.
-                result += new Result(this, 4, ResultSeverity.Error, 
+                result += new Result(this, ResultCodesApplet.FAILEDOperation, ResultSeverity.Error, 
                     "Failed to remove Rate Table Setup in OnRateTableSetupRemovePopupClose().");     
             }   
 
@@ -1436,7 +1436,7 @@ namespace Welririx.Resources.RateTable
             else
             {
                 // Code 0 marks the missing component.
-                result += new Result(this, 0, ResultSeverity.Error, 
+                result += new Result(this, ResultCodesApplet.NULLComponent, ResultSeverity.Error, 
                         "NULL component RateCode in ParentIsRateCode().");     
             }
             
