@@ -731,17 +731,17 @@ namespace Welririx.Resources.RateTable
 
 
         /// <summary>
-        /// This shows prorate-by controls according to whether the detail is single or range
-        /// valued.
+        /// This shows prorate-by controls according to whether the checkbox that governs
+        /// proration is checked.
         /// </summary>
         public Result onSelectCboProrating()
             {
             Result r = Result.Success;
-            bool rangeValue = NullDefault.BoolDefault;
+            bool isChecked = NullDefault.BoolDefault;
 
 
-            IsSingleOrRange(out rangeValue);
-            r += SetProrateByControls(rangeValue);
+            GetProrateControlName(out isChecked);
+            r += SetProrateByControls(isChecked);
 
             return r;
             }

@@ -298,7 +298,7 @@ namespace Welririx.Resources.RateTable
                 }
                 else
                 {
-                    effectiveDatePage = _MODIFYRRATETABLEDETAILEFFECTIVEDATEPage;
+                    effectiveDatePage = _MODIFYRATETABLEDETAILEFFECTIVEDATEPage;
                     pageHeaderGroup = _RATETABLEDETAILEFFECTIVEDATEGroupArea;
                 }
                 // The effective date view must be swapped in before focus is set or controls are
@@ -414,7 +414,7 @@ namespace Welririx.Resources.RateTable
             // This returns the decorated name of the checkbox that drives proration, and its
             // checked state. It is called before the null check below and reads the component
             // itself.
-            string prorateControl = IsSingleOrRange(out isChecked);
+            string prorateControl = GetProrateControlName(out isChecked);
             if (oRateTableDetail != null)
             {
                 //if we're dealing with a root node
@@ -464,7 +464,7 @@ namespace Welririx.Resources.RateTable
                         r += Page.AddCommand(new CmdSetControlAttribute(this.GetDecoratedName(_PRORATESTEPSCheckBox), "visible", true));
                         r += Page.AddCommand(new CmdSetControlAttribute(this.GetDecoratedName(_PRORATECheckBox), "visible", true));
                     }
-                    // Cycle day visibility follows the checked state from IsSingleOrRange.
+                    // Cycle day visibility follows the checked state from GetProrateControlName.
                     r += this.SetProrateByControls(isChecked);
                 }
             }
@@ -587,7 +587,7 @@ namespace Welririx.Resources.RateTable
                     bool isChecked = NullDefault.BoolDefault;
                     // Only the checked state is used here, and the returned control name is
                     // ignored.
-                    IsSingleOrRange(out isChecked);
+                    GetProrateControlName(out isChecked);
 
                     // There are three cases. Consumption with prorate steps shows all three boxes.
                     // Misc shows only overage. Any other type hides all three and clears overage
@@ -865,7 +865,7 @@ namespace Welririx.Resources.RateTable
         /// A misc rate without it leaves the name at its default and the state false. A non-misc
         /// rate with base proration leaves the name at its default and the state true.
         /// </summary>
-        private string IsSingleOrRange(out bool p_isChecked)
+        private string GetProrateControlName(out bool p_isChecked)
         {
             string controlText = NullDefault.StringDefault;
             p_isChecked = NullDefault.BoolDefault;

@@ -151,7 +151,7 @@ namespace Welririx.Resources.RateTable
 		private const string _RATECODEINFORMATIONPage									= "ManageRateCode.ascx";
 		private const string _RATETABLESETUPINFORMATIONPage								= "ManageRateTableSetup.ascx";		
 		private const string _MODIFYRECURRINGDATECONTROLPage							= "RateTableDetailRecurringType.ascx";
-		private const string _MODIFYRRATETABLEDETAILEFFECTIVEDATEPage					= "RateTableDetailEffectiveDate.ascx";
+		private const string _MODIFYRATETABLEDETAILEFFECTIVEDATEPage					= "RateTableDetailEffectiveDate.ascx";
 		private const string _RATETABLEDETAILSTEPPEDRATESRANGEPage                      = "RateTableModifyDetailRangeSteppedRates.ascx";
 
 		/// <summary> necessary to display this page in a modal window </summary>
