@@ -552,7 +552,7 @@ namespace Welririx.Resources.RateTable
 			{
 				nodeName += " ( " + p_rateTableSetup.EffectiveDate.ToShortDateString() + " )";
 			}
-			result += TreeNodeAdd(_selectedNodeID, setupNodeID, nodeName, GetTierImagePath(GroupName.Table), p_rateTableSetup.RateTableDetails.Count < 1 ? false : true);
+			result += TreeNodeAdd(_selectedNodeID, setupNodeID, nodeName, GetTierImagePath(GroupName.Table), p_rateTableSetup.RateTableDetails.Count >= 1);
 			if (result.IsSuccess)
 			{
 				string currentNodeSource = Welririx.Core.Business.NullDefault.StringDefault;

@@ -537,7 +537,7 @@ namespace Welririx.Resources.RateTable
             Result result = Result.Success;
 
             // A formula is attached while the value is non-zero.
-            if (p_iHandlerKey > 1 && p_dblValue > new decimal(0))
+            if (p_iHandlerKey > 1 && p_dblValue > 0)
             {
                 result += DisplayMessage("INVALIDValueFormula", _VALUEEditbox);
                 p_bValidatePageControls = false;
@@ -682,7 +682,7 @@ namespace Welririx.Resources.RateTable
                         // its code type.
                         if (childKey == _ROOTNODEKey)
                         {
-                            node += GroupName.Root + "_1";
+                            node += GroupName.Root + "_" + _ROOTNODEKey;
                         }
                         else
                         {
@@ -784,7 +784,7 @@ namespace Welririx.Resources.RateTable
             // Category key 1 is the root node, so the parent id uses the root group with key 1.
             if (iCategoryKey == _ROOTNODEKey)
             {
-                strParentID += GroupName.Root + "_1";
+                strParentID += GroupName.Root + "_" + _ROOTNODEKey;
             }
             else
             {
@@ -849,7 +849,7 @@ namespace Welririx.Resources.RateTable
                                 // A category whose child key is 1 or less hangs directly under the
                                 // root, so the id becomes the root node of its code type and the
                                 // loop ends.
-                                p_parentID = objRateCodeCategory.RateCodeType.ToString() + "_" + GroupName.Root + "_1";
+                                p_parentID = objRateCodeCategory.RateCodeType.ToString() + "_" + GroupName.Root + "_" + _ROOTNODEKey;
 
                                 nodeKey = _ROOTNODEKey;
                             }
@@ -998,14 +998,14 @@ namespace Welririx.Resources.RateTable
                         {
                             // Forcing the key to 1 when a load fails or finds nothing stops the
                             // table walk below from running.
-                            nodeKey = 1;
+                            nodeKey = _ROOTNODEKey;
                             break;
                         }
                     }
 
                     // Only a loop that ended on a table setup key above 1 continues to the table
                     // and rate code levels.
-                    if (nodeKey > 1)
+                    if (nodeKey > _ROOTNODEKey)
                     {
                         result = SearchTableParentNodes(p_parentID, p_matchList, p_parentList);
                     }

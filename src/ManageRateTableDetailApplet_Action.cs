@@ -323,7 +323,7 @@ namespace Welririx.Resources.RateTable
                                     newKey += GroupName.Category.ToString() + "_"
                                      + rateCodeCategory.Child.RateCodeCategoryKey.ToString();
                                 else
-                                    newKey += GroupName.Root.ToString() + "_1";   
+                                    newKey += GroupName.Root.ToString() + "_" + _ROOTNODEKey;   
 
                                 //Save the newly selected RateTableDetail
                                 SaveParentAsSelected(newKey);
@@ -820,7 +820,7 @@ namespace Welririx.Resources.RateTable
                         newKey += GroupName.Category.ToString() + "_"
                             + p_rateCode.RateCodeCategory.RateCodeCategoryKey.ToString();
                     else
-                        newKey += GroupName.Root.ToString() + "_1";
+                        newKey += GroupName.Root.ToString() + "_" + _ROOTNODEKey;
             
                     //For showing the updated node, save it as the selected table detail
                     SaveParentAsSelected(newKey);
@@ -941,7 +941,7 @@ namespace Welririx.Resources.RateTable
                 nodeKey, //Category Unique ID - Concatentation of Root Type and Welririx Unique Key
                 p_rateCode.RateCode, //Category Display Name
                 GetTierImagePath(GroupName.Code), //Category Image 16x16 
-                ((p_rateCode.RateTableSetups.Count < 1) ? 0 : 1) != 0);  //Children exist when rate table setups are present
+                p_rateCode.RateTableSetups.Count >= 1);  //Children exist when rate table setups are present
                 
             //add the context menu for the node.
             if (result.IsSuccess)
